@@ -1,0 +1,166 @@
+using System.Collections.Generic;
+using VALNEVIK.Huxley.API.Entities;
+using VALNEVIK.ARLive.Dynamic;
+using VALNEVIK.Trinity.SDK.Contracts;
+
+namespace VALNEVIK.ARLive.Services.ContainerServices.SmartBills
+{
+    public static class ContractsToEntitiesMapper
+    {
+        public static IInTrayDocumentUploadToS3Info MapToS3UploadInfo(BeginUploadResponse response)
+        {
+            IInTrayDocumentUploadToS3Info info = ARLiveDynamicType<IInTrayDocumentUploadToS3Info>.NewInstance();
+
+            info.UploadUrl = response.Url;
+            info.Key = response.Key;
+            info.FormParameters = new System.Collections.Specialized.StringDictionary
+            {
+                {"AWSAccessKeyId", response.Fields.AwsAccessKeyId},
+                {"key", response.Fields.Key},
+                {"policy", response.Fields.Policy},
+                {"signature", response.Fields.Signature},
+                {"success_action_status", response.Fields.SuccessActionStatus},
+                {"acl", response.Fields.Acl},
+                {"x-amz-server-side-encryption", response.Fields.XamzServerSideEncryption},
+            };
+            info.FileFormFieldName = response.FileFieldKey;
+
+            return info;
+        }
+
+        public static IDocument MapEndUploadResultToInTrayDocument(EndS3UploadResponse response, string thumbnailUrl)
+        {
+            IDocument document = ARLiveDynamicType<IDocument>.NewInstance();
+
+            if (response.InTrayData != null)
+            {
+                IInTrayDocumentData data = ARLiveDynamicType<IInTrayDocumentData>.NewInstance();
+
+                data.Abn = response.InTrayData.Abn;
+                data.GstAmount = response.InTrayData.GstAmount;
+                data.InvoiceAmount = response.InTrayData.InvoiceAmount;
+                data.InvoiceDate = response.InTrayData.InvoiceDate;
+                data.InvoiceDueDate = response.InTrayData.InvoiceDueDate;
+                data.InvoiceNumber = response.InTrayData.InvoiceNumber;
+                data.TotalExcludingGst = response.InTrayData.TotalExcludingGst;
+                data.SupplierBusinessNumber = response.InTrayData.SupplierBusinessNumber;
+                data.Comment = response.InTrayData.Comment;
+                data.PaymentUrl = response.InTrayData.PaymentUrl;
+                data.BillNumber = response.InTrayData.BillNumber;
+                data.DateIssued = response.InTrayData.DateIssued;
+                data.TotalAmount = response.InTrayData.TotalAmount;
+                data.TaxAmount = response.InTrayData.TaxAmount;
+                data.TotalAmountExcludingTax = response.InTrayData.TotalAmountExcludingTax;
+                data.IsTaxInclusive = response.InTrayData.IsTaxInclusive;
+                data.IsFromAPI = response.Channel == "public_api";
+                if (response.InTrayData.LineItems != null)
+                {
+                    foreach (LineItem item in response.InTrayData.LineItems)
+                    {
+                        IInTrayDocumentLineItem lineItem = ARLiveDynamicType<IInTrayDocumentLineItem>.NewInstance();
+
+                        lineItem.Description = item.Description;
+                        lineItem.Amount = item.Amount.GetValueOrDefault();
+                        lineItem.ItemNumber = item.ItemId;
+                        lineItem.Quantity = item.Quantity.GetValueOrDefault();
+                        lineItem.UnitPrice = item.UnitPrice.GetValueOrDefault();
+                        lineItem.TaxType = item.TaxType;
+                        lineItem.AccountCode = item.AccountCode;
+                        lineItem.Job = item.Job;
+
+                        data.LineItems.Add(lineItem);
+                    }
+                }
+
+                document.InTrayData = data;
+            }
+
+            document.Name = response.Id;
+            document.ThumbnailUri = thumbnailUrl;
+            document.ReceivedOn = response.ReceivedOn;
+            document.SourceIp = response.Source;
+            document.Status = response.Status;
+            document.BusinessSerialNumber = response.GlobalBusinessNumber;
+            document.Channel = response.Channel;
+            document.DocumentId = response.Id;
+            document.AttachmentId = response.DocumentId;
+
+            return document;
+        }
+
+        public static IDocument MapToInTrayDocument(MetadataResponse metadataResponse)
+        {
+            IDocument document = ARLiveDynamicType<IDocument>.NewInstance();
+
+            document.DocumentId = metadataResponse.Id;
+
+            InTrayData service = metadataResponse.InTrayData;
+
+            if (service != null) //requirement: display the document even if data is null
+            {
+                IInTrayDocumentData data = ARLiveDynamicType<IInTrayDocumentData>.NewInstance();
+
+                data.Abn = service.Abn;
+                data.GstAmount = service.GstAmount;
+                data.InvoiceAmount = service.InvoiceAmount;
+                data.InvoiceDate = service.InvoiceDate;
+                data.InvoiceDueDate = service.InvoiceDueDate;
+                data.InvoiceNumber = service.InvoiceNumber;
+                data.TotalExcludingGst = service.TotalExcludingGst;
+                data.SupplierBusinessNumber = service.SupplierBusinessNumber;
+                data.PaymentUrl = service.PaymentUrl;
+                data.Comment = service.Comment;
+                data.BillNumber = service.BillNumber;
+                data.DateIssued = service.DateIssued;
+                data.TotalAmount = service.TotalAmount;
+                data.TaxAmount = service.TaxAmount;
+                data.TotalAmountExcludingTax = service.TotalAmountExcludingTax;
+                data.IsTaxInclusive = service.IsTaxInclusive;
+                data.IsFromAPI = metadataResponse.Channel == "public_api";
+                data.LineItems = new List<IInTrayDocumentLineItem>();
+
+                if (metadataResponse.InTrayData.LineItems != null)
+                {
+                    foreach (LineItem lineItem in metadataResponse.InTrayData.LineItems)
+                    {
+                        IInTrayDocumentLineItem entityItem = ARLiveDynamicType<IInTrayDocumentLineItem>.NewInstance();
+
+                        entityItem.Description = lineItem.Description;
+                        entityItem.Amount = lineItem.Amount.GetValueOrDefault();
+                        entityItem.ItemNumber = lineItem.ItemId;
+                        entityItem.Quantity = lineItem.Quantity.GetValueOrDefault();
+                        entityItem.UnitPrice = lineItem.UnitPrice.GetValueOrDefault();
+                        entityItem.TaxType = lineItem.TaxType;
+                        entityItem.AccountCode = lineItem.AccountCode;
+                        entityItem.Job = lineItem.Job;
+
+                        data.LineItems.Add(entityItem);
+                    }
+                }
+
+                document.InTrayData = data;
+            }
+
+            document.Name = metadataResponse.Id;
+            document.ThumbnailUri = metadataResponse.ThumbnailUrl;
+            document.IsLandscape = metadataResponse.Landscape;
+            document.IsMultipage = metadataResponse.MultiplePages;
+            document.ReceivedOn = metadataResponse.ReceivedAt;
+            document.SourceIp = metadataResponse.Source;
+            document.Status = metadataResponse.Status;
+            document.BusinessSerialNumber = metadataResponse.BusinessSerialNumber;
+            document.Channel = metadataResponse.Channel;
+            document.Relationships = new[]
+                                     {
+                                         new AttachmentRelationship
+                                         {
+                                             Key = "inTrayId",
+                                             Value = metadataResponse.Id
+                                         }
+                                     };
+            document.AttachmentId = metadataResponse.DocumentId;
+
+            return document;
+        }
+    }
+}
