@@ -167,7 +167,7 @@ namespace VALNEVIK.ARLive.Services
             return operationTree;
         }
 
-        public static bool GetIsSuperContributionsCapEnabled(IExecutionContext executionContext)
+        public static bool GetIsSuperContributionsCapEnabled(this IExecutionContext executionContext)
         {
             var dataFileGuidForGenericLaunchModel = executionContext.Licence?.DataFileGuid.ToString() ?? Guid.Empty.ToString();
 

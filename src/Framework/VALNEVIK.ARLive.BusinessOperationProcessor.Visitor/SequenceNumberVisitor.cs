@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using System.Linq;
+using VALNEVIK.ARLive.BusinessOperations.Operations;
+using VALNEVIK.ARLive.QueryRepository.Utilities;
+using VALNEVIK.Huxley.API.Operations;
+using VALNEVIK.Huxley.API.Projections;
+using VALNEVIK.Huxley.BusinessLayer.Entities;
+using VALNEVIK.Huxley.Utilities.Core;
+
+namespace VALNEVIK.ARLive.BusinessOperationProcessor.Visitor
+{
+    /// <summary>
+    /// Gives each new business event without an ID number the next number of its type's identifier sequence, and
+    /// saves the advanced sequences.
+    /// </summary>
+    public class SequenceNumberVisitor : ApplyVisitor<IBusinessOperation>
+    {
+        /// <summary>The keys under which the container services store the identifier sequences.</summary>
+        private static readonly ScopedValues[] SequenceKeys =
+        {
+            ScopedValues.SequenceNumberDictionary,
+            ScopedValues.SequenceNumberProjection
+        };
+
+        private readonly HashSet<ISequenceNumberProjection> advanced = new HashSet<ISequenceNumberProjection>();
+
+        public override void Visit(Tree<IBusinessOperation> node)
+        {
+            if (!(node.Item is IAggregateOperation operation) || !(operation.Aggregate is BusinessEvent businessEvent)
+                || node.Item.GetType().GetGenericTypeDefinition() != typeof(InsertBusinessOperation<>)
+                || !string.IsNullOrEmpty(businessEvent.Description))
+            {
+                return;
+            }
+
+            var sequences = SequenceKeys
+                .Select(key => node.GetScopedValue<ScopedValues, IDictionary<int, ISequenceNumberProjection>>(key, false))
+                .FirstOrDefault(s => s != null);
+            if (sequences == null || !sequences.TryGetValue(businessEvent.Type, out var sequence))
+            {
+                return;
+            }
+
+            businessEvent.Description = sequence.Prefix + sequence.NextNumber.ToString().PadLeft(8 - sequence.Prefix.Length, '0');
+            sequence.NextNumber++;
+            if (this.advanced.Add(sequence))
+            {
+                node.Root.AddChild(new UpdateBusinessOperation<ISequenceNumberProjection>(sequence, sequence));
+            }
+        }
+    }
+}

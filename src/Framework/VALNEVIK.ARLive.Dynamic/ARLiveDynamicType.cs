@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace VALNEVIK.ARLive.Dynamic
+{
+    /// <summary>
+    /// Creates instances of interfaces at run time: a property bag in which collection properties start as empty lists
+    /// and value-object properties start as new instances. For a class, its parameterless constructor is called.
+    /// </summary>
+    public static class ARLiveDynamicType<T>
+    {
+        public static T NewInstance()
+        {
+            return (T)DynamicInstance.Create(typeof(T));
+        }
+    }
+
+    public class DynamicInstance : DispatchProxy
+    {
+        private readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        private Type interfaceType;
+
+        public static object Create(Type type)
+        {
+            if (!type.IsInterface)
+            {
+                return Activator.CreateInstance(type);
+            }
+
+            var proxy = (DynamicInstance)typeof(DispatchProxy).GetMethod(nameof(DispatchProxy.Create), 2, Type.EmptyTypes)
+                .MakeGenericMethod(type, typeof(DynamicInstance)).Invoke(null, null);
+            proxy.interfaceType = type;
+            return proxy;
+        }
+
+        protected override object Invoke(MethodInfo targetMethod, object[] args)
+        {
+            if (targetMethod.Name.StartsWith("set_"))
+            {
+                this.values[targetMethod.Name.Substring(4)] = args[0];
+                return null;
+            }
+
+            if (targetMethod.Name.StartsWith("get_") && args.Length == 0)
+            {
+                var name = targetMethod.Name.Substring(4);
+                if (!this.values.TryGetValue(name, out var value))
+                {
+                    value = InitialValue(targetMethod.ReturnType);
+                    this.values[name] = value;
+                }
+
+                return value;
+            }
+
+            if (targetMethod.Name == nameof(this.ToString))
+            {
+                return this.interfaceType.Name;
+            }
+
+            throw new NotSupportedException(this.interfaceType.Name + "." + targetMethod.Name + " has no implementation");
+        }
+
+        private static object InitialValue(Type type)
+        {
+            if (type.IsValueType)
+            {
+                return Activator.CreateInstance(type);
+            }
+
+            if (type == typeof(string) || type == typeof(object) || type.IsArray)
+            {
+                return null;
+            }
+
+            if (type.IsGenericType && type.GetInterfaces().Concat(new[] { type }).Any(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IEnumerable<>)))
+            {
+                return Activator.CreateInstance(typeof(List<>).MakeGenericType(type.GetGenericArguments()[0]));
+            }
+
+            // Value objects (classes with a parameterless constructor) start as new instances; references to other
+            // aggregates (interfaces) start empty.
+            if (type.IsClass && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
+            {
+                return Activator.CreateInstance(type);
+            }
+
+            return null;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using VALNEVIK.ARLive.API;
+using VALNEVIK.Huxley.API.Projections;
+using VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses;
+
+namespace VALNEVIK.ARLive.QueryRepository.Repositories
+{
+    public class EmployeePayrollDetailsEntitlementAccrualQueryRepository
+    {
+        public IDictionary<int, IEmployeePayrollDetailsEntitlementAccrualProjection> GetAll(IExecutionContext executionContext, DateTime? payRunDate)
+        {
+            return executionContext.Connection.Table<EmployeePayrollDetailsEntitlementAccrualEntity>().ToDictionary(e => e.RecordId, e => (IEmployeePayrollDetailsEntitlementAccrualProjection)e);
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+using System.Linq;
+using VALNEVIK.ARLive.API;
+using VALNEVIK.Huxley.API.Projections;
+using VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses;
+
+namespace VALNEVIK.ARLive.QueryRepository.Repositories
+{
+    public class SequenceNumberQueryRepository
+    {
+        public IDictionary<int, ISequenceNumberProjection> GetIdentifierSequenceNumbers(IExecutionContext executionContext)
+        {
+            return executionContext.Connection.Table<IdentifierSequenceEntity>()
+                .Where(s => s.AccountId == null)
+                .ToDictionary(s => s.BusinessEventType, s => (ISequenceNumberProjection)s);
+        }
+
+        public IDictionary<int, ISequenceNumberProjection> GetAccountIdentifierSequenceNumbersByAccountIds(IExecutionContext executionContext, int[] accountIds)
+        {
+            return executionContext.Connection.Table<IdentifierSequenceEntity>()
+                .Where(s => s.AccountId.HasValue && accountIds.Contains(s.AccountId.Value))
+                .ToDictionary(s => s.AccountId.Value, s => (ISequenceNumberProjection)s);
+        }
+    }
+}

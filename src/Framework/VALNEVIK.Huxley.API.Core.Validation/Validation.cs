@@ -1,0 +1,34 @@
+using VALNEVIK.Huxley.API;
+
+namespace VALNEVIK.Huxley.API.Core.Validation
+{
+    public enum Severity
+    {
+        Error,
+        Warning,
+        Information
+    }
+
+    public interface IValidationResult
+    {
+        Severity Severity { get; set; }
+
+        ValidationCodes Code { get; set; }
+
+        object BusinessObject { get; set; }
+
+        string PropertyName { get; set; }
+
+        object[] Parameters { get; set; }
+    }
+
+    public static class ValidationResultCode
+    {
+        public const ValidationCodes Success = ValidationCodes.Valid;
+    }
+
+    public static class ValidationCode
+    {
+        public const ValidationCodes Valid = ValidationCodes.Valid;
+    }
+}

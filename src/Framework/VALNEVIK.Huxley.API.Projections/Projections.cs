@@ -1,0 +1,251 @@
+using System;
+using VALNEVIK.Huxley.API.Entities;
+
+namespace VALNEVIK.Huxley.API.Projections
+{
+    public interface IAccountProjection
+    {
+        int Id { get; }
+
+        string AccountNumber { get; }
+
+        string Name { get; }
+
+        int AccountClassification { get; }
+
+        bool IsHeader { get; }
+
+        bool IsActive { get; }
+    }
+
+    public interface IAccountBalanceProjection
+    {
+        int AccountId { get; }
+
+        decimal Balance { get; }
+    }
+
+    public interface IAccountingPropertiesProjection
+    {
+        int Id { get; }
+
+        string BaseCurrencyCode { get; }
+    }
+
+    public interface ICardProjection
+    {
+        int Id { get; }
+
+        CardType CardType { get; }
+
+        string Name { get; }
+
+        bool IsActive { get; }
+    }
+
+    public interface IJobProjection
+    {
+        int Id { get; }
+
+        string Number { get; }
+
+        string Name { get; }
+
+        int? ParentJobId { get; }
+
+        bool IsHeader { get; }
+
+        bool IsActive { get; }
+    }
+
+    public interface ISequenceNumberProjection
+    {
+        int Id { get; }
+
+        int BusinessEventType { get; }
+
+        int? AccountId { get; }
+
+        string Prefix { get; }
+
+        int NextNumber { get; set; }
+    }
+
+    public interface ICurrencyProjection
+    {
+        int Id { get; }
+
+        string Code { get; }
+
+        decimal ExchangeRate { get; }
+    }
+
+    public interface IBankFeedTransactionProjection
+    {
+        int Id { get; }
+
+        int BusinessEventId { get; }
+
+        DateTime DateOccurred { get; }
+    }
+
+    public interface ICompanyPreferencesProjection
+    {
+        int Id { get; }
+    }
+
+    public interface IUserPreferencesProjection
+    {
+        int Id { get; }
+    }
+
+    public interface IDefaultAccountSettingProjection
+    {
+        DefaultAccountSettingType SettingType { get; }
+
+        int AccountId { get; }
+    }
+
+    public interface ITaxCodeProjection
+    {
+        int Id { get; }
+
+        string Code { get; }
+
+        decimal Rate { get; }
+    }
+
+    public interface ICategoryProjection
+    {
+        int Id { get; }
+
+        string Name { get; }
+    }
+
+    public interface IShippingMethodProjection
+    {
+        int Id { get; }
+
+        string Name { get; }
+    }
+
+    public interface IReferralSourceProjection
+    {
+        int Id { get; }
+
+        string Name { get; }
+    }
+
+    public interface IRoleEntitlementProjection
+    {
+        int Id { get; }
+
+        string Entitlement { get; }
+    }
+
+    public interface ICompanySettingsProjection
+    {
+        int Id { get; }
+
+        string CompanyName { get; }
+
+        int CurrentFinancialYear { get; }
+
+        int LastMonthInFinancialYear { get; }
+
+        DateTime? LockPeriodDate { get; }
+    }
+
+    public interface ITaxTableProjection
+    {
+        int Id { get; }
+    }
+
+    public interface IPayrollCategoryProjection
+    {
+        int Id { get; }
+
+        string Name { get; }
+    }
+
+    public interface IEmployeePayrollCategoryRegistersProjection
+    {
+        int Id { get; }
+
+        int EmployeeId { get; }
+
+        int PayrollCategoryId { get; }
+
+        DateTime DateOccurred { get; }
+
+        decimal Amount { get; }
+    }
+
+    public interface ICustomListValueProjection
+    {
+        int Id { get; }
+    }
+
+    public interface IEmployeeTagMappingProjection
+    {
+        int Id { get; }
+    }
+
+    public interface IEmploymentClassificationProjection
+    {
+        int Id { get; }
+    }
+
+    public interface IPayRunDocumentProjection
+    {
+        int Id { get; }
+    }
+
+    public interface IEmployeePayrollDetailsEntitlementAccrualProjection
+    {
+        int Id { get; }
+
+        int EmployeeId { get; }
+    }
+
+    public interface ILinkedPayrollCategoryMapProjection
+    {
+        int Id { get; }
+    }
+
+    public interface IPaymentMethodProjection
+    {
+        int Id { get; }
+
+        string Name { get; }
+    }
+
+    public interface IBusinessEventLineProjection
+    {
+        int Id { get; }
+
+        int BusinessEventId { get; }
+
+        int AccountId { get; }
+
+        decimal Amount { get; }
+
+        bool IsCredit { get; }
+    }
+
+    public interface IPayrollSettingsProjection
+    {
+        int Id { get; }
+
+        int DefaultFederalWagesPayrollCategoryId { get; }
+
+        int DefaultFederalHoursPayrollCategoryId { get; }
+    }
+
+    public class BFCreationRuleProjection
+    {
+        public int BusinessEventId { get; set; }
+
+        public int RuleId { get; set; }
+    }
+}

@@ -1,0 +1,357 @@
+using System;
+using SD.LLBLGen.Pro.ORMSupportClasses;
+using VALNEVIK.Huxley.API.ARLive.Projections;
+using VALNEVIK.Huxley.API.Entities;
+using VALNEVIK.Huxley.API.Entities.ProfitSplit;
+using VALNEVIK.Huxley.API.Enums;
+using VALNEVIK.Huxley.API.Projections;
+using VALNEVIK.Huxley.Services.API.Entities;
+
+namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
+{
+    public class AccountEntity : EntityBase2, IAccountProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public string AccountNumber { get; set; }
+
+        public string Name { get; set; }
+
+        public int AccountClassification { get; set; }
+
+        public bool IsHeader { get; set; }
+
+        public bool IsActive { get; set; }
+    }
+
+    public class TaxCodeEntity : EntityBase2, ITaxCodeProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public string Code { get; set; }
+
+        public decimal Rate { get; set; }
+    }
+
+    public class CardEntity : EntityBase2, ICardProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public CardType CardType { get; set; }
+
+        public string Name { get; set; }
+
+        public bool IsActive { get; set; }
+    }
+
+    public class JobEntity : EntityBase2, IJobProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public string Number { get; set; }
+
+        public string Name { get; set; }
+
+        public int? ParentJobId { get; set; }
+
+        public bool IsHeader { get; set; }
+
+        public bool IsActive { get; set; }
+    }
+
+    public class IdentifierSequenceEntity : EntityBase2, ISequenceNumberProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public int BusinessEventType { get; set; }
+
+        public int? AccountId { get; set; }
+
+        public string Prefix { get; set; }
+
+        public int NextNumber { get; set; }
+    }
+
+    public class CurrencyEntity : EntityBase2, ICurrencyProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public string Code { get; set; }
+
+        public decimal ExchangeRate { get; set; }
+    }
+
+    public class AccountingPropertiesEntity : EntityBase2, IAccountingPropertiesProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public string BaseCurrencyCode { get; set; }
+    }
+
+    public class CompanyPreferencesEntity : EntityBase2, ICompanyPreferencesProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+    }
+
+    public class UserPreferencesEntity : EntityBase2, IUserPreferencesProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+    }
+
+    public class DefaultAccountSettingEntity : EntityBase2, IDefaultAccountSettingProjection
+    {
+        public int RecordId { get; set; }
+
+        public DefaultAccountSettingType SettingType { get; set; }
+
+        public int AccountId { get; set; }
+    }
+
+    public class CategoryEntity : EntityBase2, ICategoryProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public string Name { get; set; }
+    }
+
+    public class ShippingMethodEntity : EntityBase2, IShippingMethodProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public string Name { get; set; }
+    }
+
+    public class ReferralSourceEntity : EntityBase2, IReferralSourceProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public string Name { get; set; }
+    }
+
+    public class RoleEntitlementEntity : EntityBase2, IRoleEntitlementProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public string Entitlement { get; set; }
+    }
+
+    public class CompanySettingsEntity : EntityBase2, ICompanySettingsProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public string CompanyName { get; set; }
+
+        public int CurrentFinancialYear { get; set; }
+
+        public int LastMonthInFinancialYear { get; set; }
+
+        public DateTime? LockPeriodDate { get; set; }
+    }
+
+    public class ProfitSplitEntity : EntityBase2, IProfitSplit
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public string Name { get; set; }
+    }
+
+    public class ScheduleEntity : EntityBase2, IScheduleProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public int TemplateId { get; set; }
+
+        public ActionType ActionType { get; set; }
+
+        public ScheduleType ScheduleType { get; set; }
+    }
+
+    public class BankFeedTransactionEntity : EntityBase2, IBankFeedTransactionProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public int BusinessEventId { get; set; }
+
+        public DateTime DateOccurred { get; set; }
+    }
+
+    public class BankFeedJournalLineEntity : EntityBase2, ISAPIBankFeedJournalLine
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public int BusinessEventId { get; set; }
+
+        public int AccountId { get; set; }
+
+        public decimal Amount { get; set; }
+    }
+
+    public class BFCreationRuleEntity : EntityBase2
+    {
+        public int RecordId { get; set; }
+
+        public int BusinessEventId { get; set; }
+
+        public int RuleId { get; set; }
+    }
+
+    public class PaymentMethodEntity : EntityBase2, IPaymentMethodProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public string Name { get; set; }
+    }
+
+    public class PayrollSettingsEntity : EntityBase2, IPayrollSettingsProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public int DefaultFederalWagesPayrollCategoryId { get; set; }
+
+        public int DefaultFederalHoursPayrollCategoryId { get; set; }
+    }
+
+    public class TaxTableEntity : EntityBase2, ITaxTableProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+    }
+
+    public class PayrollCategoryEntity : EntityBase2, IPayrollCategoryProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public string Name { get; set; }
+    }
+
+    public class EmployeePayrollCategoryRegisterEntity : EntityBase2, IEmployeePayrollCategoryRegistersProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public int EmployeeId { get; set; }
+
+        public int PayrollCategoryId { get; set; }
+
+        public DateTime DateOccurred { get; set; }
+
+        public decimal Amount { get; set; }
+    }
+
+    public class CustomListValueEntity : EntityBase2, ICustomListValueProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+    }
+
+    public class EmployeeTagMappingEntity : EntityBase2, IEmployeeTagMappingProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+    }
+
+    public class EmploymentClassificationEntity : EntityBase2, IEmploymentClassificationProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+    }
+
+    public class PayRunDocumentEntity : EntityBase2, IPayRunDocumentProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+    }
+
+    public class EmployeePayrollDetailsEntitlementAccrualEntity : EntityBase2, IEmployeePayrollDetailsEntitlementAccrualProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public int EmployeeId { get; set; }
+    }
+
+    public class LinkedPayrollCategoryMapEntity : EntityBase2, ILinkedPayrollCategoryMapProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+    }
+}

@@ -1,0 +1,10 @@
+namespace VALNEVIK.Huxley.Domain.LLBLGen.FactoryClasses
+{
+    public class BusinessEventEntityFactory
+    {
+        public string ForEntityName
+        {
+            get { return "BusinessEventEntity"; }
+        }
+    }
+}

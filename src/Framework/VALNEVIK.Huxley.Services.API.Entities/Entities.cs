@@ -1,0 +1,13 @@
+namespace VALNEVIK.Huxley.Services.API.Entities
+{
+    public interface ISAPIBankFeedJournalLine
+    {
+        int Id { get; }
+
+        int BusinessEventId { get; }
+
+        int AccountId { get; }
+
+        decimal Amount { get; }
+    }
+}

@@ -1,0 +1,8 @@
+using VALNEVIK.Huxley.API.Entities;
+
+namespace VALNEVIK.Huxley.Services.API.Events
+{
+    public interface ISAPIGeneralAccountingEvent : IGeneralAccountingEvent
+    {
+    }
+}
