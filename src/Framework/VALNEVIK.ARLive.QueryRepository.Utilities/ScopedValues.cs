@@ -46,6 +46,6 @@ namespace VALNEVIK.ARLive.QueryRepository.Utilities
         BankFeedJournalLinesByIds,
         BankFeedTransactionsByIds,
         BFCreationRuleProjectionList,
-        BusinessEventLines
+        BusinessEventLines,
     }
 }

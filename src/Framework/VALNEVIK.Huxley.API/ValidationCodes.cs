@@ -13,6 +13,6 @@ namespace VALNEVIK.Huxley.API
         CannotUseHeaderAccount,
         AmountMustNotBeNegative,
         JobNotFound,
-        DateInClosedFinancialYear
+        DateInClosedFinancialYear,
     }
 }
