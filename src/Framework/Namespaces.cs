@@ -1,6 +1,5 @@
 // Namespaces that first-commit files import and in which no type they use lives.
 namespace VALNEVIK.ARLive.API.ValueTypes { }
-namespace VALNEVIK.ARLive.API.Entities { }
 namespace VALNEVIK.ARLive.Dynamic.Schemas { }
 namespace VALNEVIK.ARLive.PayrollEngine { }
 namespace VALNEVIK.ARLive.BusinessOperations.Operations.Query { }
