@@ -14,4 +14,30 @@ namespace VALNEVIK.ARLive.API.Container.Services
     public interface IRecordJournalContainerService : IContainerService<IRecordJournalContainer, IRecordJournalContainerResult>
     {
     }
+
+    public interface IReceiveMoneyContainerResult : IContainerResult
+    {
+        int? UpdatedCashReceiptId { get; set; }
+
+        string LastCreatedEventId { get; set; }
+    }
+
+    public interface IReceiveMoneyContainerService : IContainerService<IReceiveMoneyContainer, IReceiveMoneyContainerResult>
+    {
+    }
+
+    public interface ISpendMoneyContainerResult : IContainerResult
+    {
+        System.Guid? UpdatedCashPaymentUid { get; set; }
+
+        int? UpdatedCashPaymentId { get; set; }
+
+        string LastCreatedEventId { get; set; }
+
+        System.Guid? LifecycleUID { get; set; }
+    }
+
+    public interface ISpendMoneyContainerService : IContainerService<ISpendMoneyContainer, ISpendMoneyContainerResult>
+    {
+    }
 }

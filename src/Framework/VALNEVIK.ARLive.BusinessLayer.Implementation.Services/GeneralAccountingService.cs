@@ -31,7 +31,13 @@ namespace VALNEVIK.ARLive.BusinessLayer.Implementation.Services
 
         public static GeneralAccountingEvent MapToGeneralAccountingEvent(BusinessEventEntity entity)
         {
-            var result = new GeneralAccountingEvent
+            return MapToBusinessEvent<GeneralAccountingEvent>(entity);
+        }
+
+        /// <summary>A saved business event with its lines, as the business event class of its type.</summary>
+        public static TEvent MapToBusinessEvent<TEvent>(BusinessEventEntity entity) where TEvent : BusinessEvent, new()
+        {
+            var result = new TEvent
             {
                 Id = entity.RecordId,
                 Type = entity.Type,
@@ -45,7 +51,8 @@ namespace VALNEVIK.ARLive.BusinessLayer.Implementation.Services
                 ReversalBusinessEventId = entity.ReversalBusinessEventId,
                 IsPreviousFinancialYear = entity.IsPreviousFinancialYear,
                 Uid = entity.Uid,
-                LifecycleUid = entity.LifecycleUid
+                LifecycleUid = entity.LifecycleUid,
+                AccountId = entity.AccountId
             };
             foreach (var line in entity.BusinessEventLines.OrderBy(l => l.LineNumber))
             {

@@ -1,7 +1,12 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using VALNEVIK.ARLive.Dynamic;
+using VALNEVIK.ARLive.QueryRepository.Utilities;
 using VALNEVIK.Huxley.API;
 using VALNEVIK.Huxley.API.Core.Validation;
+using VALNEVIK.Huxley.API.Entities;
+using VALNEVIK.Huxley.API.Projections;
 using VALNEVIK.Huxley.Utilities.API;
 
 namespace VALNEVIK.ARLive.BusinessLayer.Validation.Core.Validators
@@ -19,6 +24,61 @@ namespace VALNEVIK.ARLive.BusinessLayer.Validation.Core.Validators
             result.BusinessObject = businessObject;
             result.PropertyName = propertyName;
             return result;
+        }
+
+        /// <summary>The value stored under the first of the keys that the context holds (the container services store the same data under different keys); default when none.</summary>
+        protected static TValue Find<TValue>(IScopedDictionary context, params ScopedValues[] keys)
+        {
+            return keys.Select(key => context.GetScopedValue<ScopedValues, TValue>(key, false)).FirstOrDefault(value => value != null);
+        }
+
+        /// <summary>A date is required and must fall in an open financial year, after the lock date.</summary>
+        protected static void ValidateDate(List<IValidationResult> results, IScopedDictionary context, object aggregate, DateTime date)
+        {
+            if (date == default)
+            {
+                results.Add(Result(ValidationCodes.PropertyIsRequired, Severity.Error, aggregate, "DateOccurred"));
+                return;
+            }
+
+            var settings = context.GetScopedValue<ScopedValues, ICompanySettingsProjection>(ScopedValues.CompanySettingsProjection);
+            if (date < settings.GetStartOfFinancialYear(1) || date <= settings.LockPeriodDate)
+            {
+                results.Add(Result(ValidationCodes.DateInClosedFinancialYear, Severity.Error, aggregate, "DateOccurred"));
+            }
+        }
+
+        protected static void ValidateAccount(List<IValidationResult> results, IScopedDictionary context, int accountId, object businessObject)
+        {
+            var accounts = context.GetScopedValue<ScopedValues, IDictionary<int, IAccountProjection>>(ScopedValues.AccountProjection);
+            if (!accounts.TryGetValue(accountId, out var account))
+            {
+                results.Add(Result(ValidationCodes.AccountNotFound, Severity.Error, businessObject, "AccountId"));
+            }
+            else if (account.IsHeader)
+            {
+                results.Add(Result(ValidationCodes.CannotUseHeaderAccount, Severity.Error, businessObject, "AccountId"));
+            }
+        }
+
+        /// <summary>Each line needs an existing detail account, an amount that is not negative and, when it has a job, an existing job.</summary>
+        protected static void ValidateLines(List<IValidationResult> results, IScopedDictionary context, IEnumerable<IBusinessEventLine> lines)
+        {
+            var jobs = Find<IDictionary<int, IJobProjection>>(context,
+                ScopedValues.JobByIds, ScopedValues.CurrentJobsFromReceiveMoneyCashReceipt, ScopedValues.JobProjectionsByIds);
+            foreach (var line in lines)
+            {
+                ValidateAccount(results, context, line.AccountId, line);
+                if (line.Amount < 0)
+                {
+                    results.Add(Result(ValidationCodes.AmountMustNotBeNegative, Severity.Error, line, nameof(line.Amount)));
+                }
+
+                if (line.JobId.HasValue && jobs != null && !jobs.ContainsKey(line.JobId.Value))
+                {
+                    results.Add(Result(ValidationCodes.JobNotFound, Severity.Error, line, nameof(line.JobId)));
+                }
+            }
         }
     }
 }

@@ -19,7 +19,9 @@ namespace VALNEVIK.ARLive.BusinessOperationProcessor.Visitor
         private static readonly ScopedValues[] SequenceKeys =
         {
             ScopedValues.SequenceNumberDictionary,
-            ScopedValues.SequenceNumberProjection
+            ScopedValues.SequenceNumberProjection,
+            ScopedValues.CurrentIdentifierSequenceNumbers,
+            ScopedValues.SequenceNumbersProjections,
         };
 
         private readonly HashSet<ISequenceNumberProjection> advanced = new HashSet<ISequenceNumberProjection>();
@@ -33,10 +35,10 @@ namespace VALNEVIK.ARLive.BusinessOperationProcessor.Visitor
                 return;
             }
 
-            var sequences = SequenceKeys
+            var sequences = this.Keys
                 .Select(key => node.GetScopedValue<ScopedValues, IDictionary<int, ISequenceNumberProjection>>(key, false))
                 .FirstOrDefault(s => s != null);
-            if (sequences == null || !sequences.TryGetValue(businessEvent.Type, out var sequence))
+            if (sequences == null || !sequences.TryGetValue(this.SequenceOf(businessEvent) ?? 0, out var sequence))
             {
                 return;
             }
@@ -47,6 +49,17 @@ namespace VALNEVIK.ARLive.BusinessOperationProcessor.Visitor
             {
                 node.Root.AddChild(new UpdateBusinessOperation<ISequenceNumberProjection>(sequence, sequence));
             }
+        }
+
+        protected virtual ScopedValues[] Keys
+        {
+            get { return SequenceKeys; }
+        }
+
+        /// <summary>The key of the event's sequence in the stored sequences: its type.</summary>
+        protected virtual int? SequenceOf(BusinessEvent businessEvent)
+        {
+            return businessEvent.Type;
         }
     }
 }

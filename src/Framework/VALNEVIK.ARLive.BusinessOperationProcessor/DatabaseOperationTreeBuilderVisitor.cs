@@ -59,7 +59,8 @@ namespace VALNEVIK.ARLive.BusinessOperationProcessor
                 ReversalBusinessEventId = businessEvent.ReversalBusinessEventId,
                 IsPreviousFinancialYear = businessEvent.IsPreviousFinancialYear,
                 Uid = businessEvent.Uid != Guid.Empty ? businessEvent.Uid : original?.Uid ?? Guid.NewGuid(),
-                LifecycleUid = businessEvent.LifecycleUid != Guid.Empty ? businessEvent.LifecycleUid : original?.LifecycleUid ?? Guid.NewGuid()
+                LifecycleUid = businessEvent.LifecycleUid != Guid.Empty ? businessEvent.LifecycleUid : original?.LifecycleUid ?? Guid.NewGuid(),
+                AccountId = businessEvent.AccountId
             };
             var tree = new Tree<IDatabaseCommandOperation>(new SaveEntityOperation<BusinessEventEntity>(entity));
             var savedLineIds = original?.Lines.Select(l => l.Id).ToList() ?? new List<int>();

@@ -36,5 +36,15 @@ namespace VALNEVIK.ARLive.QueryRepository.Repositories
                 .Select(r => new BFCreationRuleProjection { BusinessEventId = r.BusinessEventId, RuleId = r.RuleId })
                 .ToList();
         }
+
+        /// <summary>The saved business events of the type dated on the date, with their lines.</summary>
+        public IDictionary<int, BusinessEventEntity> GetBusinessEventsByTypeAndDate(IExecutionContext executionContext, byte type, System.DateTime date)
+        {
+            var ids = executionContext.Connection.Table<BusinessEventEntity>()
+                .Where(e => e.Type == type && e.DateOccurred == date)
+                .Select(e => e.RecordId)
+                .ToArray();
+            return this.GetBusinessEventByEventIds(executionContext, ids);
+        }
     }
 }

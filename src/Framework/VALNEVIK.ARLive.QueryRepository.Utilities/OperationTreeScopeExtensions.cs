@@ -11,5 +11,11 @@ namespace VALNEVIK.ARLive.QueryRepository.Utilities
         {
             return tree.GetScopedValue<ScopedValues, IDictionary<int, T>>(ScopedValues.BusinessEventByIdsForValidation);
         }
+
+        /// <summary>The saved version of the aggregate that the container edits, as its validator put it in scope; default when none.</summary>
+        public static T GetDatabaseAggregateRoot<T>(this VALNEVIK.Huxley.Utilities.API.IScopedDictionary scope)
+        {
+            return scope.GetScopedValue<ScopedValues, T>(ScopedValues.DatabaseAggregateRoot, false);
+        }
     }
 }

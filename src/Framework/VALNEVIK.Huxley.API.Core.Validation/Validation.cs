@@ -30,5 +30,20 @@ namespace VALNEVIK.Huxley.API.Core.Validation
     public static class ValidationCode
     {
         public const ValidationCodes Valid = ValidationCodes.Valid;
+
+        public const ValidationCodes OperationWillCreateDuplicateTransactions = ValidationCodes.OperationWillCreateDuplicateTransactions;
+    }
+
+    public class ValidationResult : IValidationResult
+    {
+        public Severity Severity { get; set; }
+
+        public ValidationCodes Code { get; set; }
+
+        public object BusinessObject { get; set; }
+
+        public string PropertyName { get; set; }
+
+        public object[] Parameters { get; set; }
     }
 }

@@ -55,4 +55,45 @@ namespace VALNEVIK.Huxley.API.Entities
 
         IList<IBusinessEventLine> Lines { get; }
     }
+
+    /// <summary>Money received into or paid from a bank account (AccountId), allocated to the accounts of its lines.</summary>
+    public interface ICashEvent
+    {
+        int Id { get; set; }
+
+        bool IsNew { get; set; }
+
+        int? CardId { get; set; }
+
+        int? AccountId { get; set; }
+
+        DateTime DateOccurred { get; set; }
+
+        string Description { get; set; }
+
+        string Memo { get; set; }
+
+        int? ForeignCurrencyId { get; set; }
+
+        int? ReversalBusinessEventId { get; set; }
+
+        IList<IBusinessEventLine> Lines { get; }
+    }
+
+    public interface ICashReceiptEvent : ICashEvent
+    {
+        int? ReversedCashReceiptEventId { get; set; }
+
+        PaymentBankingDetails PaymentBankingDetails { get; set; }
+    }
+
+    public interface ICashPaymentEvent : ICashEvent
+    {
+        int? ReversedCashPaymentEventId { get; set; }
+    }
+
+    public class PaymentBankingDetails
+    {
+        public int PaymentMethodId { get; set; }
+    }
 }

@@ -3,7 +3,9 @@ namespace VALNEVIK.Huxley.API.Enums
     /// <summary>The BusinessEvent.Type column.</summary>
     public enum BusinessEventType
     {
-        General = 1
+        General = 1,
+        CashReceipt = 5,
+        CashPayment = 6,
     }
 
     public enum ActionType

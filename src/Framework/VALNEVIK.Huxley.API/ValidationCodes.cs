@@ -14,5 +14,11 @@ namespace VALNEVIK.Huxley.API
         AmountMustNotBeNegative,
         JobNotFound,
         DateInClosedFinancialYear,
+        OperationWillCreateDuplicateTransactions,
+        CardNotFound,
+        CurrencyNotFound,
+        PaymentMethodNotFound,
+        TransactionRequiresLines,
+        CannotDeleteNonGeneralJournal,
     }
 }

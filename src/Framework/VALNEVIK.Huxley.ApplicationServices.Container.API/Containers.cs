@@ -8,4 +8,22 @@ namespace VALNEVIK.Huxley.ApplicationServices.Container.API
     {
         IEnumerable<IGeneralAccountingEvent> GeneralAccountingEventList { get; set; }
     }
+
+    public interface IReceiveMoneyContainer : IObjectContainer
+    {
+        ICashReceiptEvent CashReceiptEvent { get; set; }
+
+        bool IsReadyForReconciliation { get; set; }
+
+        bool IsInEditTemplateMode { get; set; }
+    }
+
+    public interface ISpendMoneyContainer : IObjectContainer
+    {
+        ICashPaymentEvent CashPaymentEvent { get; set; }
+
+        bool IsReadyForReconciliation { get; set; }
+
+        bool IsInEditTemplateMode { get; set; }
+    }
 }

@@ -38,6 +38,9 @@ namespace VALNEVIK.Huxley.BusinessLayer.Entities
         public Guid LifecycleUid { get; set; }
 
         public IList<IBusinessEventLine> Lines { get; } = new List<IBusinessEventLine>();
+
+        /// <summary>The bank account that a cash receipt is deposited into or a cash payment is paid from.</summary>
+        public int? AccountId { get; set; }
     }
 
     public class BusinessEventLine : IBusinessEventLine
@@ -63,5 +66,27 @@ namespace VALNEVIK.Huxley.BusinessLayer.Entities
         {
             this.Type = (byte)VALNEVIK.Huxley.API.Enums.BusinessEventType.General;
         }
+    }
+
+    public class CashReceiptEvent : BusinessEvent, ISAPICashReceiptEvent
+    {
+        public CashReceiptEvent()
+        {
+            this.Type = (byte)VALNEVIK.Huxley.API.Enums.BusinessEventType.CashReceipt;
+        }
+
+        public int? ReversedCashReceiptEventId { get; set; }
+
+        public PaymentBankingDetails PaymentBankingDetails { get; set; }
+    }
+
+    public class CashPaymentEvent : BusinessEvent, ISAPICashPaymentEvent
+    {
+        public CashPaymentEvent()
+        {
+            this.Type = (byte)VALNEVIK.Huxley.API.Enums.BusinessEventType.CashPayment;
+        }
+
+        public int? ReversedCashPaymentEventId { get; set; }
     }
 }

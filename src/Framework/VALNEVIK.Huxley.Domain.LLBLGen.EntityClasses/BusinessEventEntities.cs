@@ -35,6 +35,8 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
 
         [System.Text.Json.Serialization.JsonIgnore]
         public List<BusinessEventLineEntity> BusinessEventLines { get; set; } = new List<BusinessEventLineEntity>();
+
+        public int? AccountId { get; set; }
     }
 
     public class BusinessEventLineEntity : EntityBase2

@@ -5,4 +5,12 @@ namespace VALNEVIK.Huxley.Services.API.Events
     public interface ISAPIGeneralAccountingEvent : IGeneralAccountingEvent
     {
     }
+
+    public interface ISAPICashReceiptEvent : ICashReceiptEvent
+    {
+    }
+
+    public interface ISAPICashPaymentEvent : ICashPaymentEvent
+    {
+    }
 }

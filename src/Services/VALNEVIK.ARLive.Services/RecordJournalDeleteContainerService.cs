@@ -98,8 +98,8 @@ namespace VALNEVIK.ARLive.Services
 
             if (generalAccountingEventList.Count <= 0)
             {
-                throw new HuxleyValidationException(new StartPayRunContainerService.ValidationResult()
-                { BusinessObject = eventIds, Code = ValidationCodes.AccountTransferCannotFindActivityStatement, Severity = Severity.Error });
+                throw new HuxleyValidationException(new ValidationResult()
+                { BusinessObject = eventIds, Code = ValidationCodes.CannotFindSelectedId, Severity = Severity.Error });
             }
 
             var gaEvents = generalAccountingEventList.Select(a => a.Value).Select(GeneralAccountingService.MapToGeneralAccountingEvent).ToList();
