@@ -40,4 +40,82 @@ namespace VALNEVIK.ARLive.API.Container.Services
     public interface ISpendMoneyContainerService : IContainerService<ISpendMoneyContainer, ISpendMoneyContainerResult>
     {
     }
+
+    public interface IAccountContainerResult : IContainerResult
+    {
+    }
+
+    public interface ICategoryDetailContainerResult : IContainerResult
+    {
+    }
+
+    public interface ICategoryDetailContainerService : IContainerService<ICategoryContainer, ICategoryDetailContainerResult>
+    {
+    }
+
+    public interface ICompanyDefaultFormContainerResult : IContainerResult
+    {
+    }
+
+    public interface ICompanyDefaultFormContainerService : IContainerService<ICompanyDefaultFormContainer, ICompanyDefaultFormContainerResult>
+    {
+        string GetCompanyDefaultFormByFormType(IExecutionContext executionContext, VALNEVIK.Huxley.API.Enums.CompanyDefaultFormType formType);
+
+        ICompanyDefaultFormContainerResult SetCompanyDefaultFormByFormType(IExecutionContext executionContext, VALNEVIK.Huxley.API.Enums.CompanyDefaultFormType formType, string formName);
+    }
+
+    public interface IIdentifierSequenceContainerResult : IContainerResult
+    {
+        IEnumerable<VALNEVIK.Huxley.API.Projections.IIdentifierSequenceProjection> IdentifierSequences { get; set; }
+    }
+
+    public interface IIdentifierSequenceContainerService : IContainerService<IIdentifierSequenceContainer, IIdentifierSequenceContainerResult>
+    {
+        IEnumerable<VALNEVIK.Huxley.API.Projections.IIdentifierSequenceProjection> GetAllSequences(IExecutionContext executionContext);
+    }
+
+    public interface IStartNewFinancialYearContainer : IObjectContainer
+    {
+        /// <summary>The last month (1-12) of the financial year that is closed, and of the years after it.</summary>
+        int LastMonth { get; set; }
+    }
+
+    public interface IStartNewFinancialYearContainerResult : IContainerResult
+    {
+    }
+
+    public interface IStartNewFinancialYearContainerService : IContainerService<IStartNewFinancialYearContainer, IStartNewFinancialYearContainerResult>
+    {
+    }
+
+    public class FinancialYearInfo
+    {
+        public System.DateTime Start { get; set; }
+
+        public System.DateTime End { get; set; }
+    }
+
+    public interface IRollbackFinancialYearContainerResult : IContainerResult
+    {
+        FinancialYearInfo CurrentYear { get; set; }
+
+        FinancialYearInfo PreviousYear { get; set; }
+    }
+
+    public interface IRollbackFinancialYearContainerService : IContainerService<IRollbackFinancialYearContainer, IRollbackFinancialYearContainerResult>
+    {
+        IRollbackFinancialYearContainerResult LoadContainer(IExecutionContext executionContext);
+    }
+
+    public interface IProfitSplitContainerResult : IContainerResult
+    {
+    }
+
+    public interface IProfitSplitContainerService : IContainerService<IProfitSplitContainer, IProfitSplitContainerResult>
+    {
+    }
+
+    public interface IValidationContainerResult : IContainerResult
+    {
+    }
 }

@@ -12,5 +12,23 @@ namespace VALNEVIK.ARLive.QueryRepository.Repositories
         {
             return executionContext.Connection.Table<AccountEntity>().ToDictionary(e => e.RecordId, e => (IAccountProjection)e);
         }
+
+        public IDictionary<int, IAccountProjection> GetByIds(IExecutionContext executionContext, int[] ids)
+        {
+            return executionContext.Connection.Table<AccountEntity>().Where(e => ids.Contains(e.RecordId)).ToDictionary(e => e.RecordId, e => (IAccountProjection)e);
+        }
+
+        /// <summary>The accounts that transactions, linked (default) account settings or profit splits use.</summary>
+        public ISet<int> GetIdsInUse(IExecutionContext executionContext)
+        {
+            var connection = executionContext.Connection;
+            return connection.Table<BusinessEventLineEntity>().Select(l => (int?)l.AccountId)
+                .Concat(connection.Table<BusinessEventEntity>().Select(e => e.AccountId))
+                .Concat(connection.Table<DefaultAccountSettingEntity>().Select(s => s.AccountId))
+                .Concat(connection.Table<ProfitSplitAllocationEntity>().Select(a => (int?)a.AccountId))
+                .Where(id => id.HasValue)
+                .Select(id => id.Value)
+                .ToHashSet();
+        }
     }
 }

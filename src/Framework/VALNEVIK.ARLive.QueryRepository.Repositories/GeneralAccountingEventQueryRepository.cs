@@ -51,5 +51,22 @@ namespace VALNEVIK.ARLive.QueryRepository.Repositories
         {
             return this.GetBulkProfitAndLossJournalTransactionByDate(executionContext, date);
         }
+
+        /// <summary>The year-end journals of the last start of a new financial year: those dated the day before the current year starts.</summary>
+        public IEnumerable<ISAPIGeneralAccountingEvent> GetStartNewFinancialYearAdjustmentEvents(IExecutionContext executionContext)
+        {
+            var lastDayOfPreviousYear = new AccountingPropertiesQueryRepository().GetFirstOrDefault(executionContext).StartOfFinancialYear.AddDays(-1);
+            return this.GetGeneralEvents(executionContext, e => e.IsSystem && !e.ForeignCurrencyId.HasValue && e.DateOccurred.Date == lastDayOfPreviousYear);
+        }
+
+        /// <summary>The day after the year-end journals that closed the year before the previous one; null when there are none.</summary>
+        public DateTime? GetStartOfPreviousFinancialYearDate(IExecutionContext executionContext)
+        {
+            var lastDayOfPreviousYear = new AccountingPropertiesQueryRepository().GetFirstOrDefault(executionContext).StartOfFinancialYear.AddDays(-1);
+            return executionContext.Connection.Table<BusinessEventEntity>()
+                .Where(e => e.Type == (byte)BusinessEventType.General && e.IsSystem && !e.ForeignCurrencyId.HasValue && e.DateOccurred.Date < lastDayOfPreviousYear)
+                .Select(e => (DateTime?)e.DateOccurred.Date.AddDays(1))
+                .Max();
+        }
     }
 }

@@ -17,5 +17,15 @@ namespace VALNEVIK.ARLive.QueryRepository.Utilities
         {
             return scope.GetScopedValue<ScopedValues, T>(ScopedValues.DatabaseAggregateRoot, false);
         }
+
+        public static VALNEVIK.Huxley.API.Projections.IAccountingPropertiesProjection GetAccountingProperties(this VALNEVIK.Huxley.Utilities.API.IScopedDictionary scope)
+        {
+            return scope.GetScopedValue<ScopedValues, VALNEVIK.Huxley.API.Projections.IAccountingPropertiesProjection>(ScopedValues.AccountingPropertiesProjection);
+        }
+
+        public static IDictionary<VALNEVIK.Huxley.API.Entities.DefaultAccountSettingType, VALNEVIK.Huxley.API.Projections.IDefaultAccountSettingProjection> GetDefaultAccountSettings(this VALNEVIK.Huxley.Utilities.API.IScopedDictionary scope)
+        {
+            return scope.GetScopedValue<ScopedValues, IDictionary<VALNEVIK.Huxley.API.Entities.DefaultAccountSettingType, VALNEVIK.Huxley.API.Projections.IDefaultAccountSettingProjection>>(ScopedValues.DefaultAccountSettingProjection);
+        }
     }
 }

@@ -74,5 +74,16 @@ namespace VALNEVIK.ARLive.QueryRepository.Utilities
         BankFeedJournalLines,
         BFCreationRuleByEventIds,
         DatabaseAggregateRoot,
+        AllCompanyDefaultForms,
+        StartNewFinancialYearGeneralAccountingEvents,
+        GLFinancialYearRollbackDate,
+        ExistingAccountRegisters,
+        IdentifierSequenceNumbers,
+        AccountRegisterSummaryScopeValue,
+        InventoryPoolScopedValue,
+        SequenceNumberByRegisterIdScopedValue,
+        ProfitSplitScopedValue,
+        IgnoreHeaderAccountDeleteRegisterValuesRule,
+        AccountIdsInUse,
     }
 }

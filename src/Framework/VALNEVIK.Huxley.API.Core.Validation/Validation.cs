@@ -32,6 +32,8 @@ namespace VALNEVIK.Huxley.API.Core.Validation
         public const ValidationCodes Valid = ValidationCodes.Valid;
 
         public const ValidationCodes OperationWillCreateDuplicateTransactions = ValidationCodes.OperationWillCreateDuplicateTransactions;
+
+        public const ValidationCodes None = ValidationCodes.None;
     }
 
     public class ValidationResult : IValidationResult
@@ -45,5 +47,10 @@ namespace VALNEVIK.Huxley.API.Core.Validation
         public string PropertyName { get; set; }
 
         public object[] Parameters { get; set; }
+    }
+
+    public static class ErrorCodes
+    {
+        public const ValidationCodes OK = ValidationCodes.None;
     }
 }

@@ -15,7 +15,8 @@ namespace VALNEVIK.Huxley.API.Entities
     {
         RetainedEarnings = 1,
         CurrentYearEarnings = 2,
-        HistoricalBalancing = 3
+        HistoricalBalancing = 3,
+        CurrentEarningsAccountId = CurrentYearEarnings,
     }
 
     public interface IBusinessEventLine
@@ -95,5 +96,34 @@ namespace VALNEVIK.Huxley.API.Entities
     public class PaymentBankingDetails
     {
         public int PaymentMethodId { get; set; }
+    }
+
+    public interface IAccount
+    {
+        int Id { get; set; }
+
+        string AccountNumber { get; set; }
+
+        string Name { get; set; }
+
+        bool IsHeader { get; set; }
+    }
+
+    /// <summary>The form that the company prints or e-mails by default for a kind of document.</summary>
+    public interface ICompanyDefaultForm
+    {
+        int Id { get; }
+
+        bool IsNew { get; }
+
+        Enums.CompanyDefaultFormType FormType { get; set; }
+
+        string FormName { get; set; }
+    }
+
+    public enum InventoryPoolType
+    {
+        FinishedGoods = 1,
+        Assembly = 2,
     }
 }

@@ -19,4 +19,14 @@ namespace VALNEVIK.Huxley.API.Enums
         HuxleyAdjustment = 1,
         HuxleyMonthEnd = 2
     }
+
+    public enum CompanyDefaultFormType
+    {
+        ServiceInvoice = 1,
+        ItemInvoice = 2,
+        ProfessionalInvoice = 3,
+        Statement = 4,
+        PurchaseOrder = 5,
+        RemittanceAdvice = 6,
+    }
 }

@@ -30,6 +30,8 @@ namespace VALNEVIK.Huxley.API.Projections
         int Id { get; }
 
         string BaseCurrencyCode { get; }
+
+        DateTime StartOfFinancialYear { get; }
     }
 
     public interface ICardProjection
@@ -103,7 +105,7 @@ namespace VALNEVIK.Huxley.API.Projections
     {
         DefaultAccountSettingType SettingType { get; }
 
-        int AccountId { get; }
+        int? AccountId { get; }
     }
 
     public interface ITaxCodeProjection
@@ -247,5 +249,33 @@ namespace VALNEVIK.Huxley.API.Projections
         public int BusinessEventId { get; set; }
 
         public int RuleId { get; set; }
+    }
+
+    /// <summary>The net activity (debits less credits) of a profit and loss account over a date range.</summary>
+    public interface IAccountRegisterSummaryProjection
+    {
+        int AccountId { get; }
+
+        decimal Amount { get; }
+    }
+
+    public interface ICompanyDefaultFormProjection
+    {
+        int Id { get; }
+
+        VALNEVIK.Huxley.API.Enums.CompanyDefaultFormType FormType { get; }
+
+        string FormName { get; }
+    }
+
+    public interface IIdentifierSequenceProjection : ISequenceNumberProjection
+    {
+    }
+
+    public interface IInventoryPoolProjection
+    {
+        int Id { get; }
+
+        InventoryPoolType PoolType { get; }
     }
 }

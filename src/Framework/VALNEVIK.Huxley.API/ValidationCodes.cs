@@ -20,5 +20,14 @@ namespace VALNEVIK.Huxley.API
         PaymentMethodNotFound,
         TransactionRequiresLines,
         CannotDeleteNonGeneralJournal,
+        AccountInUse,
+        HeaderAccountHasRegisterValues,
+        DuplicateCategoryName,
+        CompanyDefaultFormAlreadyExists,
+        ProfitSplitAllocationsMustTotalOneHundred,
+        ProfitSplitAccountMustBeEquity,
+        InvalidLastMonthOfFinancialYear,
+        NoFinancialYearToRollback,
+        None = Valid,
     }
 }

@@ -26,4 +26,34 @@ namespace VALNEVIK.Huxley.ApplicationServices.Container.API
 
         bool IsInEditTemplateMode { get; set; }
     }
+
+    public interface IAccountContainer : IObjectContainer
+    {
+        List<IAccount> AccountList { get; set; }
+
+        bool IgnoreHeaderAccountDeleteRegisterValuesRule { get; set; }
+    }
+
+    public interface ICategoryContainer : IObjectContainer
+    {
+        VALNEVIK.Huxley.Services.API.Entities.ISAPICategory Category { get; set; }
+    }
+
+    public interface ICompanyDefaultFormContainer : IObjectContainer
+    {
+        ICompanyDefaultForm CompanyDefaultForm { get; set; }
+    }
+
+    public interface IIdentifierSequenceContainer : IObjectContainer
+    {
+    }
+
+    public interface IRollbackFinancialYearContainer : IObjectContainer
+    {
+    }
+
+    public interface IProfitSplitContainer : IObjectContainer
+    {
+        VALNEVIK.Huxley.API.Entities.ProfitSplit.IProfitSplit ProfitSplit { get; set; }
+    }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using SD.LLBLGen.Pro.ORMSupportClasses;
 using VALNEVIK.Huxley.API.ARLive.Projections;
 using VALNEVIK.Huxley.API.Entities;
@@ -71,7 +72,7 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public bool IsActive { get; set; }
     }
 
-    public class IdentifierSequenceEntity : EntityBase2, ISequenceNumberProjection
+    public class IdentifierSequenceEntity : EntityBase2, ISequenceNumberProjection, IIdentifierSequenceProjection
     {
         public int RecordId { get; set; }
 
@@ -107,6 +108,8 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public int Id => this.RecordId;
 
         public string BaseCurrencyCode { get; set; }
+
+        public DateTime StartOfFinancialYear { get; set; }
     }
 
     public class CompanyPreferencesEntity : EntityBase2, ICompanyPreferencesProjection
@@ -131,10 +134,10 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
 
         public DefaultAccountSettingType SettingType { get; set; }
 
-        public int AccountId { get; set; }
+        public int? AccountId { get; set; }
     }
 
-    public class CategoryEntity : EntityBase2, ICategoryProjection
+    public class CategoryEntity : EntityBase2, ICategoryProjection, ISAPICategory
     {
         public int RecordId { get; set; }
 
@@ -198,6 +201,17 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public int Id => this.RecordId;
 
         public string Name { get; set; }
+
+        public int FinancialYear { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public ICollection<IProfitSplitAllocation> ProfitSplitAllocations { get; set; } = new List<IProfitSplitAllocation>();
+
+        int IProfitSplit.Id
+        {
+            get { return this.RecordId; }
+            set { this.RecordId = value; }
+        }
     }
 
     public class ScheduleEntity : EntityBase2, IScheduleProjection
@@ -353,5 +367,44 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
 
         [System.Text.Json.Serialization.JsonIgnore]
         public int Id => this.RecordId;
+    }
+
+    public class ProfitSplitAllocationEntity : EntityBase2, IProfitSplitAllocation
+    {
+        public int RecordId { get; set; }
+
+        public int ProfitSplitId { get; set; }
+
+        public int AccountId { get; set; }
+
+        public decimal Percentage { get; set; }
+
+        int IProfitSplitAllocation.Id
+        {
+            get { return this.RecordId; }
+            set { this.RecordId = value; }
+        }
+    }
+
+    public class CompanyDefaultFormEntity : EntityBase2, ICompanyDefaultForm, ICompanyDefaultFormProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public CompanyDefaultFormType FormType { get; set; }
+
+        public string FormName { get; set; }
+    }
+
+    public class InventoryPoolEntity : EntityBase2, IInventoryPoolProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public InventoryPoolType PoolType { get; set; }
     }
 }

@@ -7,4 +7,12 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.FactoryClasses
             get { return "BusinessEventEntity"; }
         }
     }
+
+    public class ProfitSplitEntityFactory
+    {
+        public string ForEntityName
+        {
+            get { return "ProfitSplitEntity"; }
+        }
+    }
 }

@@ -10,4 +10,13 @@ namespace VALNEVIK.Huxley.Services.API.Entities
 
         decimal Amount { get; }
     }
+
+    public interface ISAPIAccount : VALNEVIK.Huxley.API.Entities.IAccount
+    {
+    }
+
+    public interface ISAPICategory : VALNEVIK.Huxley.API.Projections.ICategoryProjection
+    {
+        bool IsNew { get; }
+    }
 }

@@ -27,5 +27,18 @@ namespace VALNEVIK.ARLive.Services
 
             return sequences.Values;
         }
+
+        protected override bool ValidateContainer(IIdentifierSequenceContainer container) => true;
+
+        protected override Tree<IBusinessOperation> BuildBusinessOperationTree(Tree<IBusinessOperation> businessOperationTree, IIdentifierSequenceContainer container) => businessOperationTree;
+
+        protected override IIdentifierSequenceContainerResult ValidateBusinessOperations(IScopedDictionary context, IIdentifierSequenceContainer container) => Dynamic.ARLiveDynamicType<IIdentifierSequenceContainerResult>.NewInstance();
+
+        protected override IIdentifierSequenceContainerResult MapBusinessEntityToResult(IIdentifierSequenceContainer container, IScopedDictionary entity, IExecutionContext executionContext)
+        {
+            var result = Dynamic.ARLiveDynamicType<IIdentifierSequenceContainerResult>.NewInstance();
+            result.IdentifierSequences = GetAllSequences(executionContext);
+            return result;
+        }
     }
 }

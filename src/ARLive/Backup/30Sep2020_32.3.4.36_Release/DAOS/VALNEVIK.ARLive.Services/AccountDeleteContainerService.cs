@@ -122,7 +122,7 @@ namespace VALNEVIK.ARLive.Services
             IDictionary<Int32, IAccountProjection> accountList = new AccountQueryRepository().GetByIds(executionContext, accountIds);
             if (accountList.Count <= 0)
             {
-                throw new HuxleyValidationException(new StartPayRunContainerService.ValidationResult
+                throw new HuxleyValidationException(new ValidationResult
                 {
                     BusinessObject = accountIds,
                     Code = ValidationCodes.CannotFindSelectedId,
@@ -135,7 +135,7 @@ namespace VALNEVIK.ARLive.Services
                 var validationResults =
                     accountIds.Where(a => !existList.Contains(a)).Select(
                         a =>
-                        new StartPayRunContainerService.ValidationResult
+                        new ValidationResult
                         {
                             BusinessObject = a,
                             Code = ValidationCodes.CannotFindSelectedId,

@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+using System.Linq;
+using VALNEVIK.ARLive.API;
+using VALNEVIK.Huxley.API.Entities;
+using VALNEVIK.Huxley.API.Projections;
+using VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses;
+
+namespace VALNEVIK.ARLive.QueryRepository.Repositories
+{
+    public class InventoryPoolQueryRepository
+    {
+        public IDictionary<int, IInventoryPoolProjection> GetPoolsByType(IExecutionContext executionContext, params InventoryPoolType[] poolTypes)
+        {
+            return executionContext.Connection.Table<InventoryPoolEntity>().Where(e => poolTypes.Contains(e.PoolType)).ToDictionary(e => e.RecordId, e => (IInventoryPoolProjection)e);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace VALNEVIK.Huxley.API
+{
+    public enum ExceptionCodes
+    {
+        None = 0,
+        RecordNotFound,
+    }
+}
