@@ -53,6 +53,7 @@ namespace VALNEVIK.ARLive.Services
             
             var purchaseEventId = container.PurchaseEvent.Id;            
             businessOperationTree.SetScopedValue(ScopedValues.SettlementDate, new Lazy<DateTime>(() => new PurchaseQueryRepository().GetLastPaymentSettlementDate(executionContext, purchaseEventId)));
+            businessOperationTree.SetScopedValue(ScopedValues.DatabaseAggregateRoot, new Lazy<ISAPIPurchaseEvent>(() => new PurchaseQueryRepository().GetPurchaseEvent(executionContext, purchaseEventId)));
 
             businessOperationTree.SetScopedValue(ScopedValues.SequenceNumbers, new Lazy<IDictionary<int, ISequenceNumberProjection>>(() => new SequenceNumberQueryRepository().GetIdentifierSequenceNumbers(executionContext)));
             businessOperationTree.SetScopedValue<ScopedValues, Lazy<IEventSequenceNumberAllocationProjection>>(ScopedValues.AppliedSequenceNumbers, new Lazy<IEventSequenceNumberAllocationProjection>(() => new SequenceNumberQueryRepository().GetAllocatedSequenceNumbersByIdentifierSequenceEventType(executionContext, IdentifierSequenceEventType.AppliedToInvoice)));

@@ -72,6 +72,8 @@ namespace VALNEVIK.ARLive.Services
                 new SaleQueryRepository()
                     .GetLastPaymentSettlementDate(executionContext, saleEventId)));
 
+            operationTree.SetScopedValue(ScopedValues.DatabaseAggregateRoot, new Lazy<ISAPISaleEvent>(() => new SaleQueryRepository().GetSaleEvent(executionContext, saleEventId)));
+
             operationTree.SetScopedValue(ScopedValues.IdentifierSequenceNumbersByType, new Lazy<IDictionary<int, ISequenceNumberProjection>>(() =>
                  new SequenceNumberQueryRepository().GetIdentifierSequenceNumbers(executionContext)));
 

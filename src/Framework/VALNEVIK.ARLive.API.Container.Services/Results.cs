@@ -14,4 +14,36 @@ namespace VALNEVIK.ARLive.API.Container.Services
     public interface IRecordJournalContainerService : IContainerService<IRecordJournalContainer, IRecordJournalContainerResult>
     {
     }
+
+    public interface ISaleEventContainerResult : IContainerResult
+    {
+        int SavedSaleId { get; set; }
+
+        int? SavedCardId { get; set; }
+
+        string SavedEventId { get; set; }
+
+        System.Guid? SavedUid { get; set; }
+    }
+
+    public interface ISaleEventContainerService : IContainerService<ISaleEventContainer, ISaleEventContainerResult>
+    {
+    }
+
+    public interface IPurchaseBillEventContainerResult : IContainerResult
+    {
+        int SavedPurchaseId { get; set; }
+
+        int? SavedCardId { get; set; }
+
+        string SavedEventId { get; set; }
+
+        System.Guid SavedLifecycleUid { get; set; }
+
+        System.Guid SavedUid { get; set; }
+    }
+
+    public interface IPurchaseBillEventContainerService : IContainerService<IPurchaseBillContainer, IPurchaseBillEventContainerResult>
+    {
+    }
 }

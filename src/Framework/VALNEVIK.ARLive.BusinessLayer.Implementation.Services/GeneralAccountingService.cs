@@ -31,37 +31,7 @@ namespace VALNEVIK.ARLive.BusinessLayer.Implementation.Services
 
         public static GeneralAccountingEvent MapToGeneralAccountingEvent(BusinessEventEntity entity)
         {
-            var result = new GeneralAccountingEvent
-            {
-                Id = entity.RecordId,
-                Type = entity.Type,
-                DateOccurred = entity.DateOccurred,
-                FirstLoadedDateOccurred = entity.DateOccurred,
-                Description = entity.Description,
-                Memo = entity.Memo,
-                CardId = entity.CardId,
-                ForeignCurrencyId = entity.ForeignCurrencyId,
-                SourceTemplateId = entity.SourceTemplateId,
-                ReversalBusinessEventId = entity.ReversalBusinessEventId,
-                IsPreviousFinancialYear = entity.IsPreviousFinancialYear,
-                Uid = entity.Uid,
-                LifecycleUid = entity.LifecycleUid
-            };
-            foreach (var line in entity.BusinessEventLines.OrderBy(l => l.LineNumber))
-            {
-                result.Lines.Add(new BusinessEventLine
-                {
-                    Id = line.RecordId,
-                    AccountId = line.AccountId,
-                    Amount = line.Amount,
-                    IsCredit = line.IsCredit,
-                    JobId = line.JobId,
-                    TaxCodeId = line.TaxCodeId,
-                    Memo = line.Memo
-                });
-            }
-
-            return result;
+            return BusinessEventMapper.Map<GeneralAccountingEvent>(entity, line => new BusinessEventLine());
         }
     }
 }

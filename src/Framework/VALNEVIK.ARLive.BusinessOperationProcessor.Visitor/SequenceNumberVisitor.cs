@@ -19,7 +19,9 @@ namespace VALNEVIK.ARLive.BusinessOperationProcessor.Visitor
         private static readonly ScopedValues[] SequenceKeys =
         {
             ScopedValues.SequenceNumberDictionary,
-            ScopedValues.SequenceNumberProjection
+            ScopedValues.SequenceNumberProjection,
+            ScopedValues.IdentifierSequenceNumbersByType,
+            ScopedValues.SequenceNumbers,
         };
 
         private readonly HashSet<ISequenceNumberProjection> advanced = new HashSet<ISequenceNumberProjection>();

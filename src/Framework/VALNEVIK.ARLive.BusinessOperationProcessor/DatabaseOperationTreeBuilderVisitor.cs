@@ -24,6 +24,11 @@ namespace VALNEVIK.ARLive.BusinessOperationProcessor
                 return new[] { new Tree<IDatabaseCommandOperation>(new RootDatabaseOperation()) };
             }
 
+            if (node.Item is BusinessOperations.SupplierAbnUpdateBusinessOperation abnUpdate)
+            {
+                return new[] { MapSupplierAbnUpdate(node, abnUpdate) };
+            }
+
             if (!(node.Item is IAggregateOperation operation))
             {
                 return Enumerable.Empty<Tree<IDatabaseCommandOperation>>();
@@ -76,11 +81,23 @@ namespace VALNEVIK.ARLive.BusinessOperationProcessor
                     IsCredit = line.IsCredit,
                     JobId = line.JobId,
                     TaxCodeId = line.TaxCodeId,
-                    Memo = line.Memo
+                    Memo = line.Memo,
+                    ItemId = (line as Huxley.API.Entities.Lines.IItemLine)?.ItemId,
+                    Quantity = (line as Huxley.API.Entities.Lines.IItemLine)?.Quantity ?? 0
                 }));
             }
 
             return tree;
+        }
+
+        /// <summary>Saves the supplier's card with the business number that the operation gives.</summary>
+        private static Tree<IDatabaseCommandOperation> MapSupplierAbnUpdate(Tree<IBusinessOperation> node, BusinessOperations.SupplierAbnUpdateBusinessOperation update)
+        {
+            var card = node.GetScopedValue<QueryRepository.Utilities.ScopedValues, API.IExecutionContext>(QueryRepository.Utilities.ScopedValues.ExecutionContext)
+                .Connection.Table<CardEntity>().Single(c => c.RecordId == update.CardId);
+            card.Abn = update.Abn ?? card.Abn;
+            card.NzBusinessNumber = update.NzBusinessNumber ?? card.NzBusinessNumber;
+            return new Tree<IDatabaseCommandOperation>(new SaveEntityOperation<CardEntity>(card));
         }
 
         private static IDatabaseCommandOperation NewOperation(Type operationType, EntityBase2 entity)

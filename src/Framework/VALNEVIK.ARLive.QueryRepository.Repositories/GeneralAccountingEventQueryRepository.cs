@@ -39,5 +39,17 @@ namespace VALNEVIK.ARLive.QueryRepository.Repositories
                 .ToArray();
             return this.GetGeneralAccountingEventByEventIds(executionContext, ids).Values.ToList();
         }
+
+        /// <summary>The system adjustment events that an event of the date comes before.</summary>
+        public IEnumerable<ISAPIGeneralAccountingEvent> GetAdjustmentEventByBusinessEventDate(IExecutionContext executionContext, DateTime date)
+        {
+            return this.GetBulkAdjustmentEventByBusinessEventDate(executionContext, date);
+        }
+
+        /// <summary>The system profit-and-loss journals that an event of the date comes before.</summary>
+        public IEnumerable<ISAPIGeneralAccountingEvent> GetProfitAndLossJournalTransactionByDate(IExecutionContext executionContext, DateTime date)
+        {
+            return this.GetBulkProfitAndLossJournalTransactionByDate(executionContext, date);
+        }
     }
 }

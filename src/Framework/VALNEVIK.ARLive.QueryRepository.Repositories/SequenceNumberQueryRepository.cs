@@ -21,5 +21,16 @@ namespace VALNEVIK.ARLive.QueryRepository.Repositories
                 .Where(s => s.AccountId.HasValue && accountIds.Contains(s.AccountId.Value))
                 .ToDictionary(s => s.AccountId.Value, s => (ISequenceNumberProjection)s);
         }
+
+        /// <summary>The ID numbers that the saved events numbered by the sequence already have.</summary>
+        public IEventSequenceNumberAllocationProjection GetAllocatedSequenceNumbersByIdentifierSequenceEventType(IExecutionContext executionContext, Huxley.API.Enums.IdentifierSequenceEventType eventType)
+        {
+            var result = Dynamic.ARLiveDynamicType<IEventSequenceNumberAllocationProjection>.NewInstance();
+            result.AllocatedNumbers = executionContext.Connection.Table<BusinessEventEntity>()
+                .Where(e => e.Type == (int)eventType && !string.IsNullOrEmpty(e.Description))
+                .Select(e => e.Description)
+                .ToList();
+            return result;
+        }
     }
 }

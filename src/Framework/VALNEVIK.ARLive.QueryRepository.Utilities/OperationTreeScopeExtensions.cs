@@ -11,5 +11,17 @@ namespace VALNEVIK.ARLive.QueryRepository.Utilities
         {
             return tree.GetScopedValue<ScopedValues, IDictionary<int, T>>(ScopedValues.BusinessEventByIdsForValidation);
         }
+
+        /// <summary>The saved version of the aggregate that the tree edits, as its container service stores it.</summary>
+        public static T GetDatabaseAggregateRoot<T>(this Tree<IBusinessOperation> tree)
+        {
+            return tree.GetScopedValue<ScopedValues, T>(ScopedValues.DatabaseAggregateRoot);
+        }
+
+        /// <summary>The compliance region of the company file.</summary>
+        public static Huxley.API.Core.ComplianceRegion GetComplianceRegion(this Tree<IBusinessOperation> tree)
+        {
+            return tree.GetScopedValue<ScopedValues, Huxley.API.Projections.ICompanySettingsProjection>(ScopedValues.CompanySettingsProjection).ComplianceRegion;
+        }
     }
 }

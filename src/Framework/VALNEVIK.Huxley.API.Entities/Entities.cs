@@ -55,4 +55,26 @@ namespace VALNEVIK.Huxley.API.Entities
 
         IList<IBusinessEventLine> Lines { get; }
     }
+
+    /// <summary>A sale or a purchase bill: an event with a card whose lines may sell or buy items.</summary>
+    public interface IInvoiceEvent
+    {
+        int Id { get; set; }
+
+        bool IsNew { get; set; }
+
+        int? CardId { get; set; }
+
+        DateTime DateOccurred { get; set; }
+
+        IList<IBusinessEventLine> Lines { get; }
+    }
+
+    public interface ISaleEvent : IInvoiceEvent
+    {
+    }
+
+    public interface IPurchaseEvent : IInvoiceEvent
+    {
+    }
 }

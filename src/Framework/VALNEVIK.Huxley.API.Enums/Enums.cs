@@ -3,7 +3,8 @@ namespace VALNEVIK.Huxley.API.Enums
     /// <summary>The BusinessEvent.Type column.</summary>
     public enum BusinessEventType
     {
-        General = 1
+        General = 1,
+        PurchaseBill = 8,
     }
 
     public enum ActionType
@@ -16,5 +17,18 @@ namespace VALNEVIK.Huxley.API.Enums
     {
         HuxleyAdjustment = 1,
         HuxleyMonthEnd = 2
+    }
+
+    /// <summary>The types of the core events, as the BusinessEvent.Type column holds them.</summary>
+    public enum CoreEventType
+    {
+        SaleEvent = 7,
+    }
+
+    /// <summary>The identifier sequences that number events, by the BusinessEvent type of the events they number.</summary>
+    public enum IdentifierSequenceEventType
+    {
+        SaleInvoice = 7,
+        AppliedToInvoice = 8,
     }
 }

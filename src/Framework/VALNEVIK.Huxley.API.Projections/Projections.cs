@@ -154,6 +154,8 @@ namespace VALNEVIK.Huxley.API.Projections
         int LastMonthInFinancialYear { get; }
 
         DateTime? LockPeriodDate { get; }
+
+        Core.ComplianceRegion ComplianceRegion { get; }
     }
 
     public interface ITaxTableProjection
@@ -247,5 +249,34 @@ namespace VALNEVIK.Huxley.API.Projections
         public int BusinessEventId { get; set; }
 
         public int RuleId { get; set; }
+    }
+
+    public interface IItemProjection
+    {
+        int Id { get; }
+    }
+
+    public interface IInventoryItemProjection
+    {
+        int Id { get; }
+    }
+
+    public interface IInventoryPoolProjection
+    {
+        int Id { get; }
+
+        int ItemId { get; }
+
+        decimal QuantityOnHand { get; }
+    }
+
+    public interface ILocationProjection
+    {
+        int Id { get; }
+    }
+
+    public interface IEventSequenceNumberAllocationProjection
+    {
+        System.Collections.Generic.IList<string> AllocatedNumbers { get; set; }
     }
 }

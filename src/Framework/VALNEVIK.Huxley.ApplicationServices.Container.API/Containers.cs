@@ -8,4 +8,21 @@ namespace VALNEVIK.Huxley.ApplicationServices.Container.API
     {
         IEnumerable<IGeneralAccountingEvent> GeneralAccountingEventList { get; set; }
     }
+
+    public interface ISaleEventContainer : IObjectContainer
+    {
+        ISaleEvent SaleEvent { get; set; }
+
+        bool IsInEditTemplateMode { get; set; }
+    }
+
+    public interface IPurchaseBillContainer : IObjectContainer
+    {
+        IPurchaseEvent PurchaseEvent { get; set; }
+
+        /// <summary>The supplier's business number read from the bill, stored on the supplier's card.</summary>
+        string OcrAbn { get; set; }
+
+        bool IsInEditTemplateMode { get; set; }
+    }
 }

@@ -64,4 +64,32 @@ namespace VALNEVIK.Huxley.BusinessLayer.Entities
             this.Type = (byte)VALNEVIK.Huxley.API.Enums.BusinessEventType.General;
         }
     }
+
+    public class SaleEvent : BusinessEvent, ISAPISaleEvent
+    {
+        public SaleEvent()
+        {
+            this.Type = (byte)VALNEVIK.Huxley.API.Enums.CoreEventType.SaleEvent;
+        }
+    }
+
+    public class PurchaseEvent : BusinessEvent, ISAPIPurchaseEvent
+    {
+        public PurchaseEvent()
+        {
+            this.Type = (byte)VALNEVIK.Huxley.API.Enums.BusinessEventType.PurchaseBill;
+        }
+    }
+
+    /// <summary>A line of a sale or a purchase bill.</summary>
+    public class InvoiceLine : BusinessEventLine, API.Entities.Lines.ISaleEventFinancialLine, API.Entities.Lines.IPurchaseEventFinancialLine
+    {
+    }
+
+    public class InvoiceItemLine : InvoiceLine, API.Entities.Lines.ISaleEventItemLine, API.Entities.Lines.IPurchaseEventItemLine
+    {
+        public int? ItemId { get; set; }
+
+        public decimal Quantity { get; set; }
+    }
 }

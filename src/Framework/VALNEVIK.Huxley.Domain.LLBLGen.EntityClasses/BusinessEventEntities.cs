@@ -29,9 +29,9 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
 
         public bool IsPreviousFinancialYear { get; set; }
 
-        public Guid Uid { get; set; }
+        public Guid? Uid { get; set; }
 
-        public Guid LifecycleUid { get; set; }
+        public Guid? LifecycleUid { get; set; }
 
         [System.Text.Json.Serialization.JsonIgnore]
         public List<BusinessEventLineEntity> BusinessEventLines { get; set; } = new List<BusinessEventLineEntity>();
@@ -56,5 +56,9 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public int? TaxCodeId { get; set; }
 
         public string Memo { get; set; }
+
+        public int? ItemId { get; set; }
+
+        public decimal Quantity { get; set; }
     }
 }

@@ -51,6 +51,10 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public string Name { get; set; }
 
         public bool IsActive { get; set; }
+
+        public string Abn { get; set; }
+
+        public string NzBusinessNumber { get; set; }
     }
 
     public class JobEntity : EntityBase2, IJobProjection
@@ -188,6 +192,8 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public int LastMonthInFinancialYear { get; set; }
 
         public DateTime? LockPeriodDate { get; set; }
+
+        public Huxley.API.Core.ComplianceRegion ComplianceRegion { get; set; }
     }
 
     public class ProfitSplitEntity : EntityBase2, IProfitSplit
@@ -353,5 +359,54 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
 
         [System.Text.Json.Serialization.JsonIgnore]
         public int Id => this.RecordId;
+    }
+
+    public class ItemEntity : EntityBase2, IItemProjection, IInventoryItemProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public string Number { get; set; }
+
+        public string Name { get; set; }
+
+        public bool IsInventoried { get; set; }
+    }
+
+    /// <summary>The stock of an item: the quantity on hand that sales take out and purchases put in.</summary>
+    public class InventoryPoolEntity : EntityBase2, IInventoryPoolProjection, ISAPIInventoryPool
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public int ItemId { get; set; }
+
+        public decimal QuantityOnHand { get; set; }
+    }
+
+    public class LocationEntity : EntityBase2, ILocationProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public string Name { get; set; }
+
+        public bool IsDefault { get; set; }
+    }
+
+    /// <summary>A payment applied to a sale or a purchase (the business event it settles).</summary>
+    public class PaymentSettlementEntity : EntityBase2
+    {
+        public int RecordId { get; set; }
+
+        public int BusinessEventId { get; set; }
+
+        public DateTime DateOccurred { get; set; }
     }
 }

@@ -10,4 +10,13 @@ namespace VALNEVIK.Huxley.Services.API.Entities
 
         decimal Amount { get; }
     }
+
+    public interface ISAPIInventoryPool
+    {
+        int Id { get; }
+
+        int ItemId { get; }
+
+        decimal QuantityOnHand { get; set; }
+    }
 }

@@ -5,4 +5,12 @@ namespace VALNEVIK.Huxley.Services.API.Events
     public interface ISAPIGeneralAccountingEvent : IGeneralAccountingEvent
     {
     }
+
+    public interface ISAPISaleEvent : ISaleEvent
+    {
+    }
+
+    public interface ISAPIPurchaseEvent : IPurchaseEvent
+    {
+    }
 }

@@ -1,0 +1,9 @@
+namespace VALNEVIK.Huxley.API.Core
+{
+    /// <summary>The country whose tax and business-number rules a company file follows.</summary>
+    public enum ComplianceRegion
+    {
+        Australia,
+        NewZealand,
+    }
+}
