@@ -40,4 +40,36 @@ namespace VALNEVIK.ARLive.API.Container.Services
     public interface ISpendMoneyContainerService : IContainerService<ISpendMoneyContainer, ISpendMoneyContainerResult>
     {
     }
+
+    public interface ISaleEventContainerResult : IContainerResult
+    {
+        int SavedSaleId { get; set; }
+
+        int? SavedCardId { get; set; }
+
+        string SavedEventId { get; set; }
+
+        System.Guid? SavedUid { get; set; }
+    }
+
+    public interface ISaleEventContainerService : IContainerService<ISaleEventContainer, ISaleEventContainerResult>
+    {
+    }
+
+    public interface IPurchaseBillEventContainerResult : IContainerResult
+    {
+        int SavedPurchaseId { get; set; }
+
+        int? SavedCardId { get; set; }
+
+        string SavedEventId { get; set; }
+
+        System.Guid SavedLifecycleUid { get; set; }
+
+        System.Guid SavedUid { get; set; }
+    }
+
+    public interface IPurchaseBillEventContainerService : IContainerService<IPurchaseBillContainer, IPurchaseBillEventContainerResult>
+    {
+    }
 }

@@ -31,44 +31,7 @@ namespace VALNEVIK.ARLive.BusinessLayer.Implementation.Services
 
         public static GeneralAccountingEvent MapToGeneralAccountingEvent(BusinessEventEntity entity)
         {
-            return MapToBusinessEvent<GeneralAccountingEvent>(entity);
-        }
-
-        /// <summary>A saved business event with its lines, as the business event class of its type.</summary>
-        public static TEvent MapToBusinessEvent<TEvent>(BusinessEventEntity entity) where TEvent : BusinessEvent, new()
-        {
-            var result = new TEvent
-            {
-                Id = entity.RecordId,
-                Type = entity.Type,
-                DateOccurred = entity.DateOccurred,
-                FirstLoadedDateOccurred = entity.DateOccurred,
-                Description = entity.Description,
-                Memo = entity.Memo,
-                CardId = entity.CardId,
-                ForeignCurrencyId = entity.ForeignCurrencyId,
-                SourceTemplateId = entity.SourceTemplateId,
-                ReversalBusinessEventId = entity.ReversalBusinessEventId,
-                IsPreviousFinancialYear = entity.IsPreviousFinancialYear,
-                Uid = entity.Uid,
-                LifecycleUid = entity.LifecycleUid,
-                AccountId = entity.AccountId
-            };
-            foreach (var line in entity.BusinessEventLines.OrderBy(l => l.LineNumber))
-            {
-                result.Lines.Add(new BusinessEventLine
-                {
-                    Id = line.RecordId,
-                    AccountId = line.AccountId,
-                    Amount = line.Amount,
-                    IsCredit = line.IsCredit,
-                    JobId = line.JobId,
-                    TaxCodeId = line.TaxCodeId,
-                    Memo = line.Memo
-                });
-            }
-
-            return result;
+            return BusinessEventMapper.Map<GeneralAccountingEvent>(entity, line => new BusinessEventLine());
         }
     }
 }

@@ -60,7 +60,7 @@ namespace VALNEVIK.ARLive.BusinessLayer.Validation.Validators
                 var executionContext = context.GetScopedValue<ScopedValues, IExecutionContext>(ScopedValues.ExecutionContext);
                 var saved = new BusinessEventQueryRepository().GetBusinessEventByEventIds(executionContext, new[] { aggregate.Id }).Values
                     .Where(e => e.Type == new TEvent().Type)
-                    .Select(GeneralAccountingService.MapToBusinessEvent<TEvent>)
+                    .Select(e => BusinessEventMapper.Map<TEvent>(e, line => new BusinessEventLine()))
                     .SingleOrDefault();
                 if (saved == null)
                 {

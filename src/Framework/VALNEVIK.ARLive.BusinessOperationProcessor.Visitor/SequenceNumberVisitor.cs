@@ -22,6 +22,8 @@ namespace VALNEVIK.ARLive.BusinessOperationProcessor.Visitor
             ScopedValues.SequenceNumberProjection,
             ScopedValues.CurrentIdentifierSequenceNumbers,
             ScopedValues.SequenceNumbersProjections,
+            ScopedValues.IdentifierSequenceNumbersByType,
+            ScopedValues.SequenceNumbers,
         };
 
         private readonly HashSet<ISequenceNumberProjection> advanced = new HashSet<ISequenceNumberProjection>();

@@ -6,6 +6,7 @@ namespace VALNEVIK.Huxley.API.Enums
         General = 1,
         CashReceipt = 5,
         CashPayment = 6,
+        PurchaseBill = 8,
     }
 
     public enum ActionType
@@ -18,5 +19,18 @@ namespace VALNEVIK.Huxley.API.Enums
     {
         HuxleyAdjustment = 1,
         HuxleyMonthEnd = 2
+    }
+
+    /// <summary>The types of the core events, as the BusinessEvent.Type column holds them.</summary>
+    public enum CoreEventType
+    {
+        SaleEvent = 7,
+    }
+
+    /// <summary>The identifier sequences that number events, by the BusinessEvent type of the events they number.</summary>
+    public enum IdentifierSequenceEventType
+    {
+        SaleInvoice = 7,
+        AppliedToInvoice = 8,
     }
 }

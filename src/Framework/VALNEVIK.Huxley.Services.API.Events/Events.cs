@@ -13,4 +13,12 @@ namespace VALNEVIK.Huxley.Services.API.Events
     public interface ISAPICashPaymentEvent : ICashPaymentEvent
     {
     }
+
+    public interface ISAPISaleEvent : ISaleEvent
+    {
+    }
+
+    public interface ISAPIPurchaseEvent : IPurchaseEvent
+    {
+    }
 }
