@@ -14,3 +14,5 @@ namespace VALNEVIK.Trinity.SDK { }
 namespace VALNEVIK.Huxley.API.Configuration { }
 namespace VALNEVIK.Huxley.API.ApplicationServices.Container { }
 namespace VALNEVIK.Huxley.Presentation.API.PresentationEntities { }
+namespace VALNEVIK.ARLive.API.Implementation { }
+namespace VALNEVIK.Huxley.API.ApplicationServices.OnlinePayments { }

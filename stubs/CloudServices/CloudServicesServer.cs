@@ -36,6 +36,9 @@ namespace VALNEVIK.CloudServices.Stubs
             this.listener.Prefixes.Add(this.Url);
             this.listener.Start();
             this.handlers.Add(this.FeatureFlags);
+            this.handlers.Add(this.Popeye);
+            this.handlers.Add(this.Merchant);
+            this.handlers.Add(this.PaymentIdentification);
             this.thread = new Thread(this.Serve) { IsBackground = true };
             this.thread.Start();
         }
@@ -43,6 +46,12 @@ namespace VALNEVIK.CloudServices.Stubs
         public string Url { get; }
 
         public FeatureFlagHandler FeatureFlags { get; } = new FeatureFlagHandler();
+
+        public PopeyeHandler Popeye { get; } = new PopeyeHandler();
+
+        public MerchantHandler Merchant { get; } = new MerchantHandler();
+
+        public PaymentIdentificationHandler PaymentIdentification { get; } = new PaymentIdentificationHandler();
 
         public void Dispose()
         {

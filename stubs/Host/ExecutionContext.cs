@@ -16,15 +16,27 @@ namespace VALNEVIK.ARLive.API
         bool IsCloudCompanyFile { get; }
 
         ConfigurationSettings Configuration { get; }
+
+        Guid? CloudDataFileGuid { get; }
     }
 
     public class Licence
     {
         public Guid? DataFileGuid { get; set; }
+
+        public string SerialNumber { get; set; }
+
+        public ProductProfile ProductProfile { get; set; }
     }
 
     public class ConfigurationSettings
     {
+        /// <summary>The "Popeye" gateway: online invoices and pay-bill-online data.</summary>
+        public string PopeyeApiUrl { get; set; }
+
+        public string MerchantServiceUrl { get; set; }
+
+        public string PaymentIdentificationServiceUrl { get; set; }
     }
 
     public class ExecutionContext : IExecutionContext
@@ -38,5 +50,12 @@ namespace VALNEVIK.ARLive.API
         public bool IsCloudCompanyFile { get; set; }
 
         public ConfigurationSettings Configuration { get; set; } = new ConfigurationSettings();
+
+        public Guid? CloudDataFileGuid { get; set; }
+    }
+
+    public class ProductProfile
+    {
+        public Huxley.API.Offline.Enumerations.ComplianceRegion ComplianceRegion { get; set; }
     }
 }

@@ -14,4 +14,85 @@ namespace VALNEVIK.ARLive.API.Container.Services
     public interface IRecordJournalContainerService : IContainerService<IRecordJournalContainer, IRecordJournalContainerResult>
     {
     }
+
+    public interface IOnlineInvoiceContainer : IObjectContainer
+    {
+        int SaleId { get; set; }
+    }
+
+    public interface IOnlineInvoiceContainerResult : IContainerResult
+    {
+        string PrivateUrl { get; set; }
+    }
+
+    public interface IOnlineInvoiceContainerService : IContainerService<IOnlineInvoiceContainer, IOnlineInvoiceContainerResult>
+    {
+    }
+
+    public interface IPayBillOnlineDataContainer : IObjectContainer
+    {
+        int SaleId { get; set; }
+    }
+
+    public interface IPayBillOnlineDataContainerResult : IContainerResult
+    {
+        string Label { get; set; }
+
+        string Url { get; set; }
+
+        string MessageContent { get; set; }
+
+        string MessageTitle { get; set; }
+    }
+
+    public interface IPayBillOnlineDataContainerService : IContainerService<IPayBillOnlineDataContainer, IPayBillOnlineDataContainerResult>
+    {
+    }
+
+    public interface IMerchantConfigContainer : IObjectContainer
+    {
+        Huxley.API.Enums.OnlinePayments.MerchantConfigForService ServiceName { get; set; }
+    }
+
+    public interface IMerchantConfigContainerResult : IContainerResult
+    {
+        Huxley.API.Entities.MerchantConfig.IInvoiceControls Controls { get; set; }
+
+        Huxley.API.Enums.OnlinePayments.OnlinePaymentsRegistrationStatus OnlinePaymentsRegistrationStatus { get; set; }
+
+        bool OipMerchantDefault { get; set; }
+
+        bool OipBpayMerchantDefault { get; set; }
+
+        Huxley.API.Enums.OnlinePayments.CustomerPaymentSurchargingRegistrationStatus SurchargeDefault { get; set; }
+
+        Huxley.API.Enums.OnlinePayments.T2pApplicationStatusType T2pApplicationStatus { get; set; }
+
+        string Id { get; set; }
+
+        string FsClientId { get; set; }
+
+        string Status { get; set; }
+
+        string StatusReason { get; set; }
+
+        bool IsSuccess { get; set; }
+    }
+
+    public interface IMerchantConfigContainerService : IContainerService<IMerchantConfigContainer, IMerchantConfigContainerResult>
+    {
+    }
+
+    public interface IPaymentValidationContainerResult : IContainerResult
+    {
+        Huxley.API.Enums.OnlinePayments.PaymentIdentificationStatus Status { get; set; }
+
+        IList<IPaymentIdentificationReason> Reasons { get; set; }
+
+        string ErrorMessage { get; set; }
+    }
+
+    public interface IPaymentValidationContainerService : IContainerService<IPaymentIdentificationContainer, IPaymentValidationContainerResult>
+    {
+    }
 }

@@ -47,5 +47,7 @@ namespace VALNEVIK.ARLive.QueryRepository.Utilities
         BankFeedTransactionsByIds,
         BFCreationRuleProjectionList,
         BusinessEventLines,
+        PaymentValidationRequestService_InvoiceStandardCommentDetails,
+        PaymentValidationRequestService_InvoiceCustomTemplates,
     }
 }

@@ -248,4 +248,11 @@ namespace VALNEVIK.Huxley.API.Projections
 
         public int RuleId { get; set; }
     }
+
+    public interface IFormPaymentSettingsProjection
+    {
+        bool EnableMail { get; }
+
+        bool EnableDirectDeposit { get; }
+    }
 }

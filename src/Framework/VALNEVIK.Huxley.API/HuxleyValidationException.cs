@@ -18,5 +18,10 @@ namespace VALNEVIK.Huxley.API
         }
 
         public IEnumerable<IValidationResult> ValidationResults { get; }
+
+        public HuxleyValidationException(IEnumerable<IValidationResult> results, string message) : base(message)
+        {
+            this.ValidationResults = results.ToList();
+        }
     }
 }

@@ -14,5 +14,6 @@ namespace VALNEVIK.Huxley.API
         AmountMustNotBeNegative,
         JobNotFound,
         DateInClosedFinancialYear,
+        PropertyIsNull,
     }
 }

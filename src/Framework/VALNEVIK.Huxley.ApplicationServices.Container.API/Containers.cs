@@ -8,4 +8,35 @@ namespace VALNEVIK.Huxley.ApplicationServices.Container.API
     {
         IEnumerable<IGeneralAccountingEvent> GeneralAccountingEventList { get; set; }
     }
+
+    /// <summary>Texts of invoices, e-mails and custom forms to be checked for payment details.</summary>
+    public interface IPaymentIdentificationContainer : IObjectContainer
+    {
+        IEnumerable<IPaymentIdentificationResource> Resources { get; set; }
+
+        string Operation { get; set; }
+
+        string Source { get; set; }
+    }
+
+    public interface IPaymentIdentificationResource
+    {
+        Huxley.API.Enums.OnlinePayments.PaymentResourceType ResourceType { get; set; }
+
+        string ResourceId { get; set; }
+
+        /// <summary>The e-mail body, or the id of the custom form; unused for invoice comments.</summary>
+        string Content { get; set; }
+
+        /// <summary>The ids of the sales (invoices) the resource belongs to.</summary>
+        IList<int> RelatedRecordIds { get; set; }
+    }
+
+    /// <summary>A payment detail that the payment-identification service found in a resource.</summary>
+    public interface IPaymentIdentificationReason
+    {
+        string ResourceId { get; }
+
+        string Reason { get; }
+    }
 }

@@ -354,4 +354,32 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         [System.Text.Json.Serialization.JsonIgnore]
         public int Id => this.RecordId;
     }
+
+    /// <summary>A sale (invoice).</summary>
+    public class SaleEntity : EntityBase2
+    {
+        public int RecordId { get; set; }
+
+        public string InvoiceNumber { get; set; }
+
+        public string Comment { get; set; }
+    }
+
+    /// <summary>The payment methods that the company's forms offer; no row until the set-up is first opened.</summary>
+    public class FormPaymentSettingsEntity : EntityBase2, IFormPaymentSettingsProjection
+    {
+        public int RecordId { get; set; }
+
+        public bool EnableMail { get; set; }
+
+        public bool EnableDirectDeposit { get; set; }
+    }
+
+    /// <summary>A custom invoice form and its template.</summary>
+    public class CustomFormEntity : EntityBase2
+    {
+        public int RecordId { get; set; }
+
+        public string TemplateContent { get; set; }
+    }
 }
