@@ -99,5 +99,7 @@ namespace VALNEVIK.ARLive.QueryRepository.Utilities
         AdjustmentEventByBusinessEventDate,
         ProfitAndLossJournalTransactionsByBusinessEventDate,
         AllProfitSplitsById,
+        PaymentValidationRequestService_InvoiceStandardCommentDetails,
+        PaymentValidationRequestService_InvoiceCustomTemplates,
     }
 }

@@ -279,4 +279,11 @@ namespace VALNEVIK.Huxley.API.Projections
     {
         System.Collections.Generic.IList<string> AllocatedNumbers { get; set; }
     }
+
+    public interface IFormPaymentSettingsProjection
+    {
+        bool EnableMail { get; }
+
+        bool EnableDirectDeposit { get; }
+    }
 }

@@ -20,5 +20,6 @@ namespace VALNEVIK.Huxley.API
         PaymentMethodNotFound,
         TransactionRequiresLines,
         CannotDeleteNonGeneralJournal,
+        PropertyIsNull,
     }
 }

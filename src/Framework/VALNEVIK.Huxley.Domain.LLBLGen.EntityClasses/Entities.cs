@@ -409,4 +409,23 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
 
         public DateTime DateOccurred { get; set; }
     }
+
+    /// <summary>A sale (invoice).</summary>
+    /// <summary>The payment methods that the company's forms offer; no row until the set-up is first opened.</summary>
+    public class FormPaymentSettingsEntity : EntityBase2, IFormPaymentSettingsProjection
+    {
+        public int RecordId { get; set; }
+
+        public bool EnableMail { get; set; }
+
+        public bool EnableDirectDeposit { get; set; }
+    }
+
+    /// <summary>A custom invoice form and its template.</summary>
+    public class CustomFormEntity : EntityBase2
+    {
+        public int RecordId { get; set; }
+
+        public string TemplateContent { get; set; }
+    }
 }
