@@ -10,7 +10,8 @@ namespace VALNEVIK.Huxley.IAPI.Utilities.Extensions { }
 namespace VALNEVIK.Huxley.API.Core { }
 namespace VALNEVIK.Huxley.Domain { }
 namespace VALNEVIK.Huxley.Utilities { }
-namespace VALNEVIK.Trinity.SDK { }
 namespace VALNEVIK.Huxley.API.Configuration { }
 namespace VALNEVIK.Huxley.API.ApplicationServices.Container { }
 namespace VALNEVIK.Huxley.Presentation.API.PresentationEntities { }
+namespace VALNEVIK.ARLive.BusinessLayer.API.Exceptions { }
+namespace VALNEVIK.Huxley.Utilities.State { }

@@ -25,6 +25,7 @@ namespace VALNEVIK.ARLive.API
 
     public class ConfigurationSettings
     {
+        public TrinityConfigurationSettings TrinityConfigurationSettings { get; set; } = new TrinityConfigurationSettings();
     }
 
     public class ExecutionContext : IExecutionContext
@@ -38,5 +39,15 @@ namespace VALNEVIK.ARLive.API
         public bool IsCloudCompanyFile { get; set; }
 
         public ConfigurationSettings Configuration { get; set; } = new ConfigurationSettings();
+    }
+
+    /// <summary>Where the Trinity document service (SmartBills) is and the key it is called with.</summary>
+    public class TrinityConfigurationSettings
+    {
+        public string TrinityApiDeveloperKey { get; set; }
+
+        public string TrinityApiUrl { get; set; }
+
+        public TimeSpan? RequestTimeout { get; set; }
     }
 }

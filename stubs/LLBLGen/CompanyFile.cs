@@ -131,5 +131,18 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
         {
             return entityType.GetProperty("RecordId") ?? throw new InvalidOperationException(entityType.Name + " has no RecordId");
         }
+
+        /// <summary>Sets the changed fields of values on every row of its table that the filter matches; returns the number of rows.</summary>
+        public int UpdateEntitiesDirectly(EntityBase2 values, IRelationPredicateBucket filter)
+        {
+            var rows = this.Rows(values.GetType()).Where(r => filter.PredicateExpression.Matches(r)).ToList();
+            foreach (var field in values.changedFields)
+            {
+                var property = values.GetType().GetProperty(field);
+                rows.ForEach(r => property.SetValue(r, property.GetValue(values)));
+            }
+
+            return rows.Count;
+        }
     }
 }

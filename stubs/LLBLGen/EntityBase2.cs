@@ -22,5 +22,14 @@ namespace SD.LLBLGen.Pro.ORMSupportClasses
         {
             return (EntityBase2)this.MemberwiseClone();
         }
+
+        internal readonly System.Collections.Generic.HashSet<string> changedFields = new System.Collections.Generic.HashSet<string>();
+
+        /// <summary>Sets a field and marks it changed, so that an update directly writes it.</summary>
+        public void SetNewFieldValue(string fieldName, object value)
+        {
+            this.GetType().GetProperty(fieldName).SetValue(this, value);
+            this.changedFields.Add(fieldName);
+        }
     }
 }

@@ -1,12 +1,13 @@
 using System.Collections.Generic;
 using System.Linq;
 using VALNEVIK.ARLive.API;
+using VALNEVIK.ARLive.QueryRepository.API.Repositories;
 using VALNEVIK.Huxley.API.Projections;
 using VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses;
 
 namespace VALNEVIK.ARLive.QueryRepository.Repositories
 {
-    public class CompanySettingsQueryRepository
+    public class CompanySettingsQueryRepository : ICompanySettingsQueryRepository
     {
         public ICompanySettingsProjection GetCompanySettings(IExecutionContext executionContext)
         {

@@ -11,5 +11,10 @@ namespace VALNEVIK.ARLive.QueryRepository.Utilities
         {
             return tree.GetScopedValue<ScopedValues, IDictionary<int, T>>(ScopedValues.BusinessEventByIdsForValidation);
         }
+
+        public static VALNEVIK.Huxley.API.Projections.ICompanySettingsProjection GetCompanySettings(this VALNEVIK.Huxley.Utilities.API.IScopedDictionary scope)
+        {
+            return scope.GetScopedValue<ScopedValues, VALNEVIK.Huxley.API.Projections.ICompanySettingsProjection>(ScopedValues.CompanySettingsProjection);
+        }
     }
 }

@@ -55,4 +55,121 @@ namespace VALNEVIK.Huxley.API.Entities
 
         IList<IBusinessEventLine> Lines { get; }
     }
+
+    /// <summary>A Trinity document known to the company file; BusinessEventLifecycleUid is empty while it waits in the in-tray.</summary>
+    public interface ILinkedDocument
+    {
+        int Id { get; set; }
+
+        Guid DocumentId { get; set; }
+
+        Guid BusinessEventLifecycleUid { get; set; }
+
+        DateTime LastModified { get; set; }
+    }
+
+    public interface IDocument
+    {
+        string DocumentId { get; set; }
+
+        string Name { get; set; }
+
+        string ThumbnailUri { get; set; }
+
+        DateTime? ReceivedOn { get; set; }
+
+        string SourceIp { get; set; }
+
+        string Status { get; set; }
+
+        string BusinessSerialNumber { get; set; }
+
+        string Channel { get; set; }
+
+        string AttachmentId { get; set; }
+
+        bool IsLandscape { get; set; }
+
+        bool IsMultipage { get; set; }
+
+        IInTrayDocumentData InTrayData { get; set; }
+
+        IEnumerable<AttachmentRelationship> Relationships { get; set; }
+    }
+
+    public interface IInTrayDocumentData
+    {
+        string Abn { get; set; }
+
+        decimal? GstAmount { get; set; }
+
+        decimal? InvoiceAmount { get; set; }
+
+        DateTime? InvoiceDate { get; set; }
+
+        DateTime? InvoiceDueDate { get; set; }
+
+        string InvoiceNumber { get; set; }
+
+        decimal? TotalExcludingGst { get; set; }
+
+        string SupplierBusinessNumber { get; set; }
+
+        string Comment { get; set; }
+
+        string PaymentUrl { get; set; }
+
+        string BillNumber { get; set; }
+
+        DateTime? DateIssued { get; set; }
+
+        decimal? TotalAmount { get; set; }
+
+        decimal? TaxAmount { get; set; }
+
+        decimal? TotalAmountExcludingTax { get; set; }
+
+        bool? IsTaxInclusive { get; set; }
+
+        bool IsFromAPI { get; set; }
+
+        IList<IInTrayDocumentLineItem> LineItems { get; set; }
+    }
+
+    public interface IInTrayDocumentLineItem
+    {
+        string Description { get; set; }
+
+        decimal Amount { get; set; }
+
+        string ItemNumber { get; set; }
+
+        decimal Quantity { get; set; }
+
+        decimal UnitPrice { get; set; }
+
+        string TaxType { get; set; }
+
+        string AccountCode { get; set; }
+
+        string Job { get; set; }
+    }
+
+    public interface IInTrayDocumentUploadToS3Info
+    {
+        string UploadUrl { get; set; }
+
+        string Key { get; set; }
+
+        System.Collections.Specialized.StringDictionary FormParameters { get; set; }
+
+        string FileFormFieldName { get; set; }
+    }
+
+    public class AttachmentRelationship
+    {
+        public string Key { get; set; }
+
+        public string Value { get; set; }
+    }
 }

@@ -3,7 +3,8 @@ namespace VALNEVIK.Huxley.API.Enums
     /// <summary>The BusinessEvent.Type column.</summary>
     public enum BusinessEventType
     {
-        General = 1
+        General = 1,
+        PurchaseBill = 3,
     }
 
     public enum ActionType

@@ -154,6 +154,8 @@ namespace VALNEVIK.Huxley.API.Projections
         int LastMonthInFinancialYear { get; }
 
         DateTime? LockPeriodDate { get; }
+
+        DateTime? SmartBillsLastRequest { get; }
     }
 
     public interface ITaxTableProjection
@@ -247,5 +249,29 @@ namespace VALNEVIK.Huxley.API.Projections
         public int BusinessEventId { get; set; }
 
         public int RuleId { get; set; }
+    }
+
+    /// <summary>A saved business event as listed for linking a document to it; Amount is its total.</summary>
+    public interface IBusinessEventSummaryProjection
+    {
+        int Id { get; set; }
+
+        Guid LifecycleUid { get; set; }
+
+        string Description { get; set; }
+
+        DateTime DateOccurred { get; set; }
+
+        int? CardId { get; set; }
+
+        decimal Amount { get; set; }
+    }
+
+    public interface IPaymentEventProjection : IBusinessEventSummaryProjection
+    {
+    }
+
+    public interface IPurchaseEventProjection : IBusinessEventSummaryProjection
+    {
     }
 }

@@ -14,5 +14,11 @@ namespace VALNEVIK.Huxley.API
         AmountMustNotBeNegative,
         JobNotFound,
         DateInClosedFinancialYear,
+        LinkedDocumentNotFound_6115,
+    }
+
+    public enum ExceptionCodes
+    {
+        InvalidDataFileGuid,
     }
 }

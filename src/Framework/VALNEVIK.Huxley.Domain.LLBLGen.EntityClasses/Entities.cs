@@ -188,6 +188,8 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public int LastMonthInFinancialYear { get; set; }
 
         public DateTime? LockPeriodDate { get; set; }
+
+        public DateTime? SmartBillsLastRequest { get; set; }
     }
 
     public class ProfitSplitEntity : EntityBase2, IProfitSplit
@@ -353,5 +355,23 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
 
         [System.Text.Json.Serialization.JsonIgnore]
         public int Id => this.RecordId;
+    }
+
+    public class LinkedDocumentEntity : EntityBase2, ILinkedDocument
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id
+        {
+            get { return this.RecordId; }
+            set { this.RecordId = value; }
+        }
+
+        public Guid DocumentId { get; set; }
+
+        public Guid BusinessEventLifecycleUid { get; set; }
+
+        public DateTime LastModified { get; set; } = DateTime.Now;
     }
 }

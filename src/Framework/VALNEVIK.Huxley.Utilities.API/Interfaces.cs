@@ -18,5 +18,11 @@ namespace VALNEVIK.Huxley.Utilities.API
         TValue GetScopedValue<TKey, TValue>(TKey key, bool throwIfMissing);
 
         TValue GetScopedValue<TKey, TValue>(TKey key, bool throwIfMissing, TValue defaultValue);
+
+        /// <summary>
+        /// Gets a value; when no scope holds one, or it is null, the constructor's value (else defaultsToSet) is set on
+        /// this scope and returned. Throws KeyNotFoundException when the value is still null and throwIfNull is set.
+        /// </summary>
+        TValue GetScopedValue<TKey, TValue>(TKey key, bool throwIfNull, TValue defaultsToSet, System.Func<TValue> constructor);
     }
 }

@@ -197,5 +197,25 @@ namespace VALNEVIK.Huxley.Utilities.Core
         }
 
         #endregion
+
+        public TValue GetScopedValue<TKey, TValue>(TKey key, bool throwIfNull, TValue defaultsToSet, Func<TValue> constructor)
+        {
+            var value = this.GetScopedValue(key, false, default(TValue));
+            if (value == null)
+            {
+                value = constructor != null ? constructor() : defaultsToSet;
+                if (value != null)
+                {
+                    this.SetScopedValue(key, value);
+                }
+            }
+
+            if (value == null && throwIfNull)
+            {
+                throw new KeyNotFoundException("No scoped value for key " + NormalizeKey(key));
+            }
+
+            return value;
+        }
     }
 }

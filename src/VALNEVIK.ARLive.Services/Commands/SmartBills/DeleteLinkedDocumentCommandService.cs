@@ -52,7 +52,7 @@ namespace VALNEVIK.ARLive.Services.CommandServices.SmartBills
 
         protected override IContainerResult ValidateBusinessOperations(IScopedDictionary context, ILinkedDocumentContainer container)
         {
-            var linkedDocument = context.GetScopedValue<ScopedValues, ILinkedDocument>(ScopedValues.LinkedDocument, throwIfNull: true, defaultsToSet: null, constructor: null);
+            var linkedDocument = context.GetScopedValue<ScopedValues, ILinkedDocument>(ScopedValues.LinkedDocument, throwIfNull: false, defaultsToSet: null, constructor: null);
 
             if (linkedDocument != null)
             {

@@ -33,7 +33,7 @@ namespace VALNEVIK.ARLive.Services.QueryServices.SmartBills
             IEnumerable<string> documentIds)
         {
             return new TrinityMetadataService(
-                    linkedDocumentProvider: _linkedDocumentService,
+                    linkedDocumentService: _linkedDocumentService,
                     trinityApiFactory: _trinityApiFactory)
                 .GetInTrayDocuments(executionContext, documentIds);
         }

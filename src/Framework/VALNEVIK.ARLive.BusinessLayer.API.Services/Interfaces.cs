@@ -1,0 +1,10 @@
+using VALNEVIK.ARLive.API;
+using VALNEVIK.Trinity.SDK;
+
+namespace VALNEVIK.ARLive.BusinessLayer.API.Services
+{
+    public interface ILinkedDocumentService
+    {
+        ITrinityConfiguration GetTrinityConfiguration(IExecutionContext executionContext);
+    }
+}
