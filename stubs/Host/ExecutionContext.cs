@@ -37,6 +37,7 @@ namespace VALNEVIK.ARLive.API
         public string MerchantServiceUrl { get; set; }
 
         public string PaymentIdentificationServiceUrl { get; set; }
+        public TrinityConfigurationSettings TrinityConfigurationSettings { get; set; } = new TrinityConfigurationSettings();
     }
 
     public class ExecutionContext : IExecutionContext
@@ -57,5 +58,15 @@ namespace VALNEVIK.ARLive.API
     public class ProductProfile
     {
         public Huxley.API.Offline.Enumerations.ComplianceRegion ComplianceRegion { get; set; }
+    }
+
+    /// <summary>Where the Trinity document service (SmartBills) is and the key it is called with.</summary>
+    public class TrinityConfigurationSettings
+    {
+        public string TrinityApiDeveloperKey { get; set; }
+
+        public string TrinityApiUrl { get; set; }
+
+        public TimeSpan? RequestTimeout { get; set; }
     }
 }

@@ -101,5 +101,6 @@ namespace VALNEVIK.ARLive.QueryRepository.Utilities
         AllProfitSplitsById,
         PaymentValidationRequestService_InvoiceStandardCommentDetails,
         PaymentValidationRequestService_InvoiceCustomTemplates,
+        LinkedDocument,
     }
 }

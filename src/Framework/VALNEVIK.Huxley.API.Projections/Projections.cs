@@ -156,6 +156,8 @@ namespace VALNEVIK.Huxley.API.Projections
         DateTime? LockPeriodDate { get; }
 
         Core.ComplianceRegion ComplianceRegion { get; }
+
+        DateTime? SmartBillsLastRequest { get; }
     }
 
     public interface ITaxTableProjection
@@ -285,5 +287,29 @@ namespace VALNEVIK.Huxley.API.Projections
         bool EnableMail { get; }
 
         bool EnableDirectDeposit { get; }
+    }
+
+    /// <summary>A saved business event as listed for linking a document to it; Amount is its total.</summary>
+    public interface IBusinessEventSummaryProjection
+    {
+        int Id { get; set; }
+
+        Guid LifecycleUid { get; set; }
+
+        string Description { get; set; }
+
+        DateTime DateOccurred { get; set; }
+
+        int? CardId { get; set; }
+
+        decimal Amount { get; set; }
+    }
+
+    public interface IPaymentEventProjection : IBusinessEventSummaryProjection
+    {
+    }
+
+    public interface IPurchaseEventProjection : IBusinessEventSummaryProjection
+    {
     }
 }

@@ -21,5 +21,11 @@ namespace VALNEVIK.Huxley.API
         TransactionRequiresLines,
         CannotDeleteNonGeneralJournal,
         PropertyIsNull,
+        LinkedDocumentNotFound_6115,
+    }
+
+    public enum ExceptionCodes
+    {
+        InvalidDataFileGuid,
     }
 }

@@ -194,6 +194,8 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public DateTime? LockPeriodDate { get; set; }
 
         public Huxley.API.Core.ComplianceRegion ComplianceRegion { get; set; }
+
+        public DateTime? SmartBillsLastRequest { get; set; }
     }
 
     public class ProfitSplitEntity : EntityBase2, IProfitSplit
@@ -427,5 +429,23 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public int RecordId { get; set; }
 
         public string TemplateContent { get; set; }
+    }
+
+    public class LinkedDocumentEntity : EntityBase2, ILinkedDocument
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id
+        {
+            get { return this.RecordId; }
+            set { this.RecordId = value; }
+        }
+
+        public Guid DocumentId { get; set; }
+
+        public Guid BusinessEventLifecycleUid { get; set; }
+
+        public DateTime LastModified { get; set; } = DateTime.Now;
     }
 }
