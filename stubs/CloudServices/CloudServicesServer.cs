@@ -36,6 +36,8 @@ namespace VALNEVIK.CloudServices.Stubs
             this.listener.Prefixes.Add(this.Url);
             this.listener.Start();
             this.handlers.Add(this.FeatureFlags);
+            this.handlers.Add(this.Popeye);
+            this.handlers.Add(this.EmailQueue);
             this.thread = new Thread(this.Serve) { IsBackground = true };
             this.thread.Start();
         }
@@ -43,6 +45,10 @@ namespace VALNEVIK.CloudServices.Stubs
         public string Url { get; }
 
         public FeatureFlagHandler FeatureFlags { get; } = new FeatureFlagHandler();
+
+        public PopeyeHandler Popeye { get; } = new PopeyeHandler();
+
+        public OnlineEmailQueueHandler EmailQueue { get; } = new OnlineEmailQueueHandler();
 
         public void Dispose()
         {

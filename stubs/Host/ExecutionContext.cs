@@ -16,15 +16,31 @@ namespace VALNEVIK.ARLive.API
         bool IsCloudCompanyFile { get; }
 
         ConfigurationSettings Configuration { get; }
+
+        /// <summary>The data file's id in the cloud: the licence's data file id when the file is a cloud file.</summary>
+        Guid? CloudDataFileGuid { get; }
     }
 
     public class Licence
     {
         public Guid? DataFileGuid { get; set; }
+
+        public string SerialNumber { get; set; }
+
+        public string ProductVersion { get; set; }
     }
 
     public class ConfigurationSettings
     {
+        /// <summary>The URL of the online e-mail queue.</summary>
+        public string OnlineEmailQueueName { get; set; }
+
+        /// <summary>The queue's shared access signature, sent as the query string.</summary>
+        public string OnlineEmailQueueCredentails { get; set; }
+
+        public string PopeyeServiceUrl { get; set; }
+
+        public string FeatureFlagServiceUrl { get; set; }
     }
 
     public class ExecutionContext : IExecutionContext
@@ -38,5 +54,10 @@ namespace VALNEVIK.ARLive.API
         public bool IsCloudCompanyFile { get; set; }
 
         public ConfigurationSettings Configuration { get; set; } = new ConfigurationSettings();
+
+        public Guid? CloudDataFileGuid
+        {
+            get { return this.IsCloudCompanyFile ? this.Licence?.DataFileGuid : null; }
+        }
     }
 }

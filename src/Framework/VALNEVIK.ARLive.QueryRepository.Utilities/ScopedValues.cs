@@ -47,5 +47,6 @@ namespace VALNEVIK.ARLive.QueryRepository.Utilities
         BankFeedTransactionsByIds,
         BFCreationRuleProjectionList,
         BusinessEventLines,
+        DatabaseAggregateRoot,
     }
 }

@@ -31,4 +31,9 @@ namespace VALNEVIK.Huxley.API.Core.Validation
     {
         public const ValidationCodes Valid = ValidationCodes.Valid;
     }
+
+    public static class ErrorCodes
+    {
+        public const ValidationCodes OK = ValidationCodes.Valid;
+    }
 }

@@ -55,4 +55,31 @@ namespace VALNEVIK.Huxley.API.Entities
 
         IList<IBusinessEventLine> Lines { get; }
     }
+
+    /// <summary>A sender that the company's e-mails go out as; its id is the default e-mail sender's id.</summary>
+    public interface ICompanySendEmailProfile
+    {
+        int Id { get; set; }
+
+        bool IsNew { get; set; }
+
+        string SenderName { get; set; }
+
+        string SenderEmailAddress { get; set; }
+
+        bool IsDefault { get; set; }
+    }
+
+    public interface IIntCompanyPreferences
+    {
+        int Id { get; set; }
+
+        bool IsNew { get; set; }
+
+        bool UseTimesheets { get; set; }
+
+        DayOfWeek? UseTimesheetsWeekStarts { get; set; }
+
+        ICompanySendEmailProfile DefaultSendEmailProfile { get; set; }
+    }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using VALNEVIK.Huxley.API.Entities;
 
 namespace VALNEVIK.Huxley.API.Projections
@@ -247,5 +248,17 @@ namespace VALNEVIK.Huxley.API.Projections
         public int BusinessEventId { get; set; }
 
         public int RuleId { get; set; }
+    }
+
+    /// <summary>An e-mail that the e-mail service sent for the data file.</summary>
+    public interface ISentEmailLogProjection
+    {
+        string MessageUid { get; }
+
+        IList<string> To { get; }
+
+        string Subject { get; }
+
+        DateTime DateSent { get; }
     }
 }

@@ -14,5 +14,9 @@ namespace VALNEVIK.Huxley.API
         AmountMustNotBeNegative,
         JobNotFound,
         DateInClosedFinancialYear,
+        EmailAddressIsInvalid,
+        PhoneNumberIsInvalid,
+        AllOk = Valid,
+        NoError = Valid,
     }
 }

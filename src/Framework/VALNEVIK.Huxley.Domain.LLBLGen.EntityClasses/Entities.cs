@@ -115,6 +115,10 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
 
         [System.Text.Json.Serialization.JsonIgnore]
         public int Id => this.RecordId;
+
+        public bool UseTimesheets { get; set; }
+
+        public DayOfWeek? UseTimesheetsWeekStarts { get; set; }
     }
 
     public class UserPreferencesEntity : EntityBase2, IUserPreferencesProjection
@@ -353,5 +357,23 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
 
         [System.Text.Json.Serialization.JsonIgnore]
         public int Id => this.RecordId;
+    }
+
+    public class DefaultEmailSenderEntity : EntityBase2, ICompanySendEmailProfile
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id
+        {
+            get { return this.RecordId; }
+            set { this.RecordId = value; }
+        }
+
+        public string SenderName { get; set; }
+
+        public string SenderEmailAddress { get; set; }
+
+        public bool IsDefault { get; set; }
     }
 }

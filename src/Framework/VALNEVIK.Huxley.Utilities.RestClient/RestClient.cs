@@ -23,6 +23,14 @@ namespace VALNEVIK.Huxley.Utilities.RestClient
             return this.Send<T>(new HttpRequestMessage(HttpMethod.Get, this.baseUrl + path));
         }
 
+        public T Post<T>(string path, object body)
+        {
+            return this.Send<T>(new HttpRequestMessage(HttpMethod.Post, this.baseUrl + path)
+            {
+                Content = new StringContent(JsonSerializer.Serialize(body), System.Text.Encoding.UTF8, "application/json")
+            });
+        }
+
         private T Send<T>(HttpRequestMessage request)
         {
             try

@@ -34,7 +34,7 @@ namespace VALNEVIK.ARLive.Services
 
             if (!container.CompanyPreferences.IsNew)
             {
-                businessOperationTree.SetScopedValue(ScopedValues.PreviousCompanyPreferences,
+                businessOperationTree.SetScopedValue(ScopedValues.DatabaseAggregateRoot,
                     new Lazy<IIntCompanyPreferences>(() =>
                     {
                         var companyPreferencesQueryRepository = new CompanyPreferencesEntityQueryRepository();

@@ -37,7 +37,7 @@ namespace VALNEVIK.ARLive.Services
 
             businessOperationTree.AddChild(new SendEmailRequestBusinessOperation(executionContext.Configuration,
                                                                                  container,
-                                                                                 executionContext.CloudDataFileGuid.Value,
+                                                                                 executionContext.Licence.DataFileGuid.Value,
                                                                                  executionContext.Licence.ProductVersion));
             return businessOperationTree;
         }

@@ -1,0 +1,10 @@
+namespace VALNEVIK.Huxley.API
+{
+    public enum ExceptionCodes
+    {
+        InvalidCompanyForCloudContainer,
+        InvalidContext,
+        EmailRequiresCloudCompany,
+        ApiServiceUnAuthorisedForDataFile,
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace VALNEVIK.Huxley.API
+{
+    public class HuxleyApplicationException : Exception
+    {
+        public HuxleyApplicationException(string message) : base(message)
+        {
+        }
+    }
+}
