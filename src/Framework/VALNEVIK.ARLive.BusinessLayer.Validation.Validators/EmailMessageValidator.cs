@@ -50,7 +50,7 @@ namespace VALNEVIK.ARLive.BusinessLayer.Validation.Validators
 
         internal static bool IsValidAddress(string address)
         {
-            return MailAddress.TryCreate(address, out var parsed) && parsed.Address == address && string.IsNullOrEmpty(parsed.DisplayName);
+            return MailAddress.TryCreate(address, out var parsed) && parsed.Address == address;
         }
     }
 }
