@@ -39,6 +39,7 @@ namespace VALNEVIK.CloudServices.Stubs
             this.handlers.Add(this.Popeye);
             this.handlers.Add(this.Merchant);
             this.handlers.Add(this.PaymentIdentification);
+            this.handlers.Add(this.EmailQueue);
             this.thread = new Thread(this.Serve) { IsBackground = true };
             this.thread.Start();
         }
@@ -52,6 +53,8 @@ namespace VALNEVIK.CloudServices.Stubs
         public MerchantHandler Merchant { get; } = new MerchantHandler();
 
         public PaymentIdentificationHandler PaymentIdentification { get; } = new PaymentIdentificationHandler();
+
+        public OnlineEmailQueueHandler EmailQueue { get; } = new OnlineEmailQueueHandler();
 
         public void Dispose()
         {

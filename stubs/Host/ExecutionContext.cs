@@ -17,6 +17,7 @@ namespace VALNEVIK.ARLive.API
 
         ConfigurationSettings Configuration { get; }
 
+        /// <summary>The data file's id in the cloud: unless the host sets it, the licence's data file id when the file is a cloud file.</summary>
         Guid? CloudDataFileGuid { get; }
     }
 
@@ -27,6 +28,8 @@ namespace VALNEVIK.ARLive.API
         public string SerialNumber { get; set; }
 
         public ProductProfile ProductProfile { get; set; }
+
+        public string ProductVersion { get; set; }
     }
 
     public class ConfigurationSettings
@@ -37,11 +40,22 @@ namespace VALNEVIK.ARLive.API
         public string MerchantServiceUrl { get; set; }
 
         public string PaymentIdentificationServiceUrl { get; set; }
+
         public TrinityConfigurationSettings TrinityConfigurationSettings { get; set; } = new TrinityConfigurationSettings();
+
+        /// <summary>The URL of the online e-mail queue.</summary>
+        public string OnlineEmailQueueName { get; set; }
+
+        /// <summary>The queue's shared access signature, sent as the query string.</summary>
+        public string OnlineEmailQueueCredentails { get; set; }
+
+        public string FeatureFlagServiceUrl { get; set; }
     }
 
     public class ExecutionContext : IExecutionContext
     {
+        private Guid? cloudDataFileGuid;
+
         public CompanyFile Connection { get; set; }
 
         public IEventEmitter EventEmitter { get; set; }
@@ -52,7 +66,11 @@ namespace VALNEVIK.ARLive.API
 
         public ConfigurationSettings Configuration { get; set; } = new ConfigurationSettings();
 
-        public Guid? CloudDataFileGuid { get; set; }
+        public Guid? CloudDataFileGuid
+        {
+            get { return this.cloudDataFileGuid ?? (this.IsCloudCompanyFile ? this.Licence?.DataFileGuid : null); }
+            set { this.cloudDataFileGuid = value; }
+        }
     }
 
     public class ProductProfile

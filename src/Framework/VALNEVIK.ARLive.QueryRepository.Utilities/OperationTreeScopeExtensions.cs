@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using VALNEVIK.Huxley.API.Operations;
+using VALNEVIK.Huxley.Utilities.API;
 using VALNEVIK.Huxley.Utilities.Core;
 
 namespace VALNEVIK.ARLive.QueryRepository.Utilities

@@ -46,4 +46,9 @@ namespace VALNEVIK.Huxley.API.Core.Validation
 
         public object[] Parameters { get; set; }
     }
+
+    public static class ErrorCodes
+    {
+        public const ValidationCodes OK = ValidationCodes.Valid;
+    }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using VALNEVIK.Huxley.API.Entities;
 
 namespace VALNEVIK.Huxley.API.Projections
@@ -311,5 +312,17 @@ namespace VALNEVIK.Huxley.API.Projections
 
     public interface IPurchaseEventProjection : IBusinessEventSummaryProjection
     {
+    }
+
+    /// <summary>An e-mail that the e-mail service sent for the data file.</summary>
+    public interface ISentEmailLogProjection
+    {
+        string MessageUid { get; }
+
+        IList<string> To { get; }
+
+        string Subject { get; }
+
+        DateTime DateSent { get; }
     }
 }

@@ -9,6 +9,10 @@ namespace VALNEVIK.Huxley.API
             this.Code = code;
         }
 
+        public HuxleyApplicationException(string message) : base(message)
+        {
+        }
+
         public ExceptionCodes Code { get; }
     }
 }

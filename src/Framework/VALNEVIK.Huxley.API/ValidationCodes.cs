@@ -3,6 +3,8 @@ namespace VALNEVIK.Huxley.API
     public enum ValidationCodes
     {
         Valid = 0,
+        AllOk = Valid,
+        NoError = Valid,
         GeneralAccountingEventNotExistAtDBAnymore,
         AccountTransferCannotFindActivityStatement,
         PropertyIsRequired,
@@ -22,10 +24,7 @@ namespace VALNEVIK.Huxley.API
         CannotDeleteNonGeneralJournal,
         PropertyIsNull,
         LinkedDocumentNotFound_6115,
-    }
-
-    public enum ExceptionCodes
-    {
-        InvalidDataFileGuid,
+        EmailAddressIsInvalid,
+        PhoneNumberIsInvalid,
     }
 }

@@ -1,0 +1,11 @@
+namespace VALNEVIK.Huxley.API
+{
+    public enum ExceptionCodes
+    {
+        InvalidCompanyForCloudContainer,
+        InvalidContext,
+        EmailRequiresCloudCompany,
+        ApiServiceUnAuthorisedForDataFile,
+        InvalidDataFileGuid,
+    }
+}
