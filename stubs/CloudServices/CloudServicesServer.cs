@@ -36,6 +36,10 @@ namespace VALNEVIK.CloudServices.Stubs
             this.listener.Prefixes.Add(this.Url);
             this.listener.Start();
             this.handlers.Add(this.FeatureFlags);
+            this.handlers.Add(this.Popeye);
+            this.handlers.Add(this.Merchant);
+            this.handlers.Add(this.PaymentIdentification);
+            this.handlers.Add(this.EmailQueue);
             this.thread = new Thread(this.Serve) { IsBackground = true };
             this.thread.Start();
         }
@@ -43,6 +47,14 @@ namespace VALNEVIK.CloudServices.Stubs
         public string Url { get; }
 
         public FeatureFlagHandler FeatureFlags { get; } = new FeatureFlagHandler();
+
+        public PopeyeHandler Popeye { get; } = new PopeyeHandler();
+
+        public MerchantHandler Merchant { get; } = new MerchantHandler();
+
+        public PaymentIdentificationHandler PaymentIdentification { get; } = new PaymentIdentificationHandler();
+
+        public OnlineEmailQueueHandler EmailQueue { get; } = new OnlineEmailQueueHandler();
 
         public void Dispose()
         {

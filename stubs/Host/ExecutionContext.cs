@@ -16,19 +16,46 @@ namespace VALNEVIK.ARLive.API
         bool IsCloudCompanyFile { get; }
 
         ConfigurationSettings Configuration { get; }
+
+        /// <summary>The data file's id in the cloud: unless the host sets it, the licence's data file id when the file is a cloud file.</summary>
+        Guid? CloudDataFileGuid { get; }
     }
 
     public class Licence
     {
         public Guid? DataFileGuid { get; set; }
+
+        public string SerialNumber { get; set; }
+
+        public ProductProfile ProductProfile { get; set; }
+
+        public string ProductVersion { get; set; }
     }
 
     public class ConfigurationSettings
     {
+        /// <summary>The "Popeye" gateway: online invoices and pay-bill-online data.</summary>
+        public string PopeyeApiUrl { get; set; }
+
+        public string MerchantServiceUrl { get; set; }
+
+        public string PaymentIdentificationServiceUrl { get; set; }
+
+        public TrinityConfigurationSettings TrinityConfigurationSettings { get; set; } = new TrinityConfigurationSettings();
+
+        /// <summary>The URL of the online e-mail queue.</summary>
+        public string OnlineEmailQueueName { get; set; }
+
+        /// <summary>The queue's shared access signature, sent as the query string.</summary>
+        public string OnlineEmailQueueCredentails { get; set; }
+
+        public string FeatureFlagServiceUrl { get; set; }
     }
 
     public class ExecutionContext : IExecutionContext
     {
+        private Guid? cloudDataFileGuid;
+
         public CompanyFile Connection { get; set; }
 
         public IEventEmitter EventEmitter { get; set; }
@@ -38,5 +65,26 @@ namespace VALNEVIK.ARLive.API
         public bool IsCloudCompanyFile { get; set; }
 
         public ConfigurationSettings Configuration { get; set; } = new ConfigurationSettings();
+
+        public Guid? CloudDataFileGuid
+        {
+            get { return this.cloudDataFileGuid ?? (this.IsCloudCompanyFile ? this.Licence?.DataFileGuid : null); }
+            set { this.cloudDataFileGuid = value; }
+        }
+    }
+
+    public class ProductProfile
+    {
+        public Huxley.API.Offline.Enumerations.ComplianceRegion ComplianceRegion { get; set; }
+    }
+
+    /// <summary>Where the Trinity document service (SmartBills) is and the key it is called with.</summary>
+    public class TrinityConfigurationSettings
+    {
+        public string TrinityApiDeveloperKey { get; set; }
+
+        public string TrinityApiUrl { get; set; }
+
+        public TimeSpan? RequestTimeout { get; set; }
     }
 }

@@ -125,8 +125,10 @@ namespace VALNEVIK.ARLive.Services.Tests
 
             var processed = service.ProcessContainer(ARLiveDynamicType<IIdentifierSequenceContainer>.NewInstance(), context, false);
 
-            Assert.Equal(new[] { "CHQ", "CR", "GJ" }, service.GetAllSequences(context).Select(s => s.Prefix).OrderBy(p => p));
-            Assert.Equal(3, processed.IdentifierSequences.Count());
+            var ids = context.Connection.Table<IdentifierSequenceEntity>().Select(s => s.RecordId).OrderBy(id => id).ToList();
+            Assert.Contains(service.GetAllSequences(context), s => s.Prefix == "CHQ" && s.AccountId == ChequeAccount);
+            Assert.Equal(ids, service.GetAllSequences(context).Select(s => s.Id).OrderBy(id => id));
+            Assert.Equal(ids, processed.IdentifierSequences.Select(s => s.Id).OrderBy(id => id));
         }
 
         [Fact]

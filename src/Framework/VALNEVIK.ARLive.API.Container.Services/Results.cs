@@ -1,6 +1,9 @@
 using System.Collections.Generic;
 using VALNEVIK.ARLive.API.Container.Services.Base;
 using VALNEVIK.Huxley.ApplicationServices.Container.API;
+using VALNEVIK.Huxley.API.Entities;
+using VALNEVIK.Huxley.API.Entities.Notification;
+using VALNEVIK.Huxley.API.Projections;
 
 namespace VALNEVIK.ARLive.API.Container.Services
 {
@@ -38,6 +41,295 @@ namespace VALNEVIK.ARLive.API.Container.Services
     }
 
     public interface ISpendMoneyContainerService : IContainerService<ISpendMoneyContainer, ISpendMoneyContainerResult>
+    {
+    }
+
+    public interface ISaleEventContainerResult : IContainerResult
+    {
+        int SavedSaleId { get; set; }
+
+        int? SavedCardId { get; set; }
+
+        string SavedEventId { get; set; }
+
+        System.Guid? SavedUid { get; set; }
+    }
+
+    public interface ISaleEventContainerService : IContainerService<ISaleEventContainer, ISaleEventContainerResult>
+    {
+    }
+
+    public interface IPurchaseBillEventContainerResult : IContainerResult
+    {
+        int SavedPurchaseId { get; set; }
+
+        int? SavedCardId { get; set; }
+
+        string SavedEventId { get; set; }
+
+        System.Guid SavedLifecycleUid { get; set; }
+
+        System.Guid SavedUid { get; set; }
+    }
+
+    public interface IPurchaseBillEventContainerService : IContainerService<IPurchaseBillContainer, IPurchaseBillEventContainerResult>
+    {
+    }
+
+    public interface IOnlineInvoiceContainer : IObjectContainer
+    {
+        int SaleId { get; set; }
+    }
+
+    public interface IOnlineInvoiceContainerResult : IContainerResult
+    {
+        string PrivateUrl { get; set; }
+    }
+
+    public interface IOnlineInvoiceContainerService : IContainerService<IOnlineInvoiceContainer, IOnlineInvoiceContainerResult>
+    {
+    }
+
+    public interface IPayBillOnlineDataContainer : IObjectContainer
+    {
+        int SaleId { get; set; }
+    }
+
+    public interface IPayBillOnlineDataContainerResult : IContainerResult
+    {
+        string Label { get; set; }
+
+        string Url { get; set; }
+
+        string MessageContent { get; set; }
+
+        string MessageTitle { get; set; }
+    }
+
+    public interface IPayBillOnlineDataContainerService : IContainerService<IPayBillOnlineDataContainer, IPayBillOnlineDataContainerResult>
+    {
+    }
+
+    public interface IMerchantConfigContainer : IObjectContainer
+    {
+        Huxley.API.Enums.OnlinePayments.MerchantConfigForService ServiceName { get; set; }
+    }
+
+    public interface IMerchantConfigContainerResult : IContainerResult
+    {
+        Huxley.API.Entities.MerchantConfig.IInvoiceControls Controls { get; set; }
+
+        Huxley.API.Enums.OnlinePayments.OnlinePaymentsRegistrationStatus OnlinePaymentsRegistrationStatus { get; set; }
+
+        bool OipMerchantDefault { get; set; }
+
+        bool OipBpayMerchantDefault { get; set; }
+
+        Huxley.API.Enums.OnlinePayments.CustomerPaymentSurchargingRegistrationStatus SurchargeDefault { get; set; }
+
+        Huxley.API.Enums.OnlinePayments.T2pApplicationStatusType T2pApplicationStatus { get; set; }
+
+        string Id { get; set; }
+
+        string FsClientId { get; set; }
+
+        string Status { get; set; }
+
+        string StatusReason { get; set; }
+
+        bool IsSuccess { get; set; }
+    }
+
+    public interface IMerchantConfigContainerService : IContainerService<IMerchantConfigContainer, IMerchantConfigContainerResult>
+    {
+    }
+
+    public interface IPaymentValidationContainerResult : IContainerResult
+    {
+        Huxley.API.Enums.OnlinePayments.PaymentIdentificationStatus Status { get; set; }
+
+        IList<IPaymentIdentificationReason> Reasons { get; set; }
+
+        string ErrorMessage { get; set; }
+    }
+
+    public interface IPaymentValidationContainerService : IContainerService<IPaymentIdentificationContainer, IPaymentValidationContainerResult>
+    {
+    }
+
+    public interface IInTrayContainerService
+    {
+        int GetInTrayDocumentsCount(IExecutionContext context);
+
+        IGetInTrayDocumentsResponse GetInTrayDocuments(IExecutionContext context);
+    }
+
+    public interface IGetInTrayDocumentsResponse
+    {
+        List<Huxley.API.Entities.IDocument> Documents { get; }
+
+        bool ErrorGettingDocumentMetadata { get; }
+    }
+
+    public class GetInTrayDocumentsResponse : IGetInTrayDocumentsResponse
+    {
+        public List<Huxley.API.Entities.IDocument> Documents { get; } = new List<Huxley.API.Entities.IDocument>();
+
+        public bool ErrorGettingDocumentMetadata { get; set; }
+    }
+
+    public class GetDocumentMetadataResponse
+    {
+        public List<Huxley.API.Entities.IDocument> Documents { get; } = new List<Huxley.API.Entities.IDocument>();
+
+        /// <summary>Set when Trinity could not answer; Documents then holds what was read before.</summary>
+        public bool ErrorGettingDocumentMetadata { get; set; }
+    }
+
+    public interface ILinkedDocumentQueryService
+    {
+        IList<Huxley.API.Entities.ILinkedDocument> GetUnlinkedDocuments(IExecutionContext executionContext);
+
+        IList<Huxley.API.Entities.ILinkedDocument> GetLinkedDocumentsFromDate(IExecutionContext executionContext, System.DateTime fromDate);
+
+        Huxley.API.Entities.ILinkedDocument GetLinkedDocumentByDocumentId(IExecutionContext executionContext, System.Guid documentId);
+
+        Huxley.API.Entities.ILinkedDocument GetLinkedDocumentByEventLifecycleUid(IExecutionContext executionContext, System.Guid eventLifecycleUid);
+    }
+
+    public interface IMetadataQueryService
+    {
+        GetDocumentMetadataResponse GetDocumentMetadata(IExecutionContext executionContext, IEnumerable<string> documentIds);
+
+        string GetDownloadUrl(IExecutionContext executionContext, string documentId);
+    }
+
+    public interface ITrinityMetadataService
+    {
+        GetDocumentMetadataResponse GetInTrayDocuments(IExecutionContext executionContext, IEnumerable<string> documentIds);
+    }
+
+    public interface IEmailContainer : IObjectContainer
+    {
+        IEmailMessage EmailMessage { get; set; }
+    }
+
+    public interface IEmailContainerResult : IContainerResult
+    {
+        bool IsAccepted { get; set; }
+
+        string MessageUid { get; set; }
+    }
+
+    public interface IEmailContainerService : IContainerService<IEmailContainer, IEmailContainerResult>
+    {
+    }
+
+    /// <summary>The e-mail of one invoice (sale event).</summary>
+    public interface IEmailDetails
+    {
+        int SaleEventId { get; set; }
+
+        IEmailMessage EmailMessage { get; set; }
+    }
+
+    public interface IEmailProperties
+    {
+        string SenderName { get; set; }
+
+        string ReplyToEmailAddress { get; set; }
+    }
+
+    public interface IEmailInvoiceContainer : IObjectContainer
+    {
+        string CompanyName { get; set; }
+
+        IEnumerable<IEmailDetails> EmailInvoiceDetails { get; set; }
+
+        IEmailProperties EmailProperties { get; set; }
+    }
+
+    public interface IEmailInvoiceContainerResult : IContainerResult
+    {
+        bool WasSent { get; }
+    }
+
+    public interface IEmailInvoiceContainerService : IContainerService<IEmailInvoiceContainer, IEmailInvoiceContainerResult>
+    {
+    }
+
+    public interface INotificationContainer : IObjectContainer
+    {
+        IEnumerable<INotificationDetails> NotificationDetails { get; set; }
+    }
+
+    public interface INotificationContainerResult : IContainerResult
+    {
+        bool WasSent { get; }
+    }
+
+    public interface INotificationContainerService : IContainerService<INotificationContainer, INotificationContainerResult>
+    {
+    }
+
+    public interface ISentEmailLogContainer : IObjectContainer
+    {
+    }
+
+    public interface ISentEmailLogContainerResult : IContainerResult
+    {
+        IList<ISentEmailLogProjection> SentEmailLogProjections { get; set; }
+    }
+
+    public interface ISentEmailLogContainerService : IContainerService<ISentEmailLogContainer, ISentEmailLogContainerResult>
+    {
+    }
+
+    public interface IFeatureToggleContainer : IObjectContainer
+    {
+        string Feature { get; set; }
+
+        string Identifier { get; set; }
+    }
+
+    public interface IFeatureToggleContainerResult : IContainerResult
+    {
+        string Feature { get; set; }
+
+        IDictionary<string, string> Settings { get; set; }
+    }
+
+    public interface IFeatureToggleContainerService : IContainerService<IFeatureToggleContainer, IFeatureToggleContainerResult>
+    {
+    }
+
+    public interface ICompanySendEmailProfileContainer : IObjectContainer
+    {
+        IIntCompanyPreferences CompanyPreferences { get; set; }
+    }
+
+    public interface ICompanySendEmailProfileContainerResult : IContainerResult
+    {
+        ICompanySendEmailProfile CompanySendEmailProfile { get; set; }
+
+        IEnumerable<ICompanySendEmailProfile> CompanySendEmailProfiles { get; set; }
+    }
+
+    public interface ICompanySendEmailProfileContainerService : IContainerService<ICompanySendEmailProfileContainer, ICompanySendEmailProfileContainerResult>
+    {
+    }
+
+    public interface IPreferencesContainer : IObjectContainer
+    {
+        IIntCompanyPreferences CompanyPreferences { get; set; }
+    }
+
+    public interface IPreferencesContainerResult : IContainerResult
+    {
+        IIntCompanyPreferences CompanyPreferences { get; set; }
+    }
+
+    public interface IPreferencesContainerService : IContainerService<IPreferencesContainer, IPreferencesContainerResult>
     {
     }
 

@@ -51,6 +51,6 @@ namespace VALNEVIK.Huxley.API.Core.Validation
 
     public static class ErrorCodes
     {
-        public const ValidationCodes OK = ValidationCodes.None;
+        public const ValidationCodes OK = ValidationCodes.Valid;
     }
 }

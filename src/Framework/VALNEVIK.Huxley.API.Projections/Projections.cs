@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using VALNEVIK.Huxley.API.Entities;
 
 namespace VALNEVIK.Huxley.API.Projections
@@ -156,6 +157,10 @@ namespace VALNEVIK.Huxley.API.Projections
         int LastMonthInFinancialYear { get; }
 
         DateTime? LockPeriodDate { get; }
+
+        Core.ComplianceRegion ComplianceRegion { get; }
+
+        DateTime? SmartBillsLastRequest { get; }
     }
 
     public interface ITaxTableProjection
@@ -251,6 +256,80 @@ namespace VALNEVIK.Huxley.API.Projections
         public int RuleId { get; set; }
     }
 
+    public interface IItemProjection
+    {
+        int Id { get; }
+    }
+
+    public interface IInventoryItemProjection
+    {
+        int Id { get; }
+    }
+
+    public interface IInventoryPoolProjection
+    {
+        int Id { get; }
+
+        int ItemId { get; }
+
+        decimal QuantityOnHand { get; }
+
+        InventoryPoolType PoolType { get; }
+    }
+
+    public interface ILocationProjection
+    {
+        int Id { get; }
+    }
+
+    public interface IEventSequenceNumberAllocationProjection
+    {
+        System.Collections.Generic.IList<string> AllocatedNumbers { get; set; }
+    }
+
+    public interface IFormPaymentSettingsProjection
+    {
+        bool EnableMail { get; }
+
+        bool EnableDirectDeposit { get; }
+    }
+
+    /// <summary>A saved business event as listed for linking a document to it; Amount is its total.</summary>
+    public interface IBusinessEventSummaryProjection
+    {
+        int Id { get; set; }
+
+        Guid LifecycleUid { get; set; }
+
+        string Description { get; set; }
+
+        DateTime DateOccurred { get; set; }
+
+        int? CardId { get; set; }
+
+        decimal Amount { get; set; }
+    }
+
+    public interface IPaymentEventProjection : IBusinessEventSummaryProjection
+    {
+    }
+
+    public interface IPurchaseEventProjection : IBusinessEventSummaryProjection
+    {
+    }
+
+    /// <summary>An e-mail that the e-mail service sent for the data file.</summary>
+    public interface ISentEmailLogProjection
+    {
+        string MessageUid { get; }
+
+        IList<string> To { get; }
+
+        string Subject { get; }
+
+        DateTime DateSent { get; }
+    }
+
     /// <summary>The net activity (debits less credits) of a profit and loss account over a date range.</summary>
     public interface IAccountRegisterSummaryProjection
     {
@@ -270,12 +349,5 @@ namespace VALNEVIK.Huxley.API.Projections
 
     public interface IIdentifierSequenceProjection : ISequenceNumberProjection
     {
-    }
-
-    public interface IInventoryPoolProjection
-    {
-        int Id { get; }
-
-        InventoryPoolType PoolType { get; }
     }
 }

@@ -3,6 +3,9 @@ namespace VALNEVIK.Huxley.API
     public enum ValidationCodes
     {
         Valid = 0,
+        AllOk = Valid,
+        NoError = Valid,
+        None = Valid,
         GeneralAccountingEventNotExistAtDBAnymore,
         AccountTransferCannotFindActivityStatement,
         PropertyIsRequired,
@@ -20,6 +23,10 @@ namespace VALNEVIK.Huxley.API
         PaymentMethodNotFound,
         TransactionRequiresLines,
         CannotDeleteNonGeneralJournal,
+        PropertyIsNull,
+        LinkedDocumentNotFound_6115,
+        EmailAddressIsInvalid,
+        PhoneNumberIsInvalid,
         AccountInUse,
         HeaderAccountHasRegisterValues,
         DuplicateCategoryName,
@@ -28,6 +35,5 @@ namespace VALNEVIK.Huxley.API
         ProfitSplitAccountMustBeEquity,
         InvalidLastMonthOfFinancialYear,
         NoFinancialYearToRollback,
-        None = Valid,
     }
 }

@@ -52,6 +52,10 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public string Name { get; set; }
 
         public bool IsActive { get; set; }
+
+        public string Abn { get; set; }
+
+        public string NzBusinessNumber { get; set; }
     }
 
     public class JobEntity : EntityBase2, IJobProjection
@@ -118,6 +122,10 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
 
         [System.Text.Json.Serialization.JsonIgnore]
         public int Id => this.RecordId;
+
+        public bool UseTimesheets { get; set; }
+
+        public DayOfWeek? UseTimesheetsWeekStarts { get; set; }
     }
 
     public class UserPreferencesEntity : EntityBase2, IUserPreferencesProjection
@@ -191,6 +199,10 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public int LastMonthInFinancialYear { get; set; }
 
         public DateTime? LockPeriodDate { get; set; }
+
+        public Huxley.API.Core.ComplianceRegion ComplianceRegion { get; set; }
+
+        public DateTime? SmartBillsLastRequest { get; set; }
     }
 
     public class ProfitSplitEntity : EntityBase2, IProfitSplit
@@ -369,6 +381,112 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public int Id => this.RecordId;
     }
 
+    public class ItemEntity : EntityBase2, IItemProjection, IInventoryItemProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public string Number { get; set; }
+
+        public string Name { get; set; }
+
+        public bool IsInventoried { get; set; }
+    }
+
+    /// <summary>The stock of an item: the quantity on hand that sales take out and purchases put in.</summary>
+    public class InventoryPoolEntity : EntityBase2, IInventoryPoolProjection, ISAPIInventoryPool
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public int ItemId { get; set; }
+
+        public decimal QuantityOnHand { get; set; }
+
+        public InventoryPoolType PoolType { get; set; }
+    }
+
+    public class LocationEntity : EntityBase2, ILocationProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public string Name { get; set; }
+
+        public bool IsDefault { get; set; }
+    }
+
+    /// <summary>A payment applied to a sale or a purchase (the business event it settles).</summary>
+    public class PaymentSettlementEntity : EntityBase2
+    {
+        public int RecordId { get; set; }
+
+        public int BusinessEventId { get; set; }
+
+        public DateTime DateOccurred { get; set; }
+    }
+
+    /// <summary>A sale (invoice).</summary>
+    /// <summary>The payment methods that the company's forms offer; no row until the set-up is first opened.</summary>
+    public class FormPaymentSettingsEntity : EntityBase2, IFormPaymentSettingsProjection
+    {
+        public int RecordId { get; set; }
+
+        public bool EnableMail { get; set; }
+
+        public bool EnableDirectDeposit { get; set; }
+    }
+
+    /// <summary>A custom invoice form and its template.</summary>
+    public class CustomFormEntity : EntityBase2
+    {
+        public int RecordId { get; set; }
+
+        public string TemplateContent { get; set; }
+    }
+
+    public class LinkedDocumentEntity : EntityBase2, ILinkedDocument
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id
+        {
+            get { return this.RecordId; }
+            set { this.RecordId = value; }
+        }
+
+        public Guid DocumentId { get; set; }
+
+        public Guid BusinessEventLifecycleUid { get; set; }
+
+        public DateTime LastModified { get; set; } = DateTime.Now;
+    }
+
+    public class DefaultEmailSenderEntity : EntityBase2, ICompanySendEmailProfile
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id
+        {
+            get { return this.RecordId; }
+            set { this.RecordId = value; }
+        }
+
+        public string SenderName { get; set; }
+
+        public string SenderEmailAddress { get; set; }
+
+        public bool IsDefault { get; set; }
+    }
+
     public class ProfitSplitAllocationEntity : EntityBase2, IProfitSplitAllocation
     {
         public int RecordId { get; set; }
@@ -396,15 +514,5 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public CompanyDefaultFormType FormType { get; set; }
 
         public string FormName { get; set; }
-    }
-
-    public class InventoryPoolEntity : EntityBase2, IInventoryPoolProjection
-    {
-        public int RecordId { get; set; }
-
-        [System.Text.Json.Serialization.JsonIgnore]
-        public int Id => this.RecordId;
-
-        public InventoryPoolType PoolType { get; set; }
     }
 }

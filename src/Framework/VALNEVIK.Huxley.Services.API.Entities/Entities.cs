@@ -11,6 +11,15 @@ namespace VALNEVIK.Huxley.Services.API.Entities
         decimal Amount { get; }
     }
 
+    public interface ISAPIInventoryPool
+    {
+        int Id { get; }
+
+        int ItemId { get; }
+
+        decimal QuantityOnHand { get; set; }
+    }
+
     public interface ISAPIAccount : VALNEVIK.Huxley.API.Entities.IAccount
     {
     }
