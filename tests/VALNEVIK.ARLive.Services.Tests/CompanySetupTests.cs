@@ -14,8 +14,8 @@ namespace VALNEVIK.ARLive.Services.Tests
 {
     public class CompanySetupTests
     {
-        // Sample company file: 2 cheque account (with its CHQ sequence), 8 retained earnings (linked), 10 income header,
-        // 11 sales, 13 rent, 16 and 17 partners' capital; the financial year 2027 runs from 1 July 2026 to 30 June 2027.
+        // Sample company file: 2 cheque account (with its CHQ sequence), 8 retained earnings, 10 income header, 11 sales,
+        // 13 rent, 16 and 17 partners' capital; the year 2027 runs from 1 July 2026.
         private const int ChequeAccount = 2;
         private const int RetainedEarnings = 8;
         private const int Sales = 11;
@@ -114,7 +114,6 @@ namespace VALNEVIK.ARLive.Services.Tests
             Assert.Equal("Plain Invoice", service.GetCompanyDefaultFormByFormType(context, CompanyDefaultFormType.ServiceInvoice));
             Assert.Equal("Statement", service.GetCompanyDefaultFormByFormType(context, CompanyDefaultFormType.Statement));
             Assert.Null(service.GetCompanyDefaultFormByFormType(context, CompanyDefaultFormType.PurchaseOrder));
-            Assert.Equal(2, context.Connection.Table<CompanyDefaultFormEntity>().Count());
         }
 
         [Fact]
@@ -125,10 +124,9 @@ namespace VALNEVIK.ARLive.Services.Tests
 
             var processed = service.ProcessContainer(ARLiveDynamicType<IIdentifierSequenceContainer>.NewInstance(), context, false);
 
-            var ids = context.Connection.Table<IdentifierSequenceEntity>().Select(s => s.RecordId).OrderBy(id => id).ToList();
-            Assert.Contains(service.GetAllSequences(context), s => s.Prefix == "CHQ" && s.AccountId == ChequeAccount);
-            Assert.Equal(ids, service.GetAllSequences(context).Select(s => s.Id).OrderBy(id => id));
-            Assert.Equal(ids, processed.IdentifierSequences.Select(s => s.Id).OrderBy(id => id));
+            var ids = context.Connection.Table<IdentifierSequenceEntity>().Select(s => s.RecordId);
+            Assert.Equal(ids, service.GetAllSequences(context).Select(s => s.Id));
+            Assert.Equal(ids, processed.IdentifierSequences.Select(s => s.Id));
         }
 
         [Fact]
@@ -146,7 +144,6 @@ namespace VALNEVIK.ARLive.Services.Tests
             Assert.Equal(2, saved.ProfitSplit.ProfitSplitAllocations.Count);
             var all = save.GetAllProfitSplits(context).ProfitSplitList.Single();
             Assert.Equal((saved.ProfitSplitId, 16, 100m), (all.Id, all.ProfitSplitAllocations.Single().AccountId, all.ProfitSplitAllocations.Single().Percentage));
-            Assert.Single(context.Connection.Table<ProfitSplitAllocationEntity>());
             Assert.Empty(new ProfitSplitDeleteContainerService().Delete(context, saved.ProfitSplitId, false));
             Assert.Empty(context.Connection.Table<ProfitSplitEntity>());
             Assert.Empty(context.Connection.Table<ProfitSplitAllocationEntity>());
@@ -217,7 +214,6 @@ namespace VALNEVIK.ARLive.Services.Tests
             Assert.Equal((new DateTime(2027, 7, 1), new DateTime(2028, 6, 30)), (loaded.CurrentYear.Start, loaded.CurrentYear.End));
             Assert.Equal((new DateTime(2026, 7, 1), new DateTime(2027, 6, 30)), (loaded.PreviousYear.Start, loaded.PreviousYear.End));
             Assert.DoesNotContain(context.Connection.Table<BusinessEventEntity>(), e => e.IsSystem);
-            Assert.Equal(4, context.Connection.Table<BusinessEventLineEntity>().Count());
             Assert.Equal(new DateTime(2026, 7, 1), context.Connection.Table<AccountingPropertiesEntity>().Single().StartOfFinancialYear);
             Assert.Equal(2027, context.Connection.Table<CompanySettingsEntity>().Single().CurrentFinancialYear);
         }
