@@ -50,3 +50,5 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.Linq { }
 namespace VALNEVIK.Huxley.Services.API.IAPI { }
 namespace VALNEVIK.Huxley.Services.API.Sets { }
 namespace VALNEVIK.Huxley.Services.API.Utilities { }
+namespace VALNEVIK.Huxley.DataAccessLayer { }
+namespace VALNEVIK.ARLive.API.Enumerations { }

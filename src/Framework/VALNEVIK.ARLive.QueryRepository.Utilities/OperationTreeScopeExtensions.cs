@@ -35,5 +35,15 @@ namespace VALNEVIK.ARLive.QueryRepository.Utilities
         {
             return scope.GetScopedValue<ScopedValues, VALNEVIK.Huxley.API.Projections.ICompanySettingsProjection>(ScopedValues.CompanySettingsProjection);
         }
+
+        public static VALNEVIK.Huxley.API.Projections.IAccountingPropertiesProjection GetAccountingProperties(this VALNEVIK.Huxley.Utilities.API.IScopedDictionary scope)
+        {
+            return scope.GetScopedValue<ScopedValues, VALNEVIK.Huxley.API.Projections.IAccountingPropertiesProjection>(ScopedValues.AccountingPropertiesProjection);
+        }
+
+        public static IDictionary<VALNEVIK.Huxley.API.Entities.DefaultAccountSettingType, VALNEVIK.Huxley.API.Projections.IDefaultAccountSettingProjection> GetDefaultAccountSettings(this VALNEVIK.Huxley.Utilities.API.IScopedDictionary scope)
+        {
+            return scope.GetScopedValue<ScopedValues, IDictionary<VALNEVIK.Huxley.API.Entities.DefaultAccountSettingType, VALNEVIK.Huxley.API.Projections.IDefaultAccountSettingProjection>>(ScopedValues.DefaultAccountSettingProjection);
+        }
     }
 }

@@ -102,5 +102,16 @@ namespace VALNEVIK.ARLive.QueryRepository.Utilities
         PaymentValidationRequestService_InvoiceStandardCommentDetails,
         PaymentValidationRequestService_InvoiceCustomTemplates,
         LinkedDocument,
+        AllCompanyDefaultForms,
+        StartNewFinancialYearGeneralAccountingEvents,
+        GLFinancialYearRollbackDate,
+        ExistingAccountRegisters,
+        IdentifierSequenceNumbers,
+        AccountRegisterSummaryScopeValue,
+        InventoryPoolScopedValue,
+        SequenceNumberByRegisterIdScopedValue,
+        ProfitSplitScopedValue,
+        IgnoreHeaderAccountDeleteRegisterValuesRule,
+        AccountIdsInUse,
     }
 }

@@ -32,6 +32,8 @@ namespace VALNEVIK.Huxley.API.Core.Validation
         public const ValidationCodes Valid = ValidationCodes.Valid;
 
         public const ValidationCodes OperationWillCreateDuplicateTransactions = ValidationCodes.OperationWillCreateDuplicateTransactions;
+
+        public const ValidationCodes None = ValidationCodes.None;
     }
 
     public class ValidationResult : IValidationResult

@@ -33,4 +33,14 @@ namespace VALNEVIK.Huxley.API.Enums
         SaleInvoice = 7,
         AppliedToInvoice = 8,
     }
+
+    public enum CompanyDefaultFormType
+    {
+        ServiceInvoice = 1,
+        ItemInvoice = 2,
+        ProfessionalInvoice = 3,
+        Statement = 4,
+        PurchaseOrder = 5,
+        RemittanceAdvice = 6,
+    }
 }

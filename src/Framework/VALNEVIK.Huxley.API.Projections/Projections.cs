@@ -31,6 +31,8 @@ namespace VALNEVIK.Huxley.API.Projections
         int Id { get; }
 
         string BaseCurrencyCode { get; }
+
+        DateTime StartOfFinancialYear { get; }
     }
 
     public interface ICardProjection
@@ -104,7 +106,7 @@ namespace VALNEVIK.Huxley.API.Projections
     {
         DefaultAccountSettingType SettingType { get; }
 
-        int AccountId { get; }
+        int? AccountId { get; }
     }
 
     public interface ITaxCodeProjection
@@ -271,6 +273,8 @@ namespace VALNEVIK.Huxley.API.Projections
         int ItemId { get; }
 
         decimal QuantityOnHand { get; }
+
+        InventoryPoolType PoolType { get; }
     }
 
     public interface ILocationProjection
@@ -324,5 +328,26 @@ namespace VALNEVIK.Huxley.API.Projections
         string Subject { get; }
 
         DateTime DateSent { get; }
+    }
+
+    /// <summary>The net activity (debits less credits) of a profit and loss account over a date range.</summary>
+    public interface IAccountRegisterSummaryProjection
+    {
+        int AccountId { get; }
+
+        decimal Amount { get; }
+    }
+
+    public interface ICompanyDefaultFormProjection
+    {
+        int Id { get; }
+
+        VALNEVIK.Huxley.API.Enums.CompanyDefaultFormType FormType { get; }
+
+        string FormName { get; }
+    }
+
+    public interface IIdentifierSequenceProjection : ISequenceNumberProjection
+    {
     }
 }

@@ -5,6 +5,7 @@ namespace VALNEVIK.Huxley.API
         Valid = 0,
         AllOk = Valid,
         NoError = Valid,
+        None = Valid,
         GeneralAccountingEventNotExistAtDBAnymore,
         AccountTransferCannotFindActivityStatement,
         PropertyIsRequired,
@@ -26,5 +27,13 @@ namespace VALNEVIK.Huxley.API
         LinkedDocumentNotFound_6115,
         EmailAddressIsInvalid,
         PhoneNumberIsInvalid,
+        AccountInUse,
+        HeaderAccountHasRegisterValues,
+        DuplicateCategoryName,
+        CompanyDefaultFormAlreadyExists,
+        ProfitSplitAllocationsMustTotalOneHundred,
+        ProfitSplitAccountMustBeEquity,
+        InvalidLastMonthOfFinancialYear,
+        NoFinancialYearToRollback,
     }
 }

@@ -19,4 +19,13 @@ namespace VALNEVIK.Huxley.Services.API.Entities
 
         decimal QuantityOnHand { get; set; }
     }
+
+    public interface ISAPIAccount : VALNEVIK.Huxley.API.Entities.IAccount
+    {
+    }
+
+    public interface ISAPICategory : VALNEVIK.Huxley.API.Projections.ICategoryProjection
+    {
+        bool IsNew { get; }
+    }
 }
