@@ -8,8 +8,12 @@ using Xunit;
 
 namespace VALNEVIK.ARLive.Services.Tests
 {
+    [Collection(FeatureFlagServiceUrl)]
     public class FeatureFlagTests
     {
+        /// <summary>The tests that read the FEATURE_FLAG_SERVICE_URL setting, which this class sets, run one after another.</summary>
+        public const string FeatureFlagServiceUrl = "FEATURE_FLAG_SERVICE_URL";
+
         [Fact]
         public void GetIsSuperContributionsCapEnabled_AsksTheFeatureFlagServiceForTheDataFile()
         {
@@ -23,6 +27,7 @@ namespace VALNEVIK.ARLive.Services.Tests
 
                 Assert.True(enabledFile.GetIsSuperContributionsCapEnabled());
                 Assert.False(otherFile.GetIsSuperContributionsCapEnabled());
+                Environment.SetEnvironmentVariable(FeatureFlagClientFactory.ServiceUrlSetting, null);
             }
         }
     }

@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SD.LLBLGen.Pro.ORMSupportClasses;
+using VALNEVIK.ARLive.API;
 using VALNEVIK.ARLive.BusinessOperations.Operations;
 using VALNEVIK.ARLive.DatabaseOperations.LLBLGen;
+using VALNEVIK.ARLive.QueryRepository.Utilities;
 using VALNEVIK.Huxley.API.Operations;
 using VALNEVIK.Huxley.BusinessLayer.Entities;
 using VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses;
@@ -22,6 +24,12 @@ namespace VALNEVIK.ARLive.BusinessOperationProcessor
             if (node.Parent == null)
             {
                 return new[] { new Tree<IDatabaseCommandOperation>(new RootDatabaseOperation()) };
+            }
+
+            if (node.Item is IMapsToDatabaseOperations named)
+            {
+                return named.MapToDatabaseOperations(node.GetScopedValue<ScopedValues, IExecutionContext>(ScopedValues.ExecutionContext))
+                    .Select(o => new Tree<IDatabaseCommandOperation>(o)).ToList();
             }
 
             if (!(node.Item is IAggregateOperation operation))
@@ -59,7 +67,10 @@ namespace VALNEVIK.ARLive.BusinessOperationProcessor
                 ReversalBusinessEventId = businessEvent.ReversalBusinessEventId,
                 IsPreviousFinancialYear = businessEvent.IsPreviousFinancialYear,
                 Uid = businessEvent.Uid != Guid.Empty ? businessEvent.Uid : original?.Uid ?? Guid.NewGuid(),
-                LifecycleUid = businessEvent.LifecycleUid != Guid.Empty ? businessEvent.LifecycleUid : original?.LifecycleUid ?? Guid.NewGuid()
+                LifecycleUid = businessEvent.LifecycleUid != Guid.Empty ? businessEvent.LifecycleUid : original?.LifecycleUid ?? Guid.NewGuid(),
+                AccountId = businessEvent.AccountId,
+                CachedAmount = businessEvent.CachedAmount,
+                EmployeePaymentMethod = businessEvent.EmployeePaymentMethod
             };
             var tree = new Tree<IDatabaseCommandOperation>(new SaveEntityOperation<BusinessEventEntity>(entity));
             var savedLineIds = original?.Lines.Select(l => l.Id).ToList() ?? new List<int>();
@@ -76,7 +87,9 @@ namespace VALNEVIK.ARLive.BusinessOperationProcessor
                     IsCredit = line.IsCredit,
                     JobId = line.JobId,
                     TaxCodeId = line.TaxCodeId,
-                    Memo = line.Memo
+                    Memo = line.Memo,
+                    PayrollCategoryId = line.PayrollCategoryId,
+                    Hours = line.Hours
                 }));
             }
 

@@ -35,6 +35,18 @@ namespace VALNEVIK.ARLive.Dynamic
             return proxy;
         }
 
+        /// <summary>The interface the instance implements.</summary>
+        public Type InterfaceType
+        {
+            get { return this.interfaceType; }
+        }
+
+        /// <summary>Sets a property, also one that the interface only lets be read.</summary>
+        public void SetValue(string name, object value)
+        {
+            this.values[name] = value;
+        }
+
         protected override object Invoke(MethodInfo targetMethod, object[] args)
         {
             if (targetMethod.Name.StartsWith("set_"))

@@ -22,5 +22,12 @@ namespace VALNEVIK.ARLive.QueryRepository.Repositories
                 .Where(c => c.CardType == cardType)
                 .ToDictionary(c => c.RecordId, c => (ICardProjection)c);
         }
+
+        public IDictionary<int, ICardProjection> GetCardByCardTypeAndId(IExecutionContext executionContext, CardType[] cardTypes, int id)
+        {
+            return executionContext.Connection.Table<CardEntity>()
+                .Where(c => c.RecordId == id && cardTypes.Contains(c.CardType))
+                .ToDictionary(c => c.RecordId, c => (ICardProjection)c);
+        }
     }
 }

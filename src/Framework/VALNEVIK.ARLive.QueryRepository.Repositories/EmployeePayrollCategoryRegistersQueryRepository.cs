@@ -16,5 +16,12 @@ namespace VALNEVIK.ARLive.QueryRepository.Repositories
                 .Cast<IEmployeePayrollCategoryRegistersProjection>()
                 .ToList();
         }
+
+        /// <summary>The employee's registers of the payroll year, up to the date.</summary>
+        public IList<IEmployeePayrollCategoryRegistersProjection> GetByEmployeePayRollDetailId(IExecutionContext executionContext, int employeePayrollDetailId, int payrollYear, DateTime date)
+        {
+            var employeeId = executionContext.Connection.Table<EmployeePayrollDetailEntity>().FirstOrDefault(d => d.RecordId == employeePayrollDetailId)?.EmployeeId;
+            return this.GetAll(executionContext, date).Where(r => r.EmployeeId == employeeId && r.PayrollYear == payrollYear).ToList();
+        }
     }
 }

@@ -13,5 +13,12 @@ namespace VALNEVIK.ARLive.QueryRepository.Repositories
         {
             return executionContext.Connection.Table<EmployeePayrollDetailsEntitlementAccrualEntity>().ToDictionary(e => e.RecordId, e => (IEmployeePayrollDetailsEntitlementAccrualProjection)e);
         }
+
+        public IDictionary<int, IEmployeePayrollDetailsEntitlementAccrualProjection> GetByEmployeePayRollDetailId(IExecutionContext executionContext, int employeePayrollDetailId,
+            IList<IEmployeePayrollCategoryRegistersProjection> registers, DateTime date)
+        {
+            var employeeId = executionContext.Connection.Table<EmployeePayrollDetailEntity>().FirstOrDefault(d => d.RecordId == employeePayrollDetailId)?.EmployeeId;
+            return this.GetAll(executionContext, date).Values.Where(a => a.EmployeeId == employeeId).ToDictionary(a => a.Id);
+        }
     }
 }

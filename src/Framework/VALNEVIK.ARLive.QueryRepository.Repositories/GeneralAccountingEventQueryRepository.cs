@@ -39,5 +39,15 @@ namespace VALNEVIK.ARLive.QueryRepository.Repositories
                 .ToArray();
             return this.GetGeneralAccountingEventByEventIds(executionContext, ids).Values.ToList();
         }
+
+        public IEnumerable<ISAPIGeneralAccountingEvent> GetAdjustmentEventByBusinessEventDate(IExecutionContext executionContext, DateTime date)
+        {
+            return this.GetBulkAdjustmentEventByBusinessEventDate(executionContext, date);
+        }
+
+        public IEnumerable<ISAPIGeneralAccountingEvent> GetProfitAndLossJournalTransactionByDate(IExecutionContext executionContext, DateTime date)
+        {
+            return this.GetBulkProfitAndLossJournalTransactionByDate(executionContext, date);
+        }
     }
 }

@@ -33,6 +33,10 @@ namespace VALNEVIK.Huxley.API.Entities
         int? TaxCodeId { get; set; }
 
         string Memo { get; set; }
+
+        int? PayrollCategoryId { get; set; }
+
+        decimal? Hours { get; set; }
     }
 
     public interface IGeneralAccountingEvent
@@ -54,5 +58,12 @@ namespace VALNEVIK.Huxley.API.Entities
         int? ReversalBusinessEventId { get; set; }
 
         IList<IBusinessEventLine> Lines { get; }
+    }
+
+    public enum ChangeType
+    {
+        Added,
+        Modified,
+        Deleted
     }
 }

@@ -3,7 +3,8 @@ namespace VALNEVIK.Huxley.API.Enums
     /// <summary>The BusinessEvent.Type column.</summary>
     public enum BusinessEventType
     {
-        General = 1
+        General = 1,
+        EmployeePayment = 8,
     }
 
     public enum ActionType
@@ -16,5 +17,67 @@ namespace VALNEVIK.Huxley.API.Enums
     {
         HuxleyAdjustment = 1,
         HuxleyMonthEnd = 2
+    }
+
+    public enum PayFrequency
+    {
+        Weekly,
+        Fortnightly,
+        Monthly
+    }
+
+    public enum PaymentMethodEmployee
+    {
+        Cash,
+        Cheque,
+        Electronic
+    }
+
+    public enum PayrollCategoryType
+    {
+        Wages,
+        Superannuation,
+        Deduction,
+        Tax
+    }
+
+    /// <summary>How a wages category pays: an amount per pay out of the annual salary, or hours at an hourly rate.</summary>
+    public enum PayBasis
+    {
+        Salary,
+        Hourly
+    }
+
+    /// <summary>Whether payroll is ready for pay runs (Equalize), or what is missing.</summary>
+    public enum PayrollSetupStatus
+    {
+        Equalize,
+        NotSetUp,
+        TaxTablesNotLoaded
+    }
+
+    public enum StpPhaseStatus
+    {
+        Phase1,
+        Phase2
+    }
+
+    /// <summary>The company properties the code reads and writes; each description is the property's name.</summary>
+    public enum KnownCompanyProperty
+    {
+        [System.ComponentModel.Description("CompanyTaxStatusAtStartOfPayYear")]
+        CompanyTaxStatusAtStartOfPayYear,
+        [System.ComponentModel.Description("SuperannuationUsesATORate")]
+        SuperannuationUsesATORate,
+        [System.ComponentModel.Description("UseATOMinimumWage")]
+        UseATOMinimumWage,
+        [System.ComponentModel.Description("IsSuperContributionsCapEnabled")]
+        IsSuperContributionsCapEnabled,
+        [System.ComponentModel.Description("MigratingSuperannuationGuarantee2022")]
+        MigratingSuperannuationGuarantee2022,
+        [System.ComponentModel.Description("PayFreq")]
+        PayFrequency,
+        [System.ComponentModel.Description("MultipleEmployees")]
+        MultipleEmployees,
     }
 }

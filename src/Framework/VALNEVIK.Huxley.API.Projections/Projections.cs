@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using VALNEVIK.Huxley.API.Entities;
+using VALNEVIK.Huxley.API.Enums;
 
 namespace VALNEVIK.Huxley.API.Projections
 {
@@ -92,6 +94,10 @@ namespace VALNEVIK.Huxley.API.Projections
     public interface ICompanyPreferencesProjection
     {
         int Id { get; }
+
+        bool UseTimesheets { get; }
+
+        DayOfWeek UseTimesheetsWeekStarts { get; }
     }
 
     public interface IUserPreferencesProjection
@@ -159,6 +165,11 @@ namespace VALNEVIK.Huxley.API.Projections
     public interface ITaxTableProjection
     {
         int Id { get; }
+
+        string Name { get; }
+
+        /// <summary>The weekly withholding formula y = A * x - B, by weekly earnings band (ATO Schedule 1).</summary>
+        List<TaxTableCoefficient> Coefficients { get; }
     }
 
     public interface IPayrollCategoryProjection
@@ -166,6 +177,24 @@ namespace VALNEVIK.Huxley.API.Projections
         int Id { get; }
 
         string Name { get; }
+
+        PayrollCategoryType Type { get; }
+
+        /// <summary>Wages: the salary or hourly basis.</summary>
+        PayBasis PayBasis { get; }
+
+        /// <summary>Hourly wages: the multiple of the employee's hourly rate. Deduction: the amount per pay.</summary>
+        decimal Rate { get; }
+
+        /// <summary>Wages: whether they are ordinary-time earnings, on which the superannuation guarantee is calculated.</summary>
+        bool IsOrdinaryTimeEarnings { get; }
+
+        /// <summary>Superannuation: the percentage of the ordinary-time earnings.</summary>
+        decimal? CalculationBasis { get; set; }
+
+        int? ExpenseAccountId { get; }
+
+        int? PayableAccountId { get; }
     }
 
     public interface IEmployeePayrollCategoryRegistersProjection
@@ -179,6 +208,10 @@ namespace VALNEVIK.Huxley.API.Projections
         DateTime DateOccurred { get; }
 
         decimal Amount { get; }
+
+        decimal Hours { get; }
+
+        int PayrollYear { get; }
     }
 
     public interface ICustomListValueProjection
@@ -199,6 +232,9 @@ namespace VALNEVIK.Huxley.API.Projections
     public interface IPayRunDocumentProjection
     {
         int Id { get; }
+
+        /// <summary>The parked pay run document, as JSON.</summary>
+        string Content { get; }
     }
 
     public interface IEmployeePayrollDetailsEntitlementAccrualProjection
@@ -240,6 +276,16 @@ namespace VALNEVIK.Huxley.API.Projections
         int DefaultFederalWagesPayrollCategoryId { get; }
 
         int DefaultFederalHoursPayrollCategoryId { get; }
+
+        /// <summary>The payroll year (the year in which it ends, on 30 June) that pay runs are recorded in.</summary>
+        int CurrentYear { get; }
+
+        int DefaultGrossWagesPayrollCategoryId { get; }
+
+        int? PayRunActiveOldStack { get; }
+
+        /// <summary>The bank account employees are paid from.</summary>
+        int DefaultPayFromAccountId { get; }
     }
 
     public class BFCreationRuleProjection
@@ -247,5 +293,113 @@ namespace VALNEVIK.Huxley.API.Projections
         public int BusinessEventId { get; set; }
 
         public int RuleId { get; set; }
+    }
+
+    public class TaxTableCoefficient
+    {
+        /// <summary>The upper end of the band (weekly earnings x less than this); null for the top band.</summary>
+        public decimal? WeeklyEarningsLessThan { get; set; }
+
+        public decimal A { get; set; }
+
+        public decimal B { get; set; }
+    }
+
+    public interface IEmployeePayrollDetailProjection
+    {
+        int Id { get; }
+
+        /// <summary>The employee's card.</summary>
+        int EmployeeId { get; }
+
+        decimal AnnualSalary { get; }
+
+        decimal HourlyRate { get; }
+
+        PayFrequency PayFrequency { get; }
+
+        decimal HoursInPayPeriod { get; }
+
+        int TaxTableId { get; }
+
+        PaymentMethodEmployee PaymentMethod { get; }
+
+        DateTime? DateOfBirth { get; }
+
+        DateTime StartDate { get; }
+
+        DateTime? TerminationDate { get; }
+
+        /// <summary>The payroll categories the employee is paid with.</summary>
+        IList<int> PayrollCategoryIds { get; }
+    }
+
+    public interface ICompanyPropertyProjection
+    {
+        int Id { get; }
+
+        string Name { get; }
+
+        string Value { get; }
+    }
+
+    public interface ILicenceProjection
+    {
+        Guid? DataFileGuid { get; set; }
+    }
+
+    public interface IAccountIdentifierSequenceNumberAllocationProjection
+    {
+        int AccountId { get; set; }
+
+        /// <summary>The ID numbers already used by the account's transactions.</summary>
+        IList<string> AllocatedNumbers { get; set; }
+    }
+
+    public interface ITimesheetEntryProjection
+    {
+        int Id { get; }
+
+        int EmployeeId { get; }
+
+        int PayrollCategoryId { get; }
+
+        DateTime Date { get; }
+
+        decimal Hours { get; }
+    }
+
+    public interface IActivitySlipProjection
+    {
+        int Id { get; }
+
+        int EmployeeId { get; }
+
+        int PayrollCategoryId { get; }
+
+        DateTime Date { get; }
+
+        decimal Hours { get; }
+    }
+
+    /// <summary>The hours of an employee's timesheets and activity slips in a pay period, by payroll category.</summary>
+    public interface IPayrollTimesheetSummaryProjection
+    {
+        int EmployeeId { get; set; }
+
+        int PayrollCategoryId { get; set; }
+
+        decimal Hours { get; set; }
+    }
+
+    public interface IPayRunSummaryProjection
+    {
+        PaymentMethodEmployee PaymentMethod { get; set; }
+
+        int TotalCount { get; set; }
+
+        decimal TotalAmount { get; set; }
+
+        int? AccountId { get; set; }
     }
 }

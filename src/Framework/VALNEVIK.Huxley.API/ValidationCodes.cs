@@ -14,5 +14,8 @@ namespace VALNEVIK.Huxley.API
         AmountMustNotBeNegative,
         JobNotFound,
         DateInClosedFinancialYear,
+        PayRunHasNoEmployees,
+        PayPeriodEndBeforeStart,
+        EmployeeNotInPayroll,
     }
 }

@@ -38,6 +38,12 @@ namespace VALNEVIK.Huxley.BusinessLayer.Entities
         public Guid LifecycleUid { get; set; }
 
         public IList<IBusinessEventLine> Lines { get; } = new List<IBusinessEventLine>();
+
+        public int? AccountId { get; set; }
+
+        public decimal? CachedAmount { get; set; }
+
+        public byte? EmployeePaymentMethod { get; set; }
     }
 
     public class BusinessEventLine : IBusinessEventLine
@@ -55,6 +61,10 @@ namespace VALNEVIK.Huxley.BusinessLayer.Entities
         public int? TaxCodeId { get; set; }
 
         public string Memo { get; set; }
+
+        public int? PayrollCategoryId { get; set; }
+
+        public decimal? Hours { get; set; }
     }
 
     public class GeneralAccountingEvent : BusinessEvent, ISAPIGeneralAccountingEvent
@@ -62,6 +72,15 @@ namespace VALNEVIK.Huxley.BusinessLayer.Entities
         public GeneralAccountingEvent()
         {
             this.Type = (byte)VALNEVIK.Huxley.API.Enums.BusinessEventType.General;
+        }
+    }
+
+    /// <summary>An employee's pay: its lines are the pay's journal (wages, tax, deductions, superannuation, net pay).</summary>
+    public class EmployeePaymentEvent : BusinessEvent, ISAPIEmployeePaymentEvent
+    {
+        public EmployeePaymentEvent()
+        {
+            this.Type = (byte)VALNEVIK.Huxley.API.Enums.BusinessEventType.EmployeePayment;
         }
     }
 }

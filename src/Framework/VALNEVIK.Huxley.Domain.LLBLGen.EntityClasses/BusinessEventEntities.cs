@@ -35,6 +35,14 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
 
         [System.Text.Json.Serialization.JsonIgnore]
         public List<BusinessEventLineEntity> BusinessEventLines { get; set; } = new List<BusinessEventLineEntity>();
+
+        /// <summary>The bank account a payment is made from.</summary>
+        public int? AccountId { get; set; }
+
+        /// <summary>The amount paid.</summary>
+        public decimal? CachedAmount { get; set; }
+
+        public byte? EmployeePaymentMethod { get; set; }
     }
 
     public class BusinessEventLineEntity : EntityBase2
@@ -56,5 +64,9 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public int? TaxCodeId { get; set; }
 
         public string Memo { get; set; }
+
+        public int? PayrollCategoryId { get; set; }
+
+        public decimal? Hours { get; set; }
     }
 }

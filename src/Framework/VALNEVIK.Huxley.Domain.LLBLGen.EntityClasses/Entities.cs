@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using SD.LLBLGen.Pro.ORMSupportClasses;
 using VALNEVIK.Huxley.API.ARLive.Projections;
 using VALNEVIK.Huxley.API.Entities;
@@ -115,6 +116,10 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
 
         [System.Text.Json.Serialization.JsonIgnore]
         public int Id => this.RecordId;
+
+        public bool UseTimesheets { get; set; }
+
+        public DayOfWeek UseTimesheetsWeekStarts { get; set; }
     }
 
     public class UserPreferencesEntity : EntityBase2, IUserPreferencesProjection
@@ -269,6 +274,14 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public int DefaultFederalWagesPayrollCategoryId { get; set; }
 
         public int DefaultFederalHoursPayrollCategoryId { get; set; }
+
+        public int CurrentYear { get; set; }
+
+        public int DefaultGrossWagesPayrollCategoryId { get; set; }
+
+        public int? PayRunActiveOldStack { get; set; }
+
+        public int DefaultPayFromAccountId { get; set; }
     }
 
     public class TaxTableEntity : EntityBase2, ITaxTableProjection
@@ -277,6 +290,10 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
 
         [System.Text.Json.Serialization.JsonIgnore]
         public int Id => this.RecordId;
+
+        public string Name { get; set; }
+
+        public List<TaxTableCoefficient> Coefficients { get; set; } = new List<TaxTableCoefficient>();
     }
 
     public class PayrollCategoryEntity : EntityBase2, IPayrollCategoryProjection
@@ -287,6 +304,20 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public int Id => this.RecordId;
 
         public string Name { get; set; }
+
+        public PayrollCategoryType Type { get; set; }
+
+        public PayBasis PayBasis { get; set; }
+
+        public decimal Rate { get; set; }
+
+        public bool IsOrdinaryTimeEarnings { get; set; }
+
+        public decimal? CalculationBasis { get; set; }
+
+        public int? ExpenseAccountId { get; set; }
+
+        public int? PayableAccountId { get; set; }
     }
 
     public class EmployeePayrollCategoryRegisterEntity : EntityBase2, IEmployeePayrollCategoryRegistersProjection
@@ -303,6 +334,12 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public DateTime DateOccurred { get; set; }
 
         public decimal Amount { get; set; }
+
+        public int? BusinessEventId { get; set; }
+
+        public decimal Hours { get; set; }
+
+        public int PayrollYear { get; set; }
     }
 
     public class CustomListValueEntity : EntityBase2, ICustomListValueProjection
@@ -335,6 +372,8 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
 
         [System.Text.Json.Serialization.JsonIgnore]
         public int Id => this.RecordId;
+
+        public string Content { get; set; }
     }
 
     public class EmployeePayrollDetailsEntitlementAccrualEntity : EntityBase2, IEmployeePayrollDetailsEntitlementAccrualProjection
@@ -353,5 +392,106 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
 
         [System.Text.Json.Serialization.JsonIgnore]
         public int Id => this.RecordId;
+    }
+
+    public class EmployeePayrollDetailEntity : EntityBase2, IEmployeePayrollDetailProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public int EmployeeId { get; set; }
+
+        public decimal AnnualSalary { get; set; }
+
+        public decimal HourlyRate { get; set; }
+
+        public PayFrequency PayFrequency { get; set; }
+
+        public decimal HoursInPayPeriod { get; set; }
+
+        public int TaxTableId { get; set; }
+
+        public PaymentMethodEmployee PaymentMethod { get; set; }
+
+        public DateTime? DateOfBirth { get; set; }
+
+        public DateTime StartDate { get; set; }
+
+        public DateTime? TerminationDate { get; set; }
+
+        /// <summary>Filled from the EmployeePayrollDetailLine rows when the details are read.</summary>
+        [System.Text.Json.Serialization.JsonIgnore]
+        public IList<int> PayrollCategoryIds { get; set; } = new List<int>();
+    }
+
+    public class EmployeePayrollDetailLineEntity : EntityBase2
+    {
+        public int RecordId { get; set; }
+
+        public int EmployeePayrollDetailId { get; set; }
+
+        public int PayrollCategoryId { get; set; }
+    }
+
+    public class CompanyPropertyEntity : EntityBase2, ICompanyPropertyProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public string Name { get; set; }
+
+        public string Value { get; set; }
+    }
+
+    public class TimesheetEntryEntity : EntityBase2, ITimesheetEntryProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public int EmployeeId { get; set; }
+
+        public int PayrollCategoryId { get; set; }
+
+        public DateTime Date { get; set; }
+
+        public decimal Hours { get; set; }
+    }
+
+    public class ActivitySlipEntity : EntityBase2, IActivitySlipProjection
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public int EmployeeId { get; set; }
+
+        public int PayrollCategoryId { get; set; }
+
+        public DateTime Date { get; set; }
+
+        public decimal Hours { get; set; }
+    }
+
+    /// <summary>An employee's pay recorded for Single Touch Payroll, to be reported to the ATO.</summary>
+    public class EmployeePayEventEntity : EntityBase2
+    {
+        public int RecordId { get; set; }
+
+        public int BusinessEventId { get; set; }
+
+        public Guid PayrunId { get; set; }
+
+        public string EventType { get; set; }
+
+        public DateTime CreationDate { get; set; }
+
+        public bool IsAdjustment { get; set; }
     }
 }

@@ -5,4 +5,18 @@ namespace VALNEVIK.Huxley.Services.API.Events
     public interface ISAPIGeneralAccountingEvent : IGeneralAccountingEvent
     {
     }
+
+    public interface ISAPIEmployeePaymentEvent : IGeneralAccountingEvent
+    {
+        /// <summary>The employee's card.</summary>
+        int? CardId { get; set; }
+
+        /// <summary>The bank account the pay is made from.</summary>
+        int? AccountId { get; set; }
+
+        /// <summary>The net pay.</summary>
+        decimal? CachedAmount { get; set; }
+
+        byte? EmployeePaymentMethod { get; set; }
+    }
 }

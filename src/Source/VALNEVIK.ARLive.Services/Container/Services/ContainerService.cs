@@ -271,8 +271,8 @@ namespace VALNEVIK.ARLive.Services
         /// <param name="entity">The persisted entity of the processed container</param>
         /// <param name="executionContext">The execution context</param>
         /// <returns>The container result</returns>
-        protected abstract TResult MapBusinessEntityToResult(TContainer container,
-            IScopedDictionary entity, IExecutionContext executionContext);
+        protected virtual TResult MapBusinessEntityToResult(TContainer container,
+            IScopedDictionary entity, IExecutionContext executionContext) => default;
 
         protected virtual bool DisplayWarningsToUser(IEnumerable<Huxley.API.Core.Validation.IValidationResult> results)
         {

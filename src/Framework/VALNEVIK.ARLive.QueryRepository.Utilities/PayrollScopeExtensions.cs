@@ -1,0 +1,116 @@
+using System.Collections.Generic;
+using System.Linq;
+using VALNEVIK.Huxley.API.DTO;
+using VALNEVIK.Huxley.API.Enums;
+using VALNEVIK.Huxley.API.Projections;
+using VALNEVIK.Huxley.Utilities.API;
+
+namespace VALNEVIK.ARLive.QueryRepository.Utilities
+{
+    /// <summary>
+    /// The payroll values of an operation tree's scope. The container services store the same data under different
+    /// keys; each getter reads the first of its keys that a scope holds.
+    /// </summary>
+    public static class PayrollScopeExtensions
+    {
+        /// <summary>The employee payroll details by their id. The keys of the services that also keep them by employee under EmployeePayrollDetails come first.</summary>
+        public static IDictionary<int, IEmployeePayrollDetailProjection> GetEmployeePayrollDetails(this IScopedDictionary scope)
+        {
+            return Get<IDictionary<int, IEmployeePayrollDetailProjection>>(scope, ScopedValues.PayrollYearEmployeePayrollDetails,
+                ScopedValues.EmployeePayrollDetailsForPayRun, ScopedValues.EmployeePayrollDetails);
+        }
+
+        public static IDictionary<int, IEmployeePayrollDetailProjection> GetEmployeePayrollDetailsByEmployeeId(this IScopedDictionary scope)
+        {
+            return Get<IDictionary<int, IEmployeePayrollDetailProjection>>(scope, ScopedValues.EmployeePayrollDetailsByEmployeeId,
+                ScopedValues.EmployeePayrollDetailByEmployeeId, ScopedValues.EmployeePayrollDetailsDictionary, ScopedValues.EmployeePayrollDetailsAsDictionaryOfEmployeeId);
+        }
+
+        public static IPayrollSettingsProjection GetPayrollSettings(this IScopedDictionary scope)
+        {
+            return Get<IPayrollSettingsProjection>(scope, ScopedValues.PayrollSettings, ScopedValues.PayrollSettingsProjection);
+        }
+
+        public static IDictionary<int, ITaxTableProjection> GetTaxTables(this IScopedDictionary scope)
+        {
+            return Get<IDictionary<int, ITaxTableProjection>>(scope, ScopedValues.TaxTables, ScopedValues.TaxTableProjection);
+        }
+
+        public static IDictionary<int, IPayrollCategoryProjection> GetPayrollCategories(this IScopedDictionary scope)
+        {
+            return Get<IDictionary<int, IPayrollCategoryProjection>>(scope, ScopedValues.PayrollCategories, ScopedValues.PayrollCategoryProjection);
+        }
+
+        public static IList<IEmployeePayrollCategoryRegistersProjection> GetEmployeePayrollCategoryRegisters(this IScopedDictionary scope)
+        {
+            return Get<IList<IEmployeePayrollCategoryRegistersProjection>>(scope, ScopedValues.EmployeePayrollCategoryRegisters,
+                ScopedValues.EmployeePayrollCategoryRegistersProjection);
+        }
+
+        public static IUserPreferencesProjection GetCurrentUserPreferences(this IScopedDictionary scope)
+        {
+            return Get<IUserPreferencesProjection>(scope, ScopedValues.UserPreferences, ScopedValues.UserPreferencesProjection);
+        }
+
+        public static IDictionary<int, IEmployeePayrollDetailsEntitlementAccrualProjection> GetEmployeePayrollDetailsEntitlementAccrual(this IScopedDictionary scope)
+        {
+            return Get<IDictionary<int, IEmployeePayrollDetailsEntitlementAccrualProjection>>(scope, ScopedValues.EmployeePayrollDetailsEntitlementAccrual,
+                ScopedValues.EmployeePayrollDetailsEntitlementAccrualProjection);
+        }
+
+        public static IDictionary<int, ILinkedPayrollCategoryMapProjection> GetLinkedIPayrollCategoryMap(this IScopedDictionary scope)
+        {
+            return Get<IDictionary<int, ILinkedPayrollCategoryMapProjection>>(scope, ScopedValues.LinkedPayrollCategoryMap, ScopedValues.LinkedPayrollCategoryMapProjection);
+        }
+
+        public static ICompanyPreferencesProjection GetCompanyPreferences(this IScopedDictionary scope)
+        {
+            return Get<ICompanyPreferencesProjection>(scope, ScopedValues.CompanyPreferencesProjection);
+        }
+
+        public static StpPhaseStatus? GetStpPhaseStatus(this IScopedDictionary scope)
+        {
+            return Get<StpPhaseStatus?>(scope, ScopedValues.StpPhaseStatus);
+        }
+
+        public static ILicenceProjection GetLicence(this IScopedDictionary scope)
+        {
+            return Get<ILicenceProjection>(scope, ScopedValues.Licence);
+        }
+
+        public static bool GetIsSuperContributionsCapEnabled(this IScopedDictionary scope)
+        {
+            return Get<bool>(scope, ScopedValues.IsSuperContributionsCapEnabled);
+        }
+
+        /// <summary>Whether the 2022 superannuation guarantee migration has been done (Start and Enhanced calculate name the flag differently).</summary>
+        public static bool GetIsMigratingSuperGuarantee2022(this IScopedDictionary scope)
+        {
+            return Get<bool>(scope, ScopedValues.IsMigratingSuperGuarantee2022, ScopedValues.MigratingSuperannuationGuarantee2022);
+        }
+
+        public static IPayRun GetPayRun(this IScopedDictionary scope)
+        {
+            return Get<IPayRun>(scope, ScopedValues.PayRun);
+        }
+
+        /// <summary>The same details keyed by the employee's card.</summary>
+        public static IDictionary<int, IEmployeePayrollDetailProjection> ToDictionaryAsEmployeeId(this IDictionary<int, IEmployeePayrollDetailProjection> details)
+        {
+            return details.Values.ToDictionary(d => d.EmployeeId);
+        }
+
+        private static T Get<T>(IScopedDictionary scope, params ScopedValues[] keys)
+        {
+            foreach (var key in keys)
+            {
+                if (scope.GetScopedValue<ScopedValues, object>(key, false) != null)
+                {
+                    return scope.GetScopedValue<ScopedValues, T>(key);
+                }
+            }
+
+            return default(T);
+        }
+    }
+}
