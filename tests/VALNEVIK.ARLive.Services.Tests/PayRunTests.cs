@@ -106,5 +106,114 @@ namespace VALNEVIK.ARLive.Services.Tests
             Assert.Equal(pays.Select(p => p.RecordId), context.Connection.Table<EmployeePayEventEntity>().Select(e => e.BusinessEventId));
             Assert.Equal("Weekly", context.Connection.Table<CompanyPropertyEntity>().Single(p => p.Name == "PayFreq").Value);
         }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void StartPayRun_InTheNextPayrollYearMigratesTheSuperannuationGuaranteeRate(bool enhancedCalculate)
+        {
+            var context = RecordJournalTests.NewContext();
+            context.Connection.Table<PayrollCategoryEntity>().Single(c => c.RecordId == 4).CalculationBasis = 10m;
+            var container = StartContainer(new DateTime(2027, 7, 9), PayFrequency.Weekly, enhancedCalculate ? Tom : (int?)null);
+
+            var result = enhancedCalculate
+                ? new EnhancedPayrunCalculateContainerService().ProcessContainer(container, context, false)
+                : new StartPayRunContainerService().ProcessContainer(container, context, false);
+
+            Assert.True(result.MigratingSuperannuationGuaranteeInPayrun);
+            Assert.Equal(enhancedCalculate ? new[] { 2 } : new[] { 1, 2 }, result.ReferenceDataContainer.EmployeePayrollDetails.Keys);
+            Assert.Equal(10.5m, result.ReferenceDataContainer.PayrollCategories[4].CalculationBasis);
+            Assert.Equal(new DateTime(2027, 7, 3), result.PayRun.PayPeriodStart);
+            Assert.Equal("True", context.Connection.Table<CompanyPropertyEntity>().Single(p => p.Name == "MigratingSuperannuationGuarantee2022").Value);
+        }
+
+        [Theory]
+        [InlineData(PayFrequency.Monthly, null)]
+        [InlineData(PayFrequency.Weekly, 99)]
+        public void StartPayRun_ReportsAPayRunWithNoEmployees(PayFrequency payFrequency, int? employeeId)
+        {
+            var result = new StartPayRunContainerService().ValidateContainer(StartContainer(PaymentDate, payFrequency, employeeId), RecordJournalTests.NewContext());
+
+            Assert.Equal(ValidationCodes.PayRunHasNoEmployees, Assert.Single(result.ValidationResults).Code);
+        }
+
+        [Fact]
+        public void PayRunTemplate_EditingHoursOrAmountRecalculatesTheOtherLines()
+        {
+            var context = RecordJournalTests.NewContext();
+            var service = new PayRunTemplateContainerService();
+            var container = Templates(context, null);
+            var tom = Of(service.ProcessContainer(container, context, false).EmployeePaymentTemplates, Tom);
+            var overtime = (IEmployeePaymentTemplateHourlyLine)tom.Lines.Single(l => l.PayrollCategoryId == Overtime);
+            Assert.Equal((1140m, 952m), (tom.GrossPay, tom.NetPay));
+
+            overtime.Hours = 2;
+            service.CalculateHours(container, tom, overtime);
+            Assert.Equal((90m, 1230m, 1013m), (overtime.Amount, tom.GrossPay, tom.NetPay));
+
+            var payg = tom.Lines.Single(l => l.PayrollCategoryId == Payg);
+            payg.Amount = 300;
+            service.CalculateAmount(container, tom, payg);
+            Assert.Equal((300m, 930m), (payg.Amount, tom.NetPay));
+
+            service.RecalculateHours(container, tom, overtime);
+            Assert.Equal((0m, 188m, 952m), (overtime.Hours, payg.Amount, tom.NetPay));
+        }
+
+        [Fact]
+        public void PayRunDocument_IsParkedReloadedAndDiscarded()
+        {
+            var context = RecordJournalTests.NewContext();
+            var templates = Templates(context, null);
+            var document = ARLiveDynamicType<IPayRunContainer>.NewInstance();
+            document.PayRunParameters = StartContainer(PaymentDate, PayFrequency.Weekly).PayRunParameters;
+            document.PayRun = templates.PayRun;
+            document.ReferenceDataContainer = templates.ReferenceDataContainer;
+            document.EmployeePaymentTemplates = new PayRunTemplateContainerService().ProcessContainer(templates, context, false).EmployeePaymentTemplates.ToList();
+            var service = new PayRunDocumentContainerService();
+
+            service.ProcessContainer(document, context, false);
+            service.ProcessContainer(document, context, false);
+
+            Assert.NotNull(new InitiatePayRunContainerService().GetPayRunStatus(context).SavedPayRunDocumentId);
+            var loaded = service.LoadPayRunDocument(context);
+            Assert.Equal(PaymentDate, loaded.PayRun.PaymentDate);
+            var tom = Of(loaded.EmployeePaymentTemplates, Tom);
+            Assert.Equal(952m, tom.NetPay);
+            Assert.Equal(30m, ((IEmployeePaymentTemplateHourlyLine)tom.Lines.First()).Rate);
+            Assert.Equal(PaymentDate, new InitiatePayRunContainerService().ProcessContainer(StartContainer(PaymentDate, PayFrequency.Weekly), context, false)
+                .SavedPayRunDocumentParameters.PaymentDate);
+
+            service.DeletePayRunDocument(context);
+            Assert.Null(new InitiatePayRunContainerService().GetPayRunStatus(context).SavedPayRunDocumentId);
+        }
+
+        [Fact]
+        public void PreviewJournals_ShowsThePaysJournalWithoutRecordingIt()
+        {
+            var context = RecordJournalTests.NewContext();
+            var templates = Templates(context, null);
+            var container = ARLiveDynamicType<IPayEmployeeTemplateContainer>.NewInstance();
+            container.PayRun = templates.PayRun;
+            container.EmployeePaymentTemplate = Of(new PayRunTemplateContainerService().ProcessContainer(templates, context, false).EmployeePaymentTemplates, Tom);
+            var tree = new Tree<IBusinessOperation>(new RootBusinessOperation()).InitializeDefaultOperationTree(context).InitializeDefaultPayrollOperationTree(context);
+
+            var journal = new ExecutePayRunContainerService().PreviewJournals(container, tree, false);
+
+            Assert.Equal(new[] { (14, 1140m, false), (19, 136.8m, false), (17, 136.8m, true), (16, 188m, true), (2, 952m, true) },
+                journal.JournalLines.Select(l => (l.AccountId, l.Amount.Value, l.IsCredit)));
+            Assert.Empty(context.Connection.Table<BusinessEventEntity>());
+        }
+
+        [Fact]
+        public void AddPayrollCategories_AddsOnlyTheCategoriesTheEmployeeIsNotPaidWith()
+        {
+            var context = RecordJournalTests.NewContext();
+
+            new ExecutePayRunContainerService().AddPayrollCategories(context, 2, new[] { 3, 6, 6 });
+
+            Assert.Equal(new[] { 2, 3, 4, 5, 6 }, context.Connection.Table<EmployeePayrollDetailLineEntity>()
+                .Where(l => l.EmployeePayrollDetailId == 2).Select(l => l.PayrollCategoryId).OrderBy(c => c));
+        }
     }
 }

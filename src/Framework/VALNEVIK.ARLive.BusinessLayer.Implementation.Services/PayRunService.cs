@@ -14,13 +14,8 @@ using VALNEVIK.Huxley.Utilities.Core;
 
 namespace VALNEVIK.ARLive.BusinessLayer.Implementation.Services
 {
-    /// <summary>Opens pay runs: the pay period, the pay frequency and the employees to pay, and their timesheets.</summary>
     public class PayRunService
     {
-        public const string PayrollTimesheetKey = "PayrollTimesheet";
-        public const string PayrollActivitySlipKey = "PayrollActivitySlip";
-        public const string PayrollTimesheetEntryDataKey = "PayrollTimesheetEntryData";
-
         /// <summary>Payroll is ready (Equalize) when it has its settings and tax tables.</summary>
         public PayrollSetupStatus CheckPayrollLoaded(Tree<IBusinessOperation> tree)
         {
@@ -29,12 +24,11 @@ namespace VALNEVIK.ARLive.BusinessLayer.Implementation.Services
                 return PayrollSetupStatus.NotSetUp;
             }
 
-            var taxTables = tree.GetTaxTables();
-            return taxTables == null || taxTables.Count == 0 ? PayrollSetupStatus.TaxTablesNotLoaded : PayrollSetupStatus.Equalize;
+            return tree.GetTaxTables()?.Count > 0 ? PayrollSetupStatus.Equalize : PayrollSetupStatus.TaxTablesNotLoaded;
         }
 
         /// <summary>
-        /// Completes the parameters: the filter and pay frequency of the last pay run when they are not given, the pay
+        /// Completes the parameters: the last pay run's filter and pay frequency when they are not given, the pay
         /// period that ends on the payment date, and the employees to pay.
         /// </summary>
         public IPayRunParameters InitializePayRunParameters(Tree<IBusinessOperation> tree, IPayRunParameters parameters)
@@ -71,7 +65,7 @@ namespace VALNEVIK.ARLive.BusinessLayer.Implementation.Services
             payRun.PaymentDate = parameters.PaymentDate;
             payRun.PayPeriodStart = parameters.PayPeriodStart;
             payRun.PayPeriodEnd = parameters.PayPeriodEnd;
-            payRun.PayFrequency = parameters.PayFrequency.GetValueOrDefault();
+            payRun.PayFrequency = parameters.PayFrequency.Value;
 
             var root = tree.AddChild(new RootPayRunOperation());
             root.AddChild(new PayRunOperation(payRun));
@@ -87,12 +81,9 @@ namespace VALNEVIK.ARLive.BusinessLayer.Implementation.Services
         /// <summary>Sums the hours of the pay period's timesheets and activity slips of the employees to pay, by employee and payroll category.</summary>
         public Tree<IBusinessOperation> LoadTimesheets(Tree<IBusinessOperation> tree, IPayRunParameters parameters)
         {
-            var employeeIds = parameters.EmployeeIds != null && parameters.EmployeeIds.Count > 0
-                ? parameters.EmployeeIds
-                : GetEmployeesToPay(tree, parameters).Select(d => d.EmployeeId).ToList();
-            var timesheets = tree.GetScopedValue<string, List<ITimesheetEntryProjection>>(PayrollTimesheetKey, false) ?? new List<ITimesheetEntryProjection>();
-            var activitySlips = tree.GetScopedValue<string, IList<IActivitySlipProjection>>(PayrollActivitySlipKey, false) ?? new List<IActivitySlipProjection>();
-
+            var employeeIds = GetEmployeesToPay(tree, parameters).Select(d => d.EmployeeId).ToList();
+            var timesheets = tree.GetScopedValue<string, List<ITimesheetEntryProjection>>("PayrollTimesheet", false) ?? new List<ITimesheetEntryProjection>();
+            var activitySlips = tree.GetScopedValue<string, IList<IActivitySlipProjection>>("PayrollActivitySlip", false) ?? new List<IActivitySlipProjection>();
             var summaries = timesheets.Select(t => new { t.EmployeeId, t.PayrollCategoryId, t.Hours })
                 .Concat(activitySlips.Select(a => new { a.EmployeeId, a.PayrollCategoryId, a.Hours }))
                 .Where(h => employeeIds.Contains(h.EmployeeId))
@@ -106,26 +97,19 @@ namespace VALNEVIK.ARLive.BusinessLayer.Implementation.Services
                     return summary;
                 })
                 .ToList();
-            tree.SetScopedValue(PayrollTimesheetEntryDataKey, summaries);
+            tree.SetScopedValue("PayrollTimesheetEntryData", summaries);
             return tree;
         }
 
-        /// <summary>The employee of the filter; for a zero pay run sent automatically, all employees; else those of the pay frequency.</summary>
+        /// <summary>The filter's employee; for a zero pay run sent automatically, all employees; else those of the pay frequency.</summary>
         public static IList<IEmployeePayrollDetailProjection> GetEmployeesToPay(IScopedDictionary scope, IPayRunParameters parameters)
         {
             var employeePayrollDetails = scope.GetEmployeePayrollDetails()?.Values ?? new List<IEmployeePayrollDetailProjection>();
-            if (parameters.Filter?.EmployeeId != null)
-            {
-                return employeePayrollDetails.Where(d => d.EmployeeId == parameters.Filter.EmployeeId.Value).ToList();
-            }
-
-            if (parameters.Filter != null && parameters.Filter.IsAutoSendingZeroPayRun)
-            {
-                return employeePayrollDetails.ToList();
-            }
-
+            var filter = parameters.Filter;
             var payFrequency = GetPayFrequency(scope, parameters);
-            return employeePayrollDetails.Where(d => d.PayFrequency == payFrequency).ToList();
+            return employeePayrollDetails
+                .Where(d => filter?.EmployeeId != null ? d.EmployeeId == filter.EmployeeId : filter?.IsAutoSendingZeroPayRun == true || d.PayFrequency == payFrequency)
+                .ToList();
         }
 
         private static PayFrequency GetPayFrequency(IScopedDictionary scope, IPayRunParameters parameters)
@@ -134,7 +118,7 @@ namespace VALNEVIK.ARLive.BusinessLayer.Implementation.Services
                 ?? (Enum.TryParse<PayFrequency>(GetLastUsed(scope, KnownCompanyProperty.PayFrequency), out var lastUsed) ? lastUsed : PayFrequency.Weekly);
         }
 
-        /// <summary>The value of the company property in which the last pay run's choice is kept.</summary>
+        /// <summary>The value of the company property that keeps the last pay run's choice.</summary>
         private static string GetLastUsed(IScopedDictionary scope, KnownCompanyProperty property)
         {
             var properties = scope.GetScopedValue<ScopedValues, IDictionary<int, ICompanyPropertyProjection>>(ScopedValues.CompanyProperties, false);

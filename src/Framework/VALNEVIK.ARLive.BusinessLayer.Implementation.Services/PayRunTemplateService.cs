@@ -15,9 +15,8 @@ using VALNEVIK.Huxley.Utilities.Core;
 namespace VALNEVIK.ARLive.BusinessLayer.Implementation.Services
 {
     /// <summary>
-    /// Calculates employees' pays, line by payroll category: salary per pay, or hours (the timesheets', else the
-    /// standard hours) at the hourly rate times the category's rate; the superannuation guarantee as a percentage of
-    /// the ordinary-time earnings; deductions per pay; PAYG withheld by the employee's tax table; the net pay.
+    /// Calculates employees' pays by payroll category: salary per pay, or hours (timesheet or standard) at the hourly
+    /// rate times the category's rate; superannuation on ordinary-time earnings; deductions; PAYG by the tax table.
     /// </summary>
     public class PayRunTemplateService
     {
@@ -55,7 +54,7 @@ namespace VALNEVIK.ARLive.BusinessLayer.Implementation.Services
             return tree;
         }
 
-        /// <summary>Keeps the edited amount and recalculates the other lines.</summary>
+        /// <summary>Keeps the edited amount and calculates the other lines.</summary>
         public IEmployeePaymentTemplate CalculateAmount(Tree<IBusinessOperation> tree, IPayRun payRun, IEmployeePaymentTemplate template, IEmployeePaymentTemplateFinancialLine editedLine)
         {
             return Calculate(tree, template, editedLine);
@@ -67,7 +66,7 @@ namespace VALNEVIK.ARLive.BusinessLayer.Implementation.Services
             return Calculate(tree, template, null);
         }
 
-        /// <summary>Drops the edit of the line's amount: all lines are calculated again.</summary>
+        /// <summary>Drops the edit of the line's amount: all lines are calculated.</summary>
         public IEmployeePaymentTemplate RecalculateAmount(Tree<IBusinessOperation> tree, IPayRun payRun, IEmployeePaymentTemplate template,
             List<IPayrollTimesheetSummaryProjection> unprocessedTimesheets, IEmployeePaymentTemplateFinancialLine editedLine)
         {
@@ -87,7 +86,7 @@ namespace VALNEVIK.ARLive.BusinessLayer.Implementation.Services
             return Calculate(tree, template, null);
         }
 
-        /// <summary>The employee's timesheet hours of the category if the employee has timesheets, else the hours in a pay period for the default hourly category.</summary>
+        /// <summary>The employee's timesheet hours of the category if there are timesheets, else the standard hours of the default hourly category.</summary>
         private static decimal GetStandardHours(Tree<IBusinessOperation> tree, IEmployeePayrollDetailProjection detail, int payrollCategoryId,
             List<IPayrollTimesheetSummaryProjection> unprocessedTimesheets)
         {

@@ -7,13 +7,10 @@ using VALNEVIK.Huxley.Utilities.API;
 
 namespace VALNEVIK.ARLive.QueryRepository.Utilities
 {
-    /// <summary>
-    /// The payroll values of an operation tree's scope. The container services store the same data under different
-    /// keys; each getter reads the first of its keys that a scope holds.
-    /// </summary>
+    /// <summary>The payroll values of a scope: services store the same data under different keys; a getter reads the first key held.</summary>
     public static class PayrollScopeExtensions
     {
-        /// <summary>The employee payroll details by their id. The keys of the services that also keep them by employee under EmployeePayrollDetails come first.</summary>
+        /// <summary>By detail id: the keys of the services that keep the details by employee under EmployeePayrollDetails come first.</summary>
         public static IDictionary<int, IEmployeePayrollDetailProjection> GetEmployeePayrollDetails(this IScopedDictionary scope)
         {
             return Get<IDictionary<int, IEmployeePayrollDetailProjection>>(scope, ScopedValues.PayrollYearEmployeePayrollDetails,
@@ -83,7 +80,7 @@ namespace VALNEVIK.ARLive.QueryRepository.Utilities
             return Get<bool>(scope, ScopedValues.IsSuperContributionsCapEnabled);
         }
 
-        /// <summary>Whether the 2022 superannuation guarantee migration has been done (Start and Enhanced calculate name the flag differently).</summary>
+        /// <summary>Whether the 2022 superannuation guarantee migration has been done.</summary>
         public static bool GetIsMigratingSuperGuarantee2022(this IScopedDictionary scope)
         {
             return Get<bool>(scope, ScopedValues.IsMigratingSuperGuarantee2022, ScopedValues.MigratingSuperannuationGuarantee2022);
@@ -94,7 +91,6 @@ namespace VALNEVIK.ARLive.QueryRepository.Utilities
             return Get<IPayRun>(scope, ScopedValues.PayRun);
         }
 
-        /// <summary>The same details keyed by the employee's card.</summary>
         public static IDictionary<int, IEmployeePayrollDetailProjection> ToDictionaryAsEmployeeId(this IDictionary<int, IEmployeePayrollDetailProjection> details)
         {
             return details.Values.ToDictionary(d => d.EmployeeId);

@@ -62,22 +62,16 @@ namespace VALNEVIK.Huxley.API.Enums
         Phase2
     }
 
-    /// <summary>The company properties the code reads and writes; each description is the property's name.</summary>
+    /// <summary>The company properties the code reads and writes, named by their description, else their name.</summary>
     public enum KnownCompanyProperty
     {
-        [System.ComponentModel.Description("CompanyTaxStatusAtStartOfPayYear")]
         CompanyTaxStatusAtStartOfPayYear,
-        [System.ComponentModel.Description("SuperannuationUsesATORate")]
         SuperannuationUsesATORate,
-        [System.ComponentModel.Description("UseATOMinimumWage")]
         UseATOMinimumWage,
-        [System.ComponentModel.Description("IsSuperContributionsCapEnabled")]
         IsSuperContributionsCapEnabled,
-        [System.ComponentModel.Description("MigratingSuperannuationGuarantee2022")]
         MigratingSuperannuationGuarantee2022,
         [System.ComponentModel.Description("PayFreq")]
         PayFrequency,
-        [System.ComponentModel.Description("MultipleEmployees")]
         MultipleEmployees,
     }
 }
