@@ -8,7 +8,6 @@ namespace VALNEVIK.ARLive.BusinessLayer.Implementation.Services
 {
     public class EmployeePayrollDetailsService
     {
-        /// <summary>Adds lines that pay the employee with the payroll categories.</summary>
         public Tree<IBusinessOperation> AddPayrollCategories(Tree<IBusinessOperation> tree, int employeePayrollDetailId, int[] payrollCategoryIds)
         {
             foreach (var payrollCategoryId in payrollCategoryIds.Distinct())

@@ -16,7 +16,6 @@ namespace VALNEVIK.ARLive.BusinessLayer.Implementation.Services
     {
         private static readonly JsonSerializerOptions Options = new JsonSerializerOptions { Converters = { new DynamicTypeJsonConverter() } };
 
-        /// <summary>Saves the document in place of the one parked before.</summary>
         public Tree<IBusinessOperation> InsertItem(Tree<IBusinessOperation> tree, IPayRunDocument payRunDocument)
         {
             tree = this.DeletePayRunDocument(tree);
@@ -35,7 +34,6 @@ namespace VALNEVIK.ARLive.BusinessLayer.Implementation.Services
             return tree;
         }
 
-        /// <summary>Adds the parked document, if there is one, as a PayRunDocumentOperation.</summary>
         public Tree<IBusinessOperation> LoadPayRunDocument(Tree<IBusinessOperation> tree)
         {
             var saved = GetSaved(tree);

@@ -5,7 +5,6 @@ using VALNEVIK.Huxley.Utilities.Core;
 
 namespace VALNEVIK.ARLive.BusinessOperationProcessor.Visitor
 {
-    /// <summary>Collects what the selector takes from each operation of the given type.</summary>
     public class FindBusinessOperationVisitor<TOperation, TResult> : ApplyVisitor<IBusinessOperation>
     {
         private readonly Func<TOperation, TResult> selector;

@@ -8,7 +8,6 @@ using VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses;
 
 namespace VALNEVIK.ARLive.BusinessOperations.BusinessOperations.SuperannuationCategory
 {
-    /// <summary>Saves a superannuation category's new calculation basis.</summary>
     public class SuperannuationCategoryCalculationBasisUpdateBusinessOperation : IMapsToDatabaseOperations
     {
         public SuperannuationCategoryCalculationBasisUpdateBusinessOperation(int payrollCategoryId, decimal calculationBasis)

@@ -8,7 +8,6 @@ using VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses;
 
 namespace VALNEVIK.ARLive.BusinessOperations
 {
-    /// <summary>Sets a company property, adding it when the company file does not have it.</summary>
     public class CompanyPropertyUpdateBusinessOperation : IMapsToDatabaseOperations
     {
         public CompanyPropertyUpdateBusinessOperation(string name, string value)

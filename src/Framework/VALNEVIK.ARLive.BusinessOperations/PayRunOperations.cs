@@ -6,7 +6,6 @@ using VALNEVIK.Huxley.API.Projections;
 
 namespace VALNEVIK.ARLive.BusinessOperations
 {
-    /// <summary>The node under which PayRunService puts a new pay run, its parameters and the employees it pays.</summary>
     public class RootPayRunOperation : IBusinessOperation
     {
     }

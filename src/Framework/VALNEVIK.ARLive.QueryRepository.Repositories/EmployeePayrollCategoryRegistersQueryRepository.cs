@@ -17,7 +17,6 @@ namespace VALNEVIK.ARLive.QueryRepository.Repositories
                 .ToList();
         }
 
-        /// <summary>The employee's registers of the payroll year, up to the date.</summary>
         public IList<IEmployeePayrollCategoryRegistersProjection> GetByEmployeePayRollDetailId(IExecutionContext executionContext, int employeePayrollDetailId, int payrollYear, DateTime date)
         {
             var employeeId = executionContext.Connection.Table<EmployeePayrollDetailEntity>().FirstOrDefault(d => d.RecordId == employeePayrollDetailId)?.EmployeeId;

@@ -8,7 +8,6 @@ using VALNEVIK.Huxley.Utilities;
 
 namespace VALNEVIK.ARLive.QueryRepository.Repositories
 {
-    /// <summary>The payroll details of employees, with the payroll categories they are paid with, by detail id.</summary>
     public class EmployeePayrollDetailQueryRepository
     {
         /// <summary>The employees who have started by the date and were not terminated before its payroll year.</summary>
@@ -17,7 +16,6 @@ namespace VALNEVIK.ARLive.QueryRepository.Repositories
             return this.Get(executionContext, d => d.StartDate <= date && (d.TerminationDate == null || d.TerminationDate.Value.GetPayrollYear() >= date.GetPayrollYear()));
         }
 
-        /// <summary>The employees of the payroll year.</summary>
         public IDictionary<int, IEmployeePayrollDetailProjection> GetAll(IExecutionContext executionContext, int payrollYear)
         {
             return this.Get(executionContext, d => d.StartDate.GetPayrollYear() <= payrollYear && (d.TerminationDate == null || d.TerminationDate.Value.GetPayrollYear() >= payrollYear));

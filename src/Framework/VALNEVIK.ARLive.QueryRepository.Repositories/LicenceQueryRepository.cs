@@ -6,7 +6,6 @@ namespace VALNEVIK.ARLive.QueryRepository.Repositories
 {
     public class LicenceQueryRepository
     {
-        /// <summary>The licence the company file is opened with.</summary>
         public ILicenceProjection GetLicence(IExecutionContext executionContext)
         {
             var licence = ARLiveDynamicType<ILicenceProjection>.NewInstance();

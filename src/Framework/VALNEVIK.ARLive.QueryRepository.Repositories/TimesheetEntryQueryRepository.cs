@@ -9,7 +9,6 @@ namespace VALNEVIK.ARLive.QueryRepository.Repositories
 {
     public class TimesheetEntryQueryRepository
     {
-        /// <summary>The timesheet entries dated in the pay period.</summary>
         public List<ITimesheetEntryProjection> GetPayrollTimesheets(IExecutionContext executionContext, DateTime start, DateTime end, DayOfWeek weekStarts)
         {
             return executionContext.Connection.Table<TimesheetEntryEntity>()

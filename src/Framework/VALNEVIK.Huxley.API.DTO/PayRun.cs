@@ -17,7 +17,6 @@ namespace VALNEVIK.Huxley.API.DTO
         PayFrequency PayFrequency { get; set; }
     }
 
-    /// <summary>Which employees a pay run pays: one employee, or all employees of the pay frequency.</summary>
     public interface IPayRunFilter
     {
         int? EmployeeId { get; set; }
@@ -89,7 +88,6 @@ namespace VALNEVIK.Huxley.API.DTO
 
     public interface IPayRunStatus
     {
-        /// <summary>The parked pay run document, if there is one.</summary>
         int? SavedPayRunDocumentId { get; set; }
     }
 }

@@ -41,7 +41,6 @@ namespace VALNEVIK.Huxley.API.Enums
         Tax
     }
 
-    /// <summary>How a wages category pays: an amount per pay out of the annual salary, or hours at an hourly rate.</summary>
     public enum PayBasis
     {
         Salary,

@@ -6,7 +6,6 @@ namespace VALNEVIK.Huxley.API.Extensions
 {
     public static class EnumExtensions
     {
-        /// <summary>The value's Description attribute, or its name when it has none.</summary>
         public static string GetEnumDescription(this Enum value)
         {
             var field = value.GetType().GetField(value.ToString());

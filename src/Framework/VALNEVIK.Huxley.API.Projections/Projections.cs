@@ -186,7 +186,6 @@ namespace VALNEVIK.Huxley.API.Projections
         /// <summary>Hourly wages: the multiple of the employee's hourly rate. Deduction: the amount per pay.</summary>
         decimal Rate { get; }
 
-        /// <summary>Wages: whether they are ordinary-time earnings, on which the superannuation guarantee is calculated.</summary>
         bool IsOrdinaryTimeEarnings { get; }
 
         /// <summary>Superannuation: the percentage of the ordinary-time earnings.</summary>
@@ -233,7 +232,6 @@ namespace VALNEVIK.Huxley.API.Projections
     {
         int Id { get; }
 
-        /// <summary>The parked pay run document, as JSON.</summary>
         string Content { get; }
     }
 
@@ -382,7 +380,6 @@ namespace VALNEVIK.Huxley.API.Projections
         decimal Hours { get; }
     }
 
-    /// <summary>The hours of an employee's timesheets and activity slips in a pay period, by payroll category.</summary>
     public interface IPayrollTimesheetSummaryProjection
     {
         int EmployeeId { get; set; }

@@ -39,7 +39,6 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         /// <summary>The bank account a payment is made from.</summary>
         public int? AccountId { get; set; }
 
-        /// <summary>The amount paid.</summary>
         public decimal? CachedAmount { get; set; }
 
         public byte? EmployeePaymentMethod { get; set; }

@@ -479,7 +479,6 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public decimal Hours { get; set; }
     }
 
-    /// <summary>An employee's pay recorded for Single Touch Payroll, to be reported to the ATO.</summary>
     public class EmployeePayEventEntity : EntityBase2
     {
         public int RecordId { get; set; }

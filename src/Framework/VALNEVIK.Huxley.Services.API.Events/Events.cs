@@ -14,7 +14,6 @@ namespace VALNEVIK.Huxley.Services.API.Events
         /// <summary>The bank account the pay is made from.</summary>
         int? AccountId { get; set; }
 
-        /// <summary>The net pay.</summary>
         decimal? CachedAmount { get; set; }
 
         byte? EmployeePaymentMethod { get; set; }

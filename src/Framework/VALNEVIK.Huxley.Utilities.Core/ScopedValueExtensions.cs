@@ -33,7 +33,6 @@ namespace VALNEVIK.Huxley.Utilities.Core
             return scope.GetScopedValue<TKey, object>(key, false) != null;
         }
 
-        /// <summary>Applies the visitor to the tree and returns what the selector takes from it.</summary>
         public static TResult Apply<T, TVisitor, TResult>(this Tree<T> tree, TVisitor visitor, Func<TVisitor, TResult> selector)
             where TVisitor : ApplyVisitor<T>
         {
