@@ -15,7 +15,7 @@ namespace VALNEVIK.ARLive.Services.Tests
     public class CompanySetupTests
     {
         // Sample company file: 2 cheque account (with its CHQ sequence), 8 retained earnings, 10 income header, 11 sales,
-        // 13 rent, 16 and 17 partners' capital; the year 2027 runs from 1 July 2026.
+        // 13 rent, 20 and 21 partners' capital; the year 2027 runs from 1 July 2026.
         private const int ChequeAccount = 2;
         private const int RetainedEarnings = 8;
         private const int Sales = 11;
@@ -135,7 +135,7 @@ namespace VALNEVIK.ARLive.Services.Tests
             var context = RecordJournalTests.NewContext();
             var save = new ProfitSplitSaveContainerService();
 
-            var saved = (ProfitSplitContainerService.ProfitSplitContainerServiceResult)save.ProcessContainer(new ProfitSplitContainer { ProfitSplit = Split((16, 60m), (17, 40m)) }, context, false);
+            var saved = (ProfitSplitContainerService.ProfitSplitContainerServiceResult)save.ProcessContainer(new ProfitSplitContainer { ProfitSplit = Split((20, 60m), (21, 40m)) }, context, false);
             var edit = save.GetProfitSplit(context).ProfitSplit;
             edit.ProfitSplitAllocations.Remove(edit.ProfitSplitAllocations.Last());
             ((ProfitSplitAllocationEntity)edit.ProfitSplitAllocations.Single()).Percentage = 100m;
@@ -143,14 +143,14 @@ namespace VALNEVIK.ARLive.Services.Tests
 
             Assert.Equal(2, saved.ProfitSplit.ProfitSplitAllocations.Count);
             var all = save.GetAllProfitSplits(context).ProfitSplitList.Single();
-            Assert.Equal((saved.ProfitSplitId, 16, 100m), (all.Id, all.ProfitSplitAllocations.Single().AccountId, all.ProfitSplitAllocations.Single().Percentage));
+            Assert.Equal((saved.ProfitSplitId, 20, 100m), (all.Id, all.ProfitSplitAllocations.Single().AccountId, all.ProfitSplitAllocations.Single().Percentage));
             Assert.Empty(new ProfitSplitDeleteContainerService().Delete(context, saved.ProfitSplitId, false));
             Assert.Empty(context.Connection.Table<ProfitSplitEntity>());
             Assert.Empty(context.Connection.Table<ProfitSplitAllocationEntity>());
         }
 
         [Theory]
-        [InlineData(16, 90, ValidationCodes.ProfitSplitAllocationsMustTotalOneHundred)]
+        [InlineData(20, 90, ValidationCodes.ProfitSplitAllocationsMustTotalOneHundred)]
         [InlineData(Rent, 100, ValidationCodes.ProfitSplitAccountMustBeEquity)]
         public void ProfitSplit_RefusesASplitThatDoesNotShareTheWholeProfitAmongEquityAccounts(int accountId, int percentage, ValidationCodes expected)
         {
@@ -181,12 +181,12 @@ namespace VALNEVIK.ARLive.Services.Tests
         public void StartNewFinancialYear_SharesTheProfitByTheSplitOfTheYear()
         {
             var context = ContextWithProfit();
-            new ProfitSplitSaveContainerService().ProcessContainer(new ProfitSplitContainer { ProfitSplit = Split((16, 33.33m), (17, 66.67m)) }, context, false);
+            new ProfitSplitSaveContainerService().ProcessContainer(new ProfitSplitContainer { ProfitSplit = Split((20, 33.33m), (21, 66.67m)) }, context, false);
 
             new StartNewFinancialYearContainerService().ProcessContainer(NewYear(6), context, false);
 
-            var equity = context.Connection.Table<BusinessEventLineEntity>().Where(l => l.AccountId == 16 || l.AccountId == 17).Select(l => (l.AccountId, l.Amount, l.IsCredit));
-            Assert.Equal(new[] { (16, 199.98m, true), (17, 400.02m, true) }, equity);
+            var equity = context.Connection.Table<BusinessEventLineEntity>().Where(l => l.AccountId == 20 || l.AccountId == 21).Select(l => (l.AccountId, l.Amount, l.IsCredit));
+            Assert.Equal(new[] { (20, 199.98m, true), (21, 400.02m, true) }, equity);
         }
 
         [Fact]

@@ -254,7 +254,7 @@ namespace VALNEVIK.ARLive.Services.Tests
         }
 
         [Theory]
-        [InlineData(DayOfWeek.Monday, true)]
+        [InlineData(DayOfWeek.Wednesday, true)]
         [InlineData(null, false)]
         public void Preferences_AreSavedAndTheSaveEventEmittedOnlyWhenValid(DayOfWeek? weekStarts, bool saved)
         {
@@ -267,7 +267,8 @@ namespace VALNEVIK.ARLive.Services.Tests
             var result = new PreferencesContainerService().ProcessContainer(container, context, false);
 
             Assert.Equal(saved, !result.ValidationResults.Any());
-            Assert.Equal(saved, context.Connection.Table<CompanyPreferencesEntity>().Single().UseTimesheets);
+            // The sample file's timesheet weeks start on Monday.
+            Assert.Equal(saved ? DayOfWeek.Wednesday : DayOfWeek.Monday, context.Connection.Table<CompanyPreferencesEntity>().Single().UseTimesheetsWeekStarts);
             var events = ((RecordingEventEmitter)context.EventEmitter).Events.Select(e => e.EventType);
             Assert.Equal(saved ? new[] { EventTypeConstants.CompanyPreferencesEventType } : new string[0], events);
         }

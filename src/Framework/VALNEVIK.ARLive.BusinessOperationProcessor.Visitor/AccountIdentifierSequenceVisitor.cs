@@ -8,7 +8,7 @@ namespace VALNEVIK.ARLive.BusinessOperationProcessor.Visitor
     {
         protected override ScopedValues[] Keys
         {
-            get { return new[] { ScopedValues.AccountIdentifierSequenceNumbersProjections }; }
+            get { return new[] { ScopedValues.AccountIdentifierSequenceNumbersProjections, ScopedValues.AccountSequenceNumbers }; }
         }
 
         protected override int? SequenceOf(BusinessEvent businessEvent)

@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SD.LLBLGen.Pro.ORMSupportClasses;
+using VALNEVIK.ARLive.API;
 using VALNEVIK.ARLive.BusinessOperations.Operations;
 using VALNEVIK.ARLive.DatabaseOperations.LLBLGen;
+using VALNEVIK.ARLive.QueryRepository.Utilities;
 using VALNEVIK.Huxley.API.Operations;
 using VALNEVIK.Huxley.BusinessLayer.Entities;
 using VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses;
@@ -27,6 +29,12 @@ namespace VALNEVIK.ARLive.BusinessOperationProcessor
             if (node.Item is BusinessOperations.SupplierAbnUpdateBusinessOperation abnUpdate)
             {
                 return new[] { MapSupplierAbnUpdate(node, abnUpdate) };
+            }
+
+            if (node.Item is IMapsToDatabaseOperations named)
+            {
+                return named.MapToDatabaseOperations(node.GetScopedValue<ScopedValues, IExecutionContext>(ScopedValues.ExecutionContext))
+                    .Select(o => new Tree<IDatabaseCommandOperation>(o)).ToList();
             }
 
             if (!(node.Item is IAggregateOperation operation))
@@ -65,7 +73,9 @@ namespace VALNEVIK.ARLive.BusinessOperationProcessor
                 IsPreviousFinancialYear = businessEvent.IsPreviousFinancialYear,
                 Uid = businessEvent.Uid != Guid.Empty ? businessEvent.Uid : original?.Uid ?? Guid.NewGuid(),
                 LifecycleUid = businessEvent.LifecycleUid != Guid.Empty ? businessEvent.LifecycleUid : original?.LifecycleUid ?? Guid.NewGuid(),
-                AccountId = businessEvent.AccountId
+                AccountId = businessEvent.AccountId,
+                CachedAmount = businessEvent.CachedAmount,
+                EmployeePaymentMethod = businessEvent.EmployeePaymentMethod
             };
             var tree = new Tree<IDatabaseCommandOperation>(new SaveEntityOperation<BusinessEventEntity>(entity));
             var savedLineIds = original?.Lines.Select(l => l.Id).ToList() ?? new List<int>();
@@ -84,7 +94,9 @@ namespace VALNEVIK.ARLive.BusinessOperationProcessor
                     TaxCodeId = line.TaxCodeId,
                     Memo = line.Memo,
                     ItemId = (line as Huxley.API.Entities.Lines.IItemLine)?.ItemId,
-                    Quantity = (line as Huxley.API.Entities.Lines.IItemLine)?.Quantity ?? 0
+                    Quantity = (line as Huxley.API.Entities.Lines.IItemLine)?.Quantity ?? 0,
+                    PayrollCategoryId = line.PayrollCategoryId,
+                    Hours = line.Hours
                 }));
             }
 

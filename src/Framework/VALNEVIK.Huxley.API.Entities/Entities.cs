@@ -34,6 +34,10 @@ namespace VALNEVIK.Huxley.API.Entities
         int? TaxCodeId { get; set; }
 
         string Memo { get; set; }
+
+        int? PayrollCategoryId { get; set; }
+
+        decimal? Hours { get; set; }
     }
 
     public interface IGeneralAccountingEvent
@@ -291,5 +295,12 @@ namespace VALNEVIK.Huxley.API.Entities
     {
         FinishedGoods = 1,
         Assembly = 2,
+    }
+
+    public enum ChangeType
+    {
+        Added,
+        Modified,
+        Deleted
     }
 }

@@ -7,6 +7,7 @@ namespace VALNEVIK.Huxley.API.Enums
         CashReceipt = 5,
         CashPayment = 6,
         PurchaseBill = 8,
+        EmployeePayment = 9,
     }
 
     public enum ActionType
@@ -42,5 +43,60 @@ namespace VALNEVIK.Huxley.API.Enums
         Statement = 4,
         PurchaseOrder = 5,
         RemittanceAdvice = 6,
+    }
+
+    public enum PayFrequency
+    {
+        Weekly,
+        Fortnightly,
+        Monthly
+    }
+
+    public enum PaymentMethodEmployee
+    {
+        Cash,
+        Cheque,
+        Electronic
+    }
+
+    public enum PayrollCategoryType
+    {
+        Wages,
+        Superannuation,
+        Deduction,
+        Tax
+    }
+
+    public enum PayBasis
+    {
+        Salary,
+        Hourly
+    }
+
+    /// <summary>Whether payroll is ready for pay runs (Equalize), or what is missing.</summary>
+    public enum PayrollSetupStatus
+    {
+        Equalize,
+        NotSetUp,
+        TaxTablesNotLoaded
+    }
+
+    public enum StpPhaseStatus
+    {
+        Phase1,
+        Phase2
+    }
+
+    /// <summary>The company properties the code reads and writes, named by their description, else their name.</summary>
+    public enum KnownCompanyProperty
+    {
+        CompanyTaxStatusAtStartOfPayYear,
+        SuperannuationUsesATORate,
+        UseATOMinimumWage,
+        IsSuperContributionsCapEnabled,
+        MigratingSuperannuationGuarantee2022,
+        [System.ComponentModel.Description("PayFreq")]
+        PayFrequency,
+        MultipleEmployees,
     }
 }

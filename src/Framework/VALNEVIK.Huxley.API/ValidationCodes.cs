@@ -35,5 +35,8 @@ namespace VALNEVIK.Huxley.API
         ProfitSplitAccountMustBeEquity,
         InvalidLastMonthOfFinancialYear,
         NoFinancialYearToRollback,
+        PayRunHasNoEmployees,
+        PayPeriodEndBeforeStart,
+        EmployeeNotInPayroll,
     }
 }

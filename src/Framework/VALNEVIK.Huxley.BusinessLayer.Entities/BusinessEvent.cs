@@ -41,6 +41,10 @@ namespace VALNEVIK.Huxley.BusinessLayer.Entities
 
         /// <summary>The bank account that a cash receipt is deposited into or a cash payment is paid from.</summary>
         public int? AccountId { get; set; }
+
+        public decimal? CachedAmount { get; set; }
+
+        public byte? EmployeePaymentMethod { get; set; }
     }
 
     public class BusinessEventLine : IBusinessEventLine
@@ -58,6 +62,10 @@ namespace VALNEVIK.Huxley.BusinessLayer.Entities
         public int? TaxCodeId { get; set; }
 
         public string Memo { get; set; }
+
+        public int? PayrollCategoryId { get; set; }
+
+        public decimal? Hours { get; set; }
     }
 
     public class GeneralAccountingEvent : BusinessEvent, ISAPIGeneralAccountingEvent
@@ -116,5 +124,14 @@ namespace VALNEVIK.Huxley.BusinessLayer.Entities
         public int? ItemId { get; set; }
 
         public decimal Quantity { get; set; }
+    }
+
+    /// <summary>An employee's pay: its lines are the pay's journal (wages, tax, deductions, superannuation, net pay).</summary>
+    public class EmployeePaymentEvent : BusinessEvent, ISAPIEmployeePaymentEvent
+    {
+        public EmployeePaymentEvent()
+        {
+            this.Type = (byte)VALNEVIK.Huxley.API.Enums.BusinessEventType.EmployeePayment;
+        }
     }
 }

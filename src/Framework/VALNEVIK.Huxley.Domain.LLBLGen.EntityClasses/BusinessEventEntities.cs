@@ -36,7 +36,12 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         [System.Text.Json.Serialization.JsonIgnore]
         public List<BusinessEventLineEntity> BusinessEventLines { get; set; } = new List<BusinessEventLineEntity>();
 
+        /// <summary>The bank account a payment is made from or a receipt is deposited into.</summary>
         public int? AccountId { get; set; }
+
+        public decimal? CachedAmount { get; set; }
+
+        public byte? EmployeePaymentMethod { get; set; }
     }
 
     public class BusinessEventLineEntity : EntityBase2
@@ -62,5 +67,9 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public int? ItemId { get; set; }
 
         public decimal Quantity { get; set; }
+
+        public int? PayrollCategoryId { get; set; }
+
+        public decimal? Hours { get; set; }
     }
 }

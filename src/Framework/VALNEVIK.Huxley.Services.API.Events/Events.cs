@@ -21,4 +21,17 @@ namespace VALNEVIK.Huxley.Services.API.Events
     public interface ISAPIPurchaseEvent : IPurchaseEvent
     {
     }
+
+    public interface ISAPIEmployeePaymentEvent : IGeneralAccountingEvent
+    {
+        /// <summary>The employee's card.</summary>
+        int? CardId { get; set; }
+
+        /// <summary>The bank account the pay is made from.</summary>
+        int? AccountId { get; set; }
+
+        decimal? CachedAmount { get; set; }
+
+        byte? EmployeePaymentMethod { get; set; }
+    }
 }

@@ -98,7 +98,7 @@ namespace VALNEVIK.ARLive.Services
 
             if (generalAccountingEventList.Count <= 0)
             {
-                throw new HuxleyValidationException(new ValidationResult()
+                throw new HuxleyValidationException(new StartPayRunContainerService.ValidationResult()
                 { BusinessObject = eventIds, Code = ValidationCodes.CannotFindSelectedId, Severity = Severity.Error });
             }
 
