@@ -40,6 +40,7 @@ namespace VALNEVIK.CloudServices.Stubs
             this.handlers.Add(this.Merchant);
             this.handlers.Add(this.PaymentIdentification);
             this.handlers.Add(this.EmailQueue);
+            this.handlers.Add(this.Stp);
             this.thread = new Thread(this.Serve) { IsBackground = true };
             this.thread.Start();
         }
@@ -55,6 +56,8 @@ namespace VALNEVIK.CloudServices.Stubs
         public PaymentIdentificationHandler PaymentIdentification { get; } = new PaymentIdentificationHandler();
 
         public OnlineEmailQueueHandler EmailQueue { get; } = new OnlineEmailQueueHandler();
+
+        public StpGatewayHandler Stp { get; } = new StpGatewayHandler();
 
         public void Dispose()
         {

@@ -19,6 +19,9 @@ namespace VALNEVIK.ARLive.API
 
         /// <summary>The data file's id in the cloud: unless the host sets it, the licence's data file id when the file is a cloud file.</summary>
         Guid? CloudDataFileGuid { get; }
+
+        /// <summary>The version of the hosting application.</summary>
+        Version ApplicationVersion { get; }
     }
 
     public class Licence
@@ -50,6 +53,23 @@ namespace VALNEVIK.ARLive.API
         public string OnlineEmailQueueCredentails { get; set; }
 
         public string FeatureFlagServiceUrl { get; set; }
+
+        /// <summary>The Single Touch Payroll gateway: where pay events are sent.</summary>
+        public string PayEventUrl { get; set; }
+
+        public int HttpRequestTimeoutSeconds { get; set; } = 30;
+
+        /// <summary>The gateway's businesses, ending in "/businesses/": pay run status and business details under it.</summary>
+        public string StpPayEventStatusUrl { get; set; }
+
+        public string StpReadinessCheckUrl { get; set; }
+
+        public string StpDataValidationUrl { get; set; }
+
+        /// <summary>Where pending pay events are uploaded.</summary>
+        public string PayEventUploaderUrl { get; set; }
+
+        public int PayEventUploaderTimeoutSeconds { get; set; } = 30;
     }
 
     public class ExecutionContext : IExecutionContext
@@ -71,6 +91,8 @@ namespace VALNEVIK.ARLive.API
             get { return this.cloudDataFileGuid ?? (this.IsCloudCompanyFile ? this.Licence?.DataFileGuid : null); }
             set { this.cloudDataFileGuid = value; }
         }
+
+        public Version ApplicationVersion { get; set; } = new Version(2026, 11, 1, 4);
     }
 
     public class ProductProfile

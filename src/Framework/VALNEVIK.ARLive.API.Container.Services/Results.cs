@@ -509,6 +509,12 @@ namespace VALNEVIK.ARLive.API.Container.Services
         PayFrequency PaymentFrequency { get; set; }
 
         bool MultipleEmployees { get; set; }
+
+        int? UserId { get; set; }
+
+        string Username { get; set; }
+
+        string AuthToken { get; set; }
     }
 
     public interface IExecutePayRunContainerResult : IContainerResult
@@ -525,5 +531,131 @@ namespace VALNEVIK.ARLive.API.Container.Services
         IPayRun PayRun { get; set; }
 
         IEmployeePaymentTemplate EmployeePaymentTemplate { get; set; }
+    }
+
+    public interface ISendPayEventContainer : IObjectContainer
+    {
+        DateTime PaymentDate { get; set; }
+
+        Guid PayrunId { get; set; }
+
+        int? UserId { get; set; }
+
+        string Username { get; set; }
+
+        string AuthToken { get; set; }
+    }
+
+    public interface ISendPayEventContainerResult : IContainerResult
+    {
+        IEnumerable<IPayRunSummaryProjection> PayRunSummary { get; set; }
+    }
+
+    public interface ISendPayEventContainerService : IContainerService<ISendPayEventContainer, ISendPayEventContainerResult>
+    {
+        IEmployeePaymentStatus GetStpPayRunStatus(ARLive.API.IExecutionContext executionContext, string authToken, int paymentEventId);
+
+        IStpBusinessDetails GetStpBusinessDetails(ARLive.API.IExecutionContext executionContext, string authToken);
+    }
+
+    public interface ISingleTouchPayrollContainer : IObjectContainer
+    {
+        string AuthToken { get; set; }
+
+        bool? IsTransitioningToPhase2 { get; set; }
+
+        ISingleTouchPayrollReadinessCheckFilter SingleTouchPayrollReadinessCheckFilter { get; set; }
+    }
+
+    /// <summary>The payroll categories and employees that a readiness check looks at besides those in use; none: all employees.</summary>
+    public interface ISingleTouchPayrollReadinessCheckFilter
+    {
+        IEnumerable<int> PayrollCategoryIds { get; set; }
+
+        IEnumerable<int> EmployeeIds { get; set; }
+    }
+
+    public interface ISingleTouchPayrollContainerResult : IContainerResult
+    {
+    }
+
+    public interface ISingleTouchPayrollReadinessCheckContainerResult : IContainerResult
+    {
+    }
+
+    /// <summary>Single Touch Payroll services; the upload and the readiness check have different results.</summary>
+    public interface ISingleTouchPayrollContainerService
+    {
+    }
+
+    public interface ISingleTouchPayrollDataValidationResponse : IContainerResult
+    {
+        IPayrunValidationErrorGroup BusinessErrors { get; set; }
+
+        IPayrunValidationErrorGroup PayrunErrors { get; set; }
+
+        IEnumerable<IPayrunValidationErrorGroup> EmployeeErrors { get; set; }
+    }
+
+    public interface ISingleTouchPayrollValidationContainerService : IContainerService<IExecutePayRunContainer, ISingleTouchPayrollDataValidationResponse>
+    {
+    }
+
+    public interface IPayRunValidationContainer : IObjectContainer
+    {
+        object Entity { get; set; }
+
+        bool ValidateAggregate { get; set; }
+
+        IEnumerable<string> PropertyNames { get; set; }
+
+        /// <summary>The data the validators read; when it is given, nothing is read from the company file.</summary>
+        IPayRunValidationReferenceData ReferenceData { get; set; }
+    }
+
+    public interface IPayRunValidationReferenceData
+    {
+        IDictionary<int, ICategoryProjection> Categories { get; set; }
+
+        IDictionary<int, ICardProjection> Cards { get; set; }
+
+        IDictionary<int, IAccountProjection> Accounts { get; set; }
+
+        ICompanyPreferencesProjection CompanyPreferences { get; set; }
+
+        IPayrollSettingsProjection PayrollSettings { get; set; }
+
+        IDictionary<int, IPayrollCategoryProjection> PayrollCategories { get; set; }
+
+        IDictionary<int, IEmployeePayrollDetailProjection> EmployeePayrollDetails { get; set; }
+
+        IList<IEmployeePayrollCategoryRegistersProjection> EmployeePayrollCategoryRegisters { get; set; }
+
+        IDictionary<int, IJobProjection> Jobs { get; set; }
+
+        IPayRun PayRun { get; set; }
+
+        IDictionary<int, ICustomListValueProjection> CustomListValues { get; set; }
+
+        IDictionary<int, IEmploymentClassificationProjection> EmploymentClassifications { get; set; }
+
+        StpPhaseStatus? StpPhaseStatus { get; set; }
+
+        ILicenceProjection Licence { get; set; }
+    }
+
+    public interface IPayRunValidationRulesContainer
+    {
+        Type ValidationRulesForType { get; set; }
+    }
+
+    public interface IPayRunValidationContainerResult : IContainerResult
+    {
+    }
+
+    public interface IPayRunValidationContainerService : IContainerService<IPayRunValidationContainer, IPayRunValidationContainerResult>
+    {
+        IEnumerable<BusinessLayer.Validation.Core.Validators.IBusinessRuleDescriptor> GetValidationRules(ARLive.API.IExecutionContext executionContext,
+            IPayRunValidationRulesContainer container);
     }
 }

@@ -23,7 +23,7 @@ namespace VALNEVIK.ARLive.BusinessLayer.Validation.Validators
             }
 
             var categories = context.GetPayrollCategories();
-            var jobs = context.GetScopedValue<ScopedValues, IDictionary<int, IJobProjection>>(ScopedValues.JobById, false);
+            var jobs = Find<IDictionary<int, IJobProjection>>(context, ScopedValues.JobById, ScopedValues.JobValidationProjections);
             foreach (var line in aggregate.Lines)
             {
                 if (!categories.ContainsKey(line.PayrollCategoryId))

@@ -6,7 +6,7 @@ using VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses;
 
 namespace VALNEVIK.ARLive.QueryRepository.Repositories
 {
-    public class CompanyPropertyQueryRepository
+    public class CompanyPropertyQueryRepository : QueryRepository.API.Repositories.ICompanyPropertyQueryRepository
     {
         public IDictionary<int, ICompanyPropertyProjection> GetCompanyPropertyByName(IExecutionContext executionContext, params string[] names)
         {

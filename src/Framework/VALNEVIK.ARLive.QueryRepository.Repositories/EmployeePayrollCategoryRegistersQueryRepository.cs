@@ -7,7 +7,7 @@ using VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses;
 
 namespace VALNEVIK.ARLive.QueryRepository.Repositories
 {
-    public class EmployeePayrollCategoryRegistersQueryRepository
+    public class EmployeePayrollCategoryRegistersQueryRepository : QueryRepository.API.Repositories.IEmployeePayrollCategoryRegisterQueryRepository
     {
         public IList<IEmployeePayrollCategoryRegistersProjection> GetAll(IExecutionContext executionContext, DateTime? payRunDate)
         {

@@ -8,7 +8,7 @@ using VALNEVIK.Huxley.Utilities;
 
 namespace VALNEVIK.ARLive.QueryRepository.Repositories
 {
-    public class EmployeePayrollDetailQueryRepository
+    public class EmployeePayrollDetailQueryRepository : QueryRepository.API.Repositories.IEmployeePayrollDetailQueryRepository
     {
         /// <summary>The employees who have started by the date and were not terminated before its payroll year.</summary>
         public IDictionary<int, IEmployeePayrollDetailProjection> GetAll(IExecutionContext executionContext, DateTime date)
@@ -31,14 +31,31 @@ namespace VALNEVIK.ARLive.QueryRepository.Repositories
             return this.GetByEmployeeIds(executionContext, employeeIds, date);
         }
 
+        public IDictionary<int, IEmployeePayrollDetailProjection> GetAll(IExecutionContext executionContext)
+        {
+            return this.Get(executionContext, d => true);
+        }
+
+        public IDictionary<int, IEmployeePayrollDetailProjection> GetByEmployeeIds(IExecutionContext executionContext, IEnumerable<int> employeeIds)
+        {
+            return this.Get(executionContext, d => employeeIds.Contains(d.EmployeeId));
+        }
+
+        public IDictionary<int, IEmployeePayrollDetailProjection> GetByEmployeeIds(IExecutionContext executionContext, IEnumerable<int?> employeeIds)
+        {
+            return this.GetByEmployeeIds(executionContext, employeeIds.OfType<int>());
+        }
+
         private IDictionary<int, IEmployeePayrollDetailProjection> Get(IExecutionContext executionContext, Func<EmployeePayrollDetailEntity, bool> filter)
         {
             var lines = executionContext.Connection.Table<EmployeePayrollDetailLineEntity>().ToLookup(l => l.EmployeePayrollDetailId);
+            var cards = executionContext.Connection.Table<CardEntity>().ToList();
             return executionContext.Connection.Table<EmployeePayrollDetailEntity>()
                 .Where(filter)
                 .ToDictionary(d => d.RecordId, d =>
                 {
                     d.PayrollCategoryIds = lines[d.RecordId].Select(l => l.PayrollCategoryId).ToList();
+                    d.EmployeeName = cards.FirstOrDefault(c => c.RecordId == d.EmployeeId)?.Name;
                     return (IEmployeePayrollDetailProjection)d;
                 });
         }

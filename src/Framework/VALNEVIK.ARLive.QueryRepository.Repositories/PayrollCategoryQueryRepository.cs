@@ -6,7 +6,7 @@ using VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses;
 
 namespace VALNEVIK.ARLive.QueryRepository.Repositories
 {
-    public class PayrollCategoryQueryRepository
+    public class PayrollCategoryQueryRepository : QueryRepository.API.Repositories.IPayrollCategoryQueryRepository
     {
         public IDictionary<int, IPayrollCategoryProjection> GetAll(IExecutionContext executionContext, int defaultFederalWagesPayrollCategoryId, int defaultFederalHoursPayrollCategoryId)
         {

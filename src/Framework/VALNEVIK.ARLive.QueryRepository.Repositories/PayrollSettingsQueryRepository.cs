@@ -6,7 +6,7 @@ using VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses;
 
 namespace VALNEVIK.ARLive.QueryRepository.Repositories
 {
-    public class PayrollSettingsQueryRepository
+    public class PayrollSettingsQueryRepository : QueryRepository.API.Repositories.IPayrollSettingsQueryRepository
     {
         public IPayrollSettingsProjection GetAll(IExecutionContext executionContext)
         {

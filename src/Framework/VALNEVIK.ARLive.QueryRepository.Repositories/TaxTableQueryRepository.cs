@@ -6,7 +6,7 @@ using VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses;
 
 namespace VALNEVIK.ARLive.QueryRepository.Repositories
 {
-    public class TaxTableQueryRepository
+    public class TaxTableQueryRepository : QueryRepository.API.Repositories.ITaxTableQueryRepository
     {
         public IDictionary<int, ITaxTableProjection> GetAll(IExecutionContext executionContext)
         {

@@ -14,7 +14,8 @@ namespace VALNEVIK.ARLive.QueryRepository.Utilities
         public static IDictionary<int, IEmployeePayrollDetailProjection> GetEmployeePayrollDetails(this IScopedDictionary scope)
         {
             return Get<IDictionary<int, IEmployeePayrollDetailProjection>>(scope, ScopedValues.PayrollYearEmployeePayrollDetails,
-                ScopedValues.EmployeePayrollDetailsForPayRun, ScopedValues.EmployeePayrollDetails);
+                ScopedValues.EmployeePayrollDetailsForPayRun, ScopedValues.EmployeePayrollDetailCollectionFactory, ScopedValues.EmployeePayrollDetailProjections,
+                ScopedValues.EmployeePayrollDetails);
         }
 
         public static IDictionary<int, IEmployeePayrollDetailProjection> GetEmployeePayrollDetailsByEmployeeId(this IScopedDictionary scope)
@@ -94,6 +95,35 @@ namespace VALNEVIK.ARLive.QueryRepository.Utilities
         public static IDictionary<int, IEmployeePayrollDetailProjection> ToDictionaryAsEmployeeId(this IDictionary<int, IEmployeePayrollDetailProjection> details)
         {
             return details.Values.ToDictionary(d => d.EmployeeId);
+        }
+
+        public static IList<Huxley.API.Entities.PayrollAU.IEmployeePayEvent> GetEmployeePayEvents(this IScopedDictionary scope)
+        {
+            return Get<IList<Huxley.API.Entities.PayrollAU.IEmployeePayEvent>>(scope, ScopedValues.EmployeePayEvents);
+        }
+
+        public static IPaymentSummaryCompanyDetailsProjection GetPaymentSummaryCompanyDetailsProjection(this IScopedDictionary scope)
+        {
+            return Get<IPaymentSummaryCompanyDetailsProjection>(scope, ScopedValues.PaymentSummaryCompanyDetailsProjection);
+        }
+
+        public static IPaymentSummaryCompanyContactDetailsProjection GetPaymentSummaryCompanyContactDetailsProjection(this IScopedDictionary scope)
+        {
+            return Get<IPaymentSummaryCompanyContactDetailsProjection>(scope, ScopedValues.PaymentSummaryCompanyContactDetailsProjection);
+        }
+
+        /// <summary>Whether the business reports in STP phase 2: by the phase in scope, else by the company file's StpPhase2Parameters property.</summary>
+        public static bool GetIsStpPhase2(this IScopedDictionary scope)
+        {
+            var status = scope.GetStpPhaseStatus();
+            if (status.HasValue)
+            {
+                return status == StpPhaseStatus.Phase2;
+            }
+
+            var executionContext = Huxley.Utilities.Core.ExecutionContextExtensions.GetExecutionContext(scope);
+            var name = Huxley.API.Extensions.EnumExtensions.GetEnumDescription(KnownCompanyProperty.StpPhase2Parameters);
+            return new Repositories.CompanyPropertyQueryRepository().GetCompanyPropertyByName(executionContext, name).Values.Any(p => p.Value == bool.TrueString);
         }
 
         private static T Get<T>(IScopedDictionary scope, params ScopedValues[] keys)

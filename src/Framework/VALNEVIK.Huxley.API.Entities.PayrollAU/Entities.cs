@@ -52,4 +52,56 @@ namespace VALNEVIK.Huxley.API.Entities.PayrollAU
 
         decimal Percent { get; set; }
     }
+
+    /// <summary>A record that an employee's pay of a pay run is to be reported to the STP gateway, and when it was.</summary>
+    public interface IEmployeePayEvent
+    {
+        int Id { get; set; }
+
+        System.Guid PayrunId { get; set; }
+
+        string EventType { get; set; }
+
+        System.DateTime CreationDate { get; set; }
+
+        bool IsAdjustment { get; set; }
+
+        /// <summary>When the pay event was sent to the gateway; null while it is pending.</summary>
+        System.DateTime? ProcessDate { get; set; }
+
+        string ProcessUser { get; set; }
+
+        int EmployeePaymentEventId { get; set; }
+
+        VALNEVIK.Huxley.Services.API.Events.ISAPIEmployeePaymentEvent EmployeePaymentEvent { get; set; }
+    }
+
+    public interface IPayrunValidationError
+    {
+        string ErrorCode { get; set; }
+
+        string Text { get; set; }
+
+        string Concept { get; set; }
+    }
+
+    /// <summary>The errors the STP gateway found in one part of a pay run: the business, the pay run or one employee.</summary>
+    public interface IPayrunValidationErrorGroup
+    {
+        string Id { get; set; }
+
+        string Name { get; set; }
+
+        IEnumerable<IPayrunValidationError> Errors { get; set; }
+    }
+
+    public interface IEmployeePaymentStatus
+    {
+        StpPayRunStatus StpPayRunStatus { get; set; }
+    }
+
+    public interface IStpBusinessDetails
+    {
+        bool IsStpPreviousBmsIdReady { get; set; }
+    }
 }

@@ -98,5 +98,15 @@ namespace VALNEVIK.Huxley.API.Enums
         [System.ComponentModel.Description("PayFreq")]
         PayFrequency,
         MultipleEmployees,
+        OtherPrioritySuperContributions,
+        StpPhase2Parameters,
+    }
+
+    /// <summary>Where a pay run stands at the STP gateway.</summary>
+    public enum StpPayRunStatus
+    {
+        Received,
+        Accepted,
+        Rejected
     }
 }

@@ -201,6 +201,12 @@ namespace VALNEVIK.Huxley.API.Projections
         int? ExpenseAccountId { get; }
 
         int? PayableAccountId { get; }
+
+        /// <summary>How Single Touch Payroll reports the category's amounts; null when it is not set up.</summary>
+        string AtoReportingCategory { get; }
+
+        /// <summary>The category as lists show it: its name.</summary>
+        string Description { get; }
     }
 
     public interface IEmployeePayrollCategoryRegistersProjection
@@ -432,6 +438,11 @@ namespace VALNEVIK.Huxley.API.Projections
 
         /// <summary>The payroll categories the employee is paid with.</summary>
         IList<int> PayrollCategoryIds { get; }
+
+        string TaxFileNumber { get; }
+
+        /// <summary>The name on the employee's card.</summary>
+        string EmployeeName { get; }
     }
 
     public interface ICompanyPropertyProjection
@@ -500,5 +511,40 @@ namespace VALNEVIK.Huxley.API.Projections
         decimal TotalAmount { get; set; }
 
         int? AccountId { get; set; }
+    }
+
+    /// <summary>The payer of the payroll, as Single Touch Payroll reports it.</summary>
+    public interface IPaymentSummaryCompanyDetailsProjection
+    {
+        string Abn { get; }
+
+        string CompanyName { get; }
+
+        string Address { get; }
+
+        string Suburb { get; }
+
+        string State { get; }
+
+        string Postcode { get; }
+    }
+
+    public interface IPaymentSummaryCompanyContactDetailsProjection
+    {
+        string ContactName { get; }
+
+        string ContactPhone { get; }
+
+        string ContactEmail { get; }
+    }
+
+    /// <summary>An amount of a qualifying-earnings payroll category paid to an employee on a date.</summary>
+    public interface IHistoricalQualifyingEarningsProjection
+    {
+        int EmployeeId { get; }
+
+        DateTime DateOccurred { get; }
+
+        decimal Amount { get; }
     }
 }

@@ -104,4 +104,15 @@ namespace VALNEVIK.Huxley.ApplicationServices.Container.API
     {
         VALNEVIK.Huxley.API.Entities.ProfitSplit.IProfitSplit ProfitSplit { get; set; }
     }
+
+    public interface IDeclareStpPayRunContainer : IObjectContainer
+    {
+        string AuthToken { get; set; }
+
+        System.Guid? PayrunId { get; set; }
+
+        string DeclarerName { get; set; }
+
+        string UserRole { get; set; }
+    }
 }

@@ -133,5 +133,11 @@ namespace VALNEVIK.Huxley.BusinessLayer.Entities
         {
             this.Type = (byte)VALNEVIK.Huxley.API.Enums.BusinessEventType.EmployeePayment;
         }
+
+        Guid? ISAPIEmployeePaymentEvent.UID
+        {
+            get { return this.Uid; }
+            set { this.Uid = value.GetValueOrDefault(); }
+        }
     }
 }

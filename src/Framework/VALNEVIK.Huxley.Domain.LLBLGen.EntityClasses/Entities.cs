@@ -345,9 +345,14 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public int? ExpenseAccountId { get; set; }
 
         public int? PayableAccountId { get; set; }
+
+        public string AtoReportingCategory { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public string Description => this.Name;
     }
 
-    public class EmployeePayrollCategoryRegisterEntity : EntityBase2, IEmployeePayrollCategoryRegistersProjection
+    public class EmployeePayrollCategoryRegisterEntity : EntityBase2, IEmployeePayrollCategoryRegistersProjection, IHistoricalQualifyingEarningsProjection
     {
         public int RecordId { get; set; }
 
@@ -586,6 +591,12 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         /// <summary>Filled from the EmployeePayrollDetailLine rows when the details are read.</summary>
         [System.Text.Json.Serialization.JsonIgnore]
         public IList<int> PayrollCategoryIds { get; set; } = new List<int>();
+
+        public string TaxFileNumber { get; set; }
+
+        /// <summary>Filled from the employee's card when the details are read.</summary>
+        [System.Text.Json.Serialization.JsonIgnore]
+        public string EmployeeName { get; set; }
     }
 
     public class EmployeePayrollDetailLineEntity : EntityBase2
@@ -654,5 +665,33 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public DateTime CreationDate { get; set; }
 
         public bool IsAdjustment { get; set; }
+
+        public DateTime? ProcessDate { get; set; }
+
+        public string ProcessUser { get; set; }
+    }
+
+    /// <summary>The payer and contact details that payment summaries and Single Touch Payroll report.</summary>
+    public class PaymentSummaryCompanyDetailsEntity : EntityBase2, IPaymentSummaryCompanyDetailsProjection, IPaymentSummaryCompanyContactDetailsProjection
+    {
+        public int RecordId { get; set; }
+
+        public string Abn { get; set; }
+
+        public string CompanyName { get; set; }
+
+        public string Address { get; set; }
+
+        public string Suburb { get; set; }
+
+        public string State { get; set; }
+
+        public string Postcode { get; set; }
+
+        public string ContactName { get; set; }
+
+        public string ContactPhone { get; set; }
+
+        public string ContactEmail { get; set; }
     }
 }

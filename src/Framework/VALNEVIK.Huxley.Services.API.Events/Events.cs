@@ -33,5 +33,8 @@ namespace VALNEVIK.Huxley.Services.API.Events
         decimal? CachedAmount { get; set; }
 
         byte? EmployeePaymentMethod { get; set; }
+
+        /// <summary>The payment's unique id (the business event's Uid).</summary>
+        System.Guid? UID { get; set; }
     }
 }

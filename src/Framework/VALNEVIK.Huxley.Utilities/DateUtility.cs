@@ -9,5 +9,11 @@ namespace VALNEVIK.Huxley.Utilities
         {
             return date.Month >= 7 ? date.Year + 1 : date.Year;
         }
+
+        /// <summary>The time the services stamp their work with: UTC.</summary>
+        public static DateTime NowForServices()
+        {
+            return DateTime.UtcNow;
+        }
     }
 }

@@ -132,7 +132,7 @@ namespace VALNEVIK.ARLive.Services.Container
                                  IsOnlineProduct = executionContext.IsCloudCompanyFile,
                                  Version = executionContext.ApplicationVersion.ToString(),
                                  Region = executionContext.Licence.ProductProfile.ComplianceRegion.ToString(),
-                                 IsStpPhase2 = stpPhase2Property?.Value ?? false,
+                                 IsStpPhase2 = stpPhase2Property?.Value == "True",
                                  IsTransitioningToPhase2 = container.IsTransitioningToPhase2
                              };
 

@@ -1,0 +1,16 @@
+using System.Linq;
+using VALNEVIK.ARLive.API;
+using VALNEVIK.ARLive.QueryRepository.API.Repositories;
+using VALNEVIK.Huxley.API.Projections;
+using VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses;
+
+namespace VALNEVIK.ARLive.QueryRepository.Repositories
+{
+    public class PaymentSummaryCompanyContactDetailsQueryRepository : IPaymentSummaryCompanyContactDetailsQueryRepository
+    {
+        public IPaymentSummaryCompanyContactDetailsProjection GetCompanyContactDetailsProjection(IExecutionContext executionContext)
+        {
+            return executionContext.Connection.Table<PaymentSummaryCompanyDetailsEntity>().FirstOrDefault();
+        }
+    }
+}
