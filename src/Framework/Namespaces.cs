@@ -68,3 +68,7 @@ namespace VALNEVIK.ARLive.BusinessOperations.PayRun { }
 namespace VALNEVIK.ARLive.BusinessOperations.PayRun.Calculate { }
 namespace VALNEVIK.ARLive.DatabaseOperationProcessor.LLBLGen.Visitor { }
 namespace VALNEVIK.ARLive.DatabaseOperations.LLBLGen.Persistence { }
+namespace VALNEVIK.ARLive.BusinessLayer { }
+namespace VALNEVIK.ARLive.BusinessOperations.Base { }
+namespace VALNEVIK.Huxley.API.ApplicationServices.Container.ARLive { }
+namespace VALNEVIK.Huxley.API.Security.Licensing { }

@@ -40,6 +40,8 @@ namespace VALNEVIK.CloudServices.Stubs
             this.handlers.Add(this.Merchant);
             this.handlers.Add(this.PaymentIdentification);
             this.handlers.Add(this.EmailQueue);
+            this.handlers.Add(this.MSuper);
+            this.handlers.Add(this.AuditNotificationQueue);
             this.thread = new Thread(this.Serve) { IsBackground = true };
             this.thread.Start();
         }
@@ -47,6 +49,10 @@ namespace VALNEVIK.CloudServices.Stubs
         public string Url { get; }
 
         public FeatureFlagHandler FeatureFlags { get; } = new FeatureFlagHandler();
+
+        public MSuperHandler MSuper { get; } = new MSuperHandler();
+
+        public AuditNotificationQueueHandler AuditNotificationQueue { get; } = new AuditNotificationQueueHandler();
 
         public PopeyeHandler Popeye { get; } = new PopeyeHandler();
 

@@ -19,6 +19,14 @@ namespace VALNEVIK.ARLive.API
 
         /// <summary>The data file's id in the cloud: unless the host sets it, the licence's data file id when the file is a cloud file.</summary>
         Guid? CloudDataFileGuid { get; }
+
+        /// <summary>The version of the application the user runs, sent to the super portal.</summary>
+        string ApplicationVersion { get; }
+
+        string CompanyName { get; }
+
+        /// <summary>The signed-in user.</summary>
+        Guid AuthenticationUserId { get; }
     }
 
     public class Licence
@@ -50,6 +58,12 @@ namespace VALNEVIK.ARLive.API
         public string OnlineEmailQueueCredentails { get; set; }
 
         public string FeatureFlagServiceUrl { get; set; }
+
+        /// <summary>The super portal (LiveSuper/MSuper).</summary>
+        public string LiveSuperApiUrl { get; set; }
+
+        /// <summary>The URL of the audit-notification queue.</summary>
+        public string AuditNotificationQueueUrl { get; set; }
     }
 
     public class ExecutionContext : IExecutionContext
@@ -71,6 +85,12 @@ namespace VALNEVIK.ARLive.API
             get { return this.cloudDataFileGuid ?? (this.IsCloudCompanyFile ? this.Licence?.DataFileGuid : null); }
             set { this.cloudDataFileGuid = value; }
         }
+
+        public string ApplicationVersion { get; set; }
+
+        public string CompanyName { get; set; }
+
+        public Guid AuthenticationUserId { get; set; }
     }
 
     public class ProductProfile

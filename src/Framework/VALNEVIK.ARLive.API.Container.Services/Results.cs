@@ -526,4 +526,121 @@ namespace VALNEVIK.ARLive.API.Container.Services
 
         IEmployeePaymentTemplate EmployeePaymentTemplate { get; set; }
     }
+
+    /// <summary>A pay super event to record, with the signed-in user's super portal token and, for a reversal, the batch it reverses.</summary>
+    public interface IPaySuperannuationContainer : IObjectContainer
+    {
+        IPaySuperannuationEvent PaySuperannuationEvent { get; set; }
+
+        string AuthenticationToken { get; set; }
+
+        Huxley.API.MSuper.SuperBatchPayment BatchPayment { get; set; }
+    }
+
+    public interface IPaySuperannuationContainerResult : IContainerResult
+    {
+        Huxley.API.MSuper.SuperBatchPayment BatchPayment { get; set; }
+    }
+
+    public interface IPaySuperannuationContainerService : IContainerService<IPaySuperannuationContainer, IPaySuperannuationContainerResult>
+    {
+    }
+
+    public interface IGetBatchValidationContainer
+    {
+        string AuthenticationToken { get; set; }
+
+        string BatchPaymentId { get; set; }
+    }
+
+    public interface IRegisterEmployeesWithLiveSuperContainer : IObjectContainer
+    {
+        IPaySuperannuationEvent PaySuperannuationEvent { get; set; }
+
+        string AuthenticationToken { get; set; }
+    }
+
+    public interface IRegisterEmployeesWithLiveSuperContainerResult : IContainerResult
+    {
+    }
+
+    public interface IRegisterEmployeesWithLiveSuperService : IContainerService<IRegisterEmployeesWithLiveSuperContainer, IRegisterEmployeesWithLiveSuperContainerResult>
+    {
+    }
+
+    public interface ISyncEmployeeRegistrationContainer : IObjectContainer
+    {
+        int CardId { get; set; }
+
+        string AuthenticationToken { get; set; }
+
+        IEnumerable<IPaySuperEmployeeRegistrationProjection> EmployeesToRegister { get; set; }
+    }
+
+    public interface ISyncEmployeeRegistrationResult : IContainerResult
+    {
+    }
+
+    public interface ILiveServicesRegistrationContainer : IObjectContainer
+    {
+        /// <summary>The super portal's service whose status is asked for.</summary>
+        string ServiceName { get; set; }
+    }
+
+    public interface ILiveServicesRegistrationContainerResult : IContainerResult
+    {
+        Huxley.API.MSuper.ILiveServiceRegisterStatus LiveServiceRegisterStatus { get; set; }
+
+        Huxley.API.MSuper.ISuperServiceAvailabilityStatus SuperServiceAvailabilityStatus { get; set; }
+    }
+
+    public interface ILiveServicesRegistrationContainerService : IContainerService<ILiveServicesRegistrationContainer, ILiveServicesRegistrationContainerResult>
+    {
+    }
+
+    public interface ISuperannuationFundContainer : IObjectContainer
+    {
+        Huxley.Services.API.PayrollAU.Entities.ISAPISuperannuationFund SuperannuationFund { get; set; }
+
+        string AuthenticationToken { get; set; }
+    }
+
+    public interface ISuperannuationFundContainerResult : IContainerResult
+    {
+    }
+
+    public interface ISuperannuationFundContainerService : IContainerService<ISuperannuationFundContainer, ISuperannuationFundContainerResult>
+    {
+    }
+
+    /// <summary>A super portal batch to authorise for payment, with the authorising user's token.</summary>
+    public interface IAuthorisePaymentContainer : IObjectContainer
+    {
+        Huxley.API.MSuper.ISuperBatchPayment BatchPayment { get; set; }
+    }
+
+    public interface IAuthorisePaymentContainerResult : IContainerResult
+    {
+        Huxley.API.MSuper.ISuperBatchPayment BatchPayment { get; set; }
+    }
+
+    public interface IAuthorisePaymentContainerService : IContainerService<IAuthorisePaymentContainer, IAuthorisePaymentContainerResult>
+    {
+    }
+
+    public interface IManagePaymentsContainer : IObjectContainer
+    {
+        List<string> BatchPaymentIdsToRefresh { get; set; }
+
+        string AuthenticationToken { get; set; }
+    }
+
+    public interface IManagePaymentsContainerResult : IContainerResult
+    {
+        IList<IBatchPaymentStatusProjection> RefreshedBatchPaymentStatus { get; set; }
+    }
+
+    public interface IManagePaymentsContainerService : IContainerService<IManagePaymentsContainer, IManagePaymentsContainerResult>
+    {
+    }
 }

@@ -75,7 +75,7 @@ namespace VALNEVIK.ARLive.BusinessLayer.Implementation.Services
             return tree;
         }
 
-        public VALNEVIK.ARLive.API.Entities.IJournalTransaction GetJournalTransaction(Tree<IBusinessOperation> tree, ISAPIEmployeePaymentEvent employeePaymentEvent)
+        public VALNEVIK.ARLive.API.Entities.IJournalTransaction GetJournalTransaction(Tree<IBusinessOperation> tree, Huxley.API.Entities.IGeneralAccountingEvent employeePaymentEvent)
         {
             var journal = ARLiveDynamicType<VALNEVIK.ARLive.API.Entities.IJournalTransaction>.NewInstance();
             journal.BusinessEventId = employeePaymentEvent.Id;

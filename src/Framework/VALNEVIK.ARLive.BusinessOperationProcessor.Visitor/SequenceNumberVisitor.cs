@@ -24,6 +24,7 @@ namespace VALNEVIK.ARLive.BusinessOperationProcessor.Visitor
             ScopedValues.SequenceNumbersProjections,
             ScopedValues.IdentifierSequenceNumbersByType,
             ScopedValues.SequenceNumbers,
+            ScopedValues.IdentifierSequenceNumbers,
         };
 
         private readonly HashSet<ISequenceNumberProjection> advanced = new HashSet<ISequenceNumberProjection>();

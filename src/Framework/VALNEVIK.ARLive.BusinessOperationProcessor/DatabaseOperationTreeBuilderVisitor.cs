@@ -96,7 +96,8 @@ namespace VALNEVIK.ARLive.BusinessOperationProcessor
                     ItemId = (line as Huxley.API.Entities.Lines.IItemLine)?.ItemId,
                     Quantity = (line as Huxley.API.Entities.Lines.IItemLine)?.Quantity ?? 0,
                     PayrollCategoryId = line.PayrollCategoryId,
-                    Hours = line.Hours
+                    Hours = line.Hours,
+                    EmployeePaymentEventLineId = (line as PaySuperannuationLine)?.EmployeePaymentEventLineId
                 }));
             }
 

@@ -43,4 +43,15 @@ namespace VALNEVIK.ARLive.DatabaseOperations.LLBLGen
             get { return this.Entity; }
         }
     }
+
+    /// <summary>The new status of a super portal batch, saved on its row.</summary>
+    public class SuperPortalEventInfoUpdateDatabaseOperation : IDatabaseCommandOperation
+    {
+        public SuperPortalEventInfoUpdateDatabaseOperation(Huxley.API.MSuper.ISuperBatchPayment batchPayment)
+        {
+            this.BatchPayment = batchPayment;
+        }
+
+        public Huxley.API.MSuper.ISuperBatchPayment BatchPayment { get; }
+    }
 }

@@ -108,5 +108,12 @@ namespace VALNEVIK.ARLive.QueryRepository.Utilities
 
             return default(T);
         }
+
+        /// <summary>The superannuation liabilities by pay line that a pay super event may pay: the unpaid ones, or a reversal's reversed event's.</summary>
+        public static IDictionary<int, IPaySuperSummaryProjection> GetPaySuperSummaries(this IScopedDictionary scope)
+        {
+            return Get<IDictionary<int, IPaySuperSummaryProjection>>(scope, ScopedValues.IPaySuperSummaryProjectionCollection,
+                ScopedValues.PaySuperSummaryEmployeePaymentLineIdDictionaryLazy, ScopedValues.PaySuperSummaries);
+        }
     }
 }

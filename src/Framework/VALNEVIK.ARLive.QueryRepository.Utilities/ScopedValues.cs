@@ -153,5 +153,27 @@ namespace VALNEVIK.ARLive.QueryRepository.Utilities
         BaseNormalGrossPayByEmployeeIdDictionary,
         PayRun,
         StpPhaseStatus,
+        IPaySuperSummaryProjectionCollection,
+        EmployeePaySuperRegistrationDetails,
+        ProfitAndLossJournalTransactions,
+        AllEmployeePayrollDetails,
+        EmployeePayrollDetailIdKeyedDictionary,
+        AllPaySuperEmployeeProjections,
+        AllCards,
+        EmployeePaySuperAnnuationDetailsDictionaryLazy,
+        PaySuperSummaryEmployeePaymentLineIdDictionaryLazy,
+        SapiGeneralAccountingEventsLazy,
+        PayrollAULookupDictionaryLazy,
+        CardLookupDictionaryLazy,
+        PaySuperSummaries,
+        PaySuperEmployees,
+        SuperannuationFundScopeValue,
+        BatchPayments,
+    }
+
+    /// <summary>The key of the signed-in user's super portal token in an operation tree's scope.</summary>
+    public enum AuthenticationTokenScopeValues
+    {
+        AuthenticationToken,
     }
 }

@@ -25,6 +25,8 @@ namespace VALNEVIK.Huxley.API.Core.Validation
     public static class ValidationResultCode
     {
         public const ValidationCodes Success = ValidationCodes.Valid;
+
+        public const ValidationCodes NoValidationError = ValidationCodes.Valid;
     }
 
     public static class ValidationCode

@@ -52,4 +52,37 @@ namespace VALNEVIK.Huxley.API.Entities.PayrollAU
 
         decimal Percent { get; set; }
     }
+
+    /// <summary>
+    /// A payment of employees' superannuation liabilities (the super lines of recorded pays) from a bank account, or
+    /// the reversal of a saved one (ReversalBusinessEventId).
+    /// </summary>
+    public interface IPaySuperannuationEvent
+    {
+        int Id { get; set; }
+
+        bool IsReversal { get; set; }
+
+        int? ReversalBusinessEventId { get; set; }
+
+        System.DateTime DateOccurred { get; set; }
+
+        /// <summary>The bank account the liabilities are paid from.</summary>
+        int AccountId { get; set; }
+
+        /// <summary>The event's ID number; the identifier sequence gives it when empty.</summary>
+        string EventId { get; set; }
+
+        string Memo { get; set; }
+
+        bool IsFinanciallyEditable { get; set; }
+
+        List<IPaySuperannuationEventLine> Lines { get; set; }
+    }
+
+    public interface IPaySuperannuationEventLine
+    {
+        /// <summary>The pay's superannuation payable line that the line pays.</summary>
+        int EmployeePaymentEventLineId { get; set; }
+    }
 }

@@ -8,7 +8,8 @@ namespace VALNEVIK.Huxley.API.Entities
         Customer = 1,
         Supplier = 2,
         Employee = 3,
-        Personal = 4
+        Personal = 4,
+        EmployeeCard = Employee,
     }
 
     public enum DefaultAccountSettingType

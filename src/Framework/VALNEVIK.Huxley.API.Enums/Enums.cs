@@ -8,6 +8,7 @@ namespace VALNEVIK.Huxley.API.Enums
         CashPayment = 6,
         PurchaseBill = 8,
         EmployeePayment = 9,
+        PaySuper = 10,
     }
 
     public enum ActionType
@@ -33,6 +34,7 @@ namespace VALNEVIK.Huxley.API.Enums
     {
         SaleInvoice = 7,
         AppliedToInvoice = 8,
+        PaySuper = 10,
     }
 
     public enum CompanyDefaultFormType

@@ -167,6 +167,10 @@ namespace VALNEVIK.Huxley.API.Projections
         Core.ComplianceRegion ComplianceRegion { get; }
 
         DateTime? SmartBillsLastRequest { get; }
+
+        int SuperStatus { get; }
+
+        int SuperServiceStatus { get; }
     }
 
     public interface ITaxTableProjection
@@ -500,5 +504,91 @@ namespace VALNEVIK.Huxley.API.Projections
         decimal TotalAmount { get; set; }
 
         int? AccountId { get; set; }
+    }
+
+    /// <summary>A superannuation liability: the superannuation payable line of a recorded pay, with the employee it is for.</summary>
+    public interface IPaySuperSummaryProjection
+    {
+        int EmployeePaymentEventLineId { get; set; }
+
+        /// <summary>The employee's card.</summary>
+        int EmployeeId { get; set; }
+
+        int PayrollCategoryId { get; set; }
+
+        /// <summary>The superannuation payable account.</summary>
+        int AccountId { get; set; }
+
+        /// <summary>The date of the pay.</summary>
+        DateTime DateOccurred { get; set; }
+
+        decimal Amount { get; set; }
+    }
+
+    /// <summary>A saved pay super event with the liabilities it pays and its super portal batch.</summary>
+    public interface IPaySuperEventProjection
+    {
+        int Id { get; set; }
+
+        bool IsReversal { get; set; }
+
+        int AccountId { get; set; }
+
+        string Description { get; set; }
+
+        string Memo { get; set; }
+
+        DateTime DateOccurred { get; set; }
+
+        /// <summary>Neither a reversal nor reversed.</summary>
+        bool IsEditable { get; set; }
+
+        string SuperBatchId { get; set; }
+
+        MSuper.BatchPaymentStatus BatchPaymentStatus { get; set; }
+
+        IList<IPaySuperSummaryProjection> Lines { get; set; }
+    }
+
+    /// <summary>An employee as the super portal registers it; LiveCardRegistrationProjection is null until it is registered.</summary>
+    public interface IPaySuperEmployeeRegistrationProjection
+    {
+        int CardId { get; set; }
+
+        string Name { get; set; }
+
+        DateTime? DateOfBirth { get; set; }
+
+        ILiveCardRegistrationProjection LiveCardRegistrationProjection { get; set; }
+    }
+
+    public interface IPaySuperEmployeeProjection : IPaySuperEmployeeRegistrationProjection
+    {
+    }
+
+    public interface ILiveCardRegistrationProjection
+    {
+        int CardId { get; }
+
+        string LiveSuperEmployeeId { get; }
+    }
+
+    public interface IBatchPaymentStatusProjection
+    {
+        string BatchPaymentId { get; set; }
+
+        MSuper.BatchPaymentStatus BatchPaymentStatus { get; set; }
+    }
+
+    /// <summary>A pay super event's super portal batch.</summary>
+    public interface IBatchPaymentProjection : IBatchPaymentStatusProjection
+    {
+        int PaySuperRecordId { get; set; }
+
+        string PaySuperEventId { get; set; }
+
+        DateTime DateOccurred { get; set; }
+
+        decimal Amount { get; set; }
     }
 }

@@ -38,5 +38,7 @@ namespace VALNEVIK.Huxley.API
         PayRunHasNoEmployees,
         PayPeriodEndBeforeStart,
         EmployeeNotInPayroll,
+        PaySuperLiabilityNotFound,
+        SuperPortalBatchLineError,
     }
 }

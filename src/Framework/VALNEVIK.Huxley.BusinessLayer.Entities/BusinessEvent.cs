@@ -134,4 +134,19 @@ namespace VALNEVIK.Huxley.BusinessLayer.Entities
             this.Type = (byte)VALNEVIK.Huxley.API.Enums.BusinessEventType.EmployeePayment;
         }
     }
+
+    /// <summary>A payment of superannuation liabilities: a line clearing each liability's payable account, and the total paid from the bank account.</summary>
+    public class PaySuperannuationEvent : BusinessEvent, IGeneralAccountingEvent
+    {
+        public PaySuperannuationEvent()
+        {
+            this.Type = (byte)VALNEVIK.Huxley.API.Enums.BusinessEventType.PaySuper;
+        }
+    }
+
+    public class PaySuperannuationLine : BusinessEventLine
+    {
+        /// <summary>The pay's superannuation payable line that the line pays.</summary>
+        public int EmployeePaymentEventLineId { get; set; }
+    }
 }

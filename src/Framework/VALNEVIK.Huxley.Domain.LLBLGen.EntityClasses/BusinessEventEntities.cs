@@ -71,5 +71,8 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public int? PayrollCategoryId { get; set; }
 
         public decimal? Hours { get; set; }
+
+        /// <summary>A pay super line: the pay's superannuation payable line it pays.</summary>
+        public int? EmployeePaymentEventLineId { get; set; }
     }
 }

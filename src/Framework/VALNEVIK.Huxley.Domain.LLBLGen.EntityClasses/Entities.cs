@@ -209,6 +209,12 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public Huxley.API.Core.ComplianceRegion ComplianceRegion { get; set; }
 
         public DateTime? SmartBillsLastRequest { get; set; }
+
+        /// <summary>The file's registration with the super portal, as a LiveSuperServiceRegisterStatus.</summary>
+        public int SuperStatus { get; set; }
+
+        /// <summary>Whether the super portal's service is available, as a LiveSuperServiceAvailabilityStatus.</summary>
+        public int SuperServiceStatus { get; set; }
     }
 
     public class ProfitSplitEntity : EntityBase2, IProfitSplit
@@ -654,5 +660,45 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public DateTime CreationDate { get; set; }
 
         public bool IsAdjustment { get; set; }
+    }
+
+    /// <summary>The super portal's batch of a pay super event, with the batch's last known status.</summary>
+    public class SuperPortalEventInfoEntity : EntityBase2
+    {
+        public int RecordId { get; set; }
+
+        public int BusinessEventId { get; set; }
+
+        public string SuperBatchId { get; set; }
+
+        public Huxley.API.MSuper.BatchPaymentStatusCode StatusCode { get; set; }
+
+        public string Status { get; set; }
+    }
+
+    public class SuperannuationFundEntity : EntityBase2, Huxley.Services.API.PayrollAU.Entities.ISAPISuperannuationFund
+    {
+        public int RecordId { get; set; }
+
+        [System.Text.Json.Serialization.JsonIgnore]
+        public int Id => this.RecordId;
+
+        public string Name { get; set; }
+
+        public string Abn { get; set; }
+
+        /// <summary>The fund's unique superannuation identifier.</summary>
+        public string Usi { get; set; }
+    }
+
+    /// <summary>An employee's registration with the super portal.</summary>
+    public class LiveCardRegistrationEntity : EntityBase2, ILiveCardRegistrationProjection
+    {
+        public int RecordId { get; set; }
+
+        public int CardId { get; set; }
+
+        /// <summary>The portal's id of the employee.</summary>
+        public string LiveSuperEmployeeId { get; set; }
     }
 }

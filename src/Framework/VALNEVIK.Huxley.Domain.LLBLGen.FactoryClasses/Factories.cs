@@ -15,4 +15,12 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.FactoryClasses
             get { return "ProfitSplitEntity"; }
         }
     }
+
+    public class SuperannuationFundEntityFactory
+    {
+        public string ForEntityName
+        {
+            get { return "SuperannuationFundEntity"; }
+        }
+    }
 }

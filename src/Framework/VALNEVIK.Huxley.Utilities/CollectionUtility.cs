@@ -9,5 +9,11 @@ namespace VALNEVIK.Huxley.Utilities
         {
             return !source.Any();
         }
+
+        /// <summary>The items as a list; an empty list when there are none.</summary>
+        public static List<T> ToListWithCheck<T>(this IEnumerable<T> source)
+        {
+            return source?.ToList() ?? new List<T>();
+        }
     }
 }

@@ -1,3 +1,4 @@
+using VALNEVIK.ARLive.API;
 using VALNEVIK.ARLive.API.Container.Services;
 using VALNEVIK.ARLive.BusinessLayer.Implementation.Services;
 using VALNEVIK.ARLive.Dynamic;
@@ -7,6 +8,7 @@ using VALNEVIK.Huxley.API.Enums;
 using VALNEVIK.Huxley.API.MSuper;
 using VALNEVIK.Huxley.API.Operations;
 using VALNEVIK.Huxley.API.ApplicationServices.Container;
+using VALNEVIK.Huxley.Utilities.API;
 using VALNEVIK.Huxley.Utilities.Core;
 using System;
 using System.Collections.Generic;

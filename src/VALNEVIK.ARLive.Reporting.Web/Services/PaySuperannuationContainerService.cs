@@ -94,7 +94,7 @@ namespace VALNEVIK.ARLive.Services
                         payrollSettings.DefaultFederalHoursPayrollCategoryId)));
 
             operationTree.SetScopedValue(ScopedValues.AllCards, new Lazy<IDictionary<int, ICardProjection>>(
-                () => new CardQueryRepository().GetByCardType(executionContext, CardType.PayrollCategory)));
+                () => new CardQueryRepository().GetByCardType(executionContext, CardType.Employee)));
 
             return operationTree;
         }
@@ -265,7 +265,7 @@ namespace VALNEVIK.ARLive.Services
         {
             var operationTree = InitializeNewBusinessOperationTree(
                 executionContext,
-                ARLiveDynamicType<IPaySuperannuationContainer>.NewInstance());
+                container);
 
             var journals = new PaySuperannuationEventService().RecapJournalTranaction(operationTree, container.PaySuperannuationEvent);
             return journals.ToLegacy();
