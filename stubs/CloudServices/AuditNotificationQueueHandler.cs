@@ -23,9 +23,9 @@ namespace VALNEVIK.CloudServices.Stubs
         /// <summary>POST /auditnotifications/messages: keeps a notification about a data file (CompanyFile.DataFileGuid).</summary>
         public (int StatusCode, string Body) Handle(string method, string path, IDictionary<string, string> query, string body)
         {
-            var notification = JsonDocument.Parse(body).RootElement.Clone();
-            var dataFile = notification.GetProperty("CompanyFile").GetProperty("DataFileGuid").GetString();
-            if (method != "POST" || string.IsNullOrEmpty(dataFile))
+            var notification = method == "POST" ? JsonDocument.Parse(body).RootElement.Clone() : default;
+            var dataFile = method == "POST" ? notification.GetProperty("CompanyFile").GetProperty("DataFileGuid").GetString() : null;
+            if (string.IsNullOrEmpty(dataFile))
             {
                 return (400, "{\"error\":\"a notification about a data file is required\"}");
             }
