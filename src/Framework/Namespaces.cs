@@ -85,3 +85,7 @@ namespace VALNEVIK.Huxley.API.UserPreferences { }
 namespace VALNEVIK.Huxley.ApplicationServices.ImportExport { }
 namespace VALNEVIK.Huxley.ApplicationServices.Projection { }
 namespace VALNEVIK.Huxley.Utilities.Core.Validation { }
+namespace VALNEVIK.ARLive.BusinessLayer { }
+namespace VALNEVIK.ARLive.BusinessOperations.Base { }
+namespace VALNEVIK.Huxley.API.ApplicationServices.Container.ARLive { }
+namespace VALNEVIK.Huxley.API.Security.Licensing { }

@@ -20,8 +20,13 @@ namespace VALNEVIK.ARLive.API
         /// <summary>The data file's id in the cloud: unless the host sets it, the licence's data file id when the file is a cloud file.</summary>
         Guid? CloudDataFileGuid { get; }
 
-        /// <summary>The version of the hosting application.</summary>
-        Version ApplicationVersion { get; }
+        /// <summary>The version of the application the user runs, sent to the super portal.</summary>
+        string ApplicationVersion { get; }
+
+        string CompanyName { get; }
+
+        /// <summary>The signed-in user.</summary>
+        Guid AuthenticationUserId { get; }
     }
 
     public class Licence
@@ -70,6 +75,12 @@ namespace VALNEVIK.ARLive.API
         public string PayEventUploaderUrl { get; set; }
 
         public int PayEventUploaderTimeoutSeconds { get; set; } = 30;
+
+        /// <summary>The super portal (LiveSuper/MSuper).</summary>
+        public string LiveSuperApiUrl { get; set; }
+
+        /// <summary>The URL of the audit-notification queue.</summary>
+        public string AuditNotificationQueueUrl { get; set; }
     }
 
     public class ExecutionContext : IExecutionContext
@@ -92,7 +103,11 @@ namespace VALNEVIK.ARLive.API
             set { this.cloudDataFileGuid = value; }
         }
 
-        public Version ApplicationVersion { get; set; } = new Version(2026, 11, 1, 4);
+        public string ApplicationVersion { get; set; } = "2026.11.1.4";
+
+        public string CompanyName { get; set; }
+
+        public Guid AuthenticationUserId { get; set; }
     }
 
     public class ProductProfile

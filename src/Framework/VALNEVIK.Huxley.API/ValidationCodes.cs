@@ -52,5 +52,7 @@ namespace VALNEVIK.Huxley.API
         StpAtoReportingCategoryMissing,
         StpTaxFileNumberInvalid,
         StpDateOfBirthMissing,
+        PaySuperLiabilityNotFound,
+        SuperPortalBatchLineError,
     }
 }
