@@ -89,3 +89,4 @@ namespace VALNEVIK.ARLive.BusinessLayer { }
 namespace VALNEVIK.ARLive.BusinessOperations.Base { }
 namespace VALNEVIK.Huxley.API.ApplicationServices.Container.ARLive { }
 namespace VALNEVIK.Huxley.API.Security.Licensing { }
+namespace VALNEVIK.Huxley.API.Paging { }

@@ -38,25 +38,31 @@ namespace VALNEVIK.ARLive.Services.Tests
             context.Configuration.LiveSuperApiUrl = this.services.Url;
             if (withPays)
             {
-                var start = ARLiveDynamicType<IStartPayRunContainer>.NewInstance();
-                start.PayRunParameters = ARLiveDynamicType<IPayRunParameters>.NewInstance();
-                (start.PayRunParameters.PaymentDate, start.PayRunParameters.PayFrequency) = (new DateTime(2026, 12, 4), PayFrequency.Weekly);
-                start.PayRunParameters.Filter = ARLiveDynamicType<IPayRunFilter>.NewInstance();
-                start.PayRunParameters.Filter.MultipleEmployees = true;
-                var started = new StartPayRunContainerService().ProcessContainer(start, context, false);
-                var templates = ARLiveDynamicType<IPayRunTemplateReferenceDataContainer>.NewInstance();
-                (templates.ReferenceDataContainer, templates.PayRun) = (started.ReferenceDataContainer, started.PayRun);
-                var execute = ARLiveDynamicType<IExecutePayRunContainer>.NewInstance();
-                (execute.PayRun, execute.MultipleEmployees) = (started.PayRun, true);
-                execute.EmployeePaymentTemplates = new PayRunTemplateContainerService().ProcessContainer(templates, context, false).EmployeePaymentTemplates.ToList();
-                new ExecutePayRunContainerService().ProcessContainer(execute, context, false);
+                RecordPays(context);
             }
 
             return context;
         }
 
+        /// <summary>Records the weekly pays to 4 December 2026, which owe the superannuation that pay super pays.</summary>
+        internal static void RecordPays(ExecutionContext context)
+        {
+            var start = ARLiveDynamicType<IStartPayRunContainer>.NewInstance();
+            start.PayRunParameters = ARLiveDynamicType<IPayRunParameters>.NewInstance();
+            (start.PayRunParameters.PaymentDate, start.PayRunParameters.PayFrequency) = (new DateTime(2026, 12, 4), PayFrequency.Weekly);
+            start.PayRunParameters.Filter = ARLiveDynamicType<IPayRunFilter>.NewInstance();
+            start.PayRunParameters.Filter.MultipleEmployees = true;
+            var started = new StartPayRunContainerService().ProcessContainer(start, context, false);
+            var templates = ARLiveDynamicType<IPayRunTemplateReferenceDataContainer>.NewInstance();
+            (templates.ReferenceDataContainer, templates.PayRun) = (started.ReferenceDataContainer, started.PayRun);
+            var execute = ARLiveDynamicType<IExecutePayRunContainer>.NewInstance();
+            (execute.PayRun, execute.MultipleEmployees) = (started.PayRun, true);
+            execute.EmployeePaymentTemplates = new PayRunTemplateContainerService().ProcessContainer(templates, context, false).EmployeePaymentTemplates.ToList();
+            new ExecutePayRunContainerService().ProcessContainer(execute, context, false);
+        }
+
         /// <summary>Pays the liabilities due, or reverses the saved pay super event.</summary>
-        private static IPaySuperannuationContainer PaySuper(ExecutionContext context, int? reversedId = null, int year = 2026, int accountId = 2)
+        internal static IPaySuperannuationContainer PaySuper(ExecutionContext context, int? reversedId = null, int year = 2026, int accountId = 2)
         {
             var container = ARLiveDynamicType<IPaySuperannuationContainer>.NewInstance();
             container.AuthenticationToken = Token;

@@ -775,4 +775,50 @@ namespace VALNEVIK.ARLive.API.Container.Services
     public interface IManagePaymentsContainerService : IContainerService<IManagePaymentsContainer, IManagePaymentsContainerResult>
     {
     }
+
+    public interface IValidationContainer : IObjectContainer
+    {
+        Huxley.API.Core.IDomainObject Entity { get; set; }
+
+        /// <summary>The data the validators read; when it is pay super data, nothing is read from the company file.</summary>
+        object ReferenceData { get; set; }
+
+        bool ValidateAggregate { get; set; }
+
+        IEnumerable<string> PropertyNames { get; set; }
+    }
+
+    public interface IPaySuperValidationReferenceData
+    {
+        IDictionary<int, ICardProjection> Cards { get; set; }
+
+        IDictionary<int, IAccountProjection> Accounts { get; set; }
+
+        ICompanyPreferencesProjection CompanyPreferences { get; set; }
+
+        IAccountingPropertiesProjection AccountingProperties { get; set; }
+
+        IUserPreferencesProjection UserPreferences { get; set; }
+
+        IDictionary<int, IPayrollCategoryProjection> PayrollCategories { get; set; }
+
+        IDictionary<int, IEmployeePayrollDetailProjection> EmployeePayrollDetails { get; set; }
+
+        IDictionary<int, IPaySuperSummaryProjection> PaySuperSummaries { get; set; }
+
+        IDictionary<int, Huxley.Services.API.PayrollAU.Entities.ISAPISuperannuationFund> SuperFunds { get; set; }
+
+        IDictionary<int, IPaySuperEmployeeProjection> PaySuperEmployees { get; set; }
+    }
+
+    public interface IValidationRulesContainer
+    {
+        Type ValidationRulesForType { get; set; }
+    }
+
+    public interface IValidationContainerService : IContainerService<IValidationContainer, IValidationContainerResult>
+    {
+        IEnumerable<BusinessLayer.Validation.Core.Validators.IBusinessRuleDescriptor> GetValidationRules(ARLive.API.IExecutionContext executionContext,
+            IValidationRulesContainer container);
+    }
 }

@@ -12,6 +12,7 @@ namespace VALNEVIK.ARLive.BusinessLayer.Validation.Validators
         private static readonly IDictionary<Type, Func<IValidator>> Validators = new Dictionary<Type, Func<IValidator>>
         {
             { typeof(IEmployeePaymentTemplate), () => new EmployeePaymentTemplateRuleValidator() },
+            { typeof(IPaySuperannuationEvent), () => new PaySuperannuationEventValidator() },
         };
 
         /// <summary>The validator of the type or, for an instance type, of the first of its interfaces that has one; null when none has.</summary>

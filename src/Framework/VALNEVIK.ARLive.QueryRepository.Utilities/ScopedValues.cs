@@ -183,6 +183,10 @@ namespace VALNEVIK.ARLive.QueryRepository.Utilities
         PaySuperEmployees,
         SuperannuationFundScopeValue,
         BatchPayments,
+        EmployeePayrollDetailsKeyedByEmployeeId,
+        SuperFunds,
+        Accounts,
+        AccountingProperties,
     }
 
     /// <summary>The key of the signed-in user's super portal token in an operation tree's scope.</summary>

@@ -6,4 +6,9 @@ namespace VALNEVIK.Huxley.API.Core
         Australia,
         NewZealand,
     }
+
+    /// <summary>An entity that a validator may check.</summary>
+    public interface IDomainObject
+    {
+    }
 }

@@ -109,7 +109,7 @@ namespace VALNEVIK.Huxley.API.Entities.PayrollAU
     /// A payment of employees' superannuation liabilities (the super lines of recorded pays) from a bank account, or
     /// the reversal of a saved one (ReversalBusinessEventId).
     /// </summary>
-    public interface IPaySuperannuationEvent
+    public interface IPaySuperannuationEvent : Huxley.API.Core.IDomainObject
     {
         int Id { get; set; }
 
