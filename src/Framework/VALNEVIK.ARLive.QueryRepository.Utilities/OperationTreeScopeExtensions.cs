@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using VALNEVIK.Huxley.API.Operations;
 using VALNEVIK.Huxley.Utilities.API;
@@ -13,16 +14,15 @@ namespace VALNEVIK.ARLive.QueryRepository.Utilities
             return tree.GetScopedValue<ScopedValues, IDictionary<int, T>>(ScopedValues.BusinessEventByIdsForValidation);
         }
 
-        /// <summary>The saved version of the aggregate that the container edits, as its validator put it in scope; default when none.</summary>
+        /// <summary>
+        /// The saved version of the aggregate that the container edits, under the key its container service or validator
+        /// stores it; default when none.
+        /// </summary>
         public static T GetDatabaseAggregateRoot<T>(this VALNEVIK.Huxley.Utilities.API.IScopedDictionary scope)
         {
-            return scope.GetScopedValue<ScopedValues, T>(ScopedValues.DatabaseAggregateRoot, false);
-        }
-
-        /// <summary>The saved version of the aggregate that the tree edits, as its container service stores it.</summary>
-        public static T GetDatabaseAggregateRoot<T>(this Tree<IBusinessOperation> tree)
-        {
-            return tree.GetScopedValue<ScopedValues, T>(ScopedValues.DatabaseAggregateRoot);
+            return new[] { ScopedValues.DatabaseAggregateRoot, ScopedValues.InitialCompanyDefaultForm, ScopedValues.PreviousCompanyPreferences, ScopedValues.PreviousProfitSplit }
+                .Select(key => scope.GetScopedValue<ScopedValues, T>(key, false))
+                .FirstOrDefault(value => value != null);
         }
 
         /// <summary>The compliance region of the company file.</summary>

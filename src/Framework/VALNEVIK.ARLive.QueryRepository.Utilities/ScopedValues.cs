@@ -187,6 +187,9 @@ namespace VALNEVIK.ARLive.QueryRepository.Utilities
         SuperFunds,
         Accounts,
         AccountingProperties,
+        InitialCompanyDefaultForm,
+        PreviousCompanyPreferences,
+        PreviousProfitSplit,
     }
 
     /// <summary>The key of the signed-in user's super portal token in an operation tree's scope.</summary>

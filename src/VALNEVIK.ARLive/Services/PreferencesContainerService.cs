@@ -34,7 +34,7 @@ namespace VALNEVIK.ARLive.Services
 
             if (!container.CompanyPreferences.IsNew)
             {
-                businessOperationTree.SetScopedValue(ScopedValues.DatabaseAggregateRoot,
+                businessOperationTree.SetScopedValue(ScopedValues.PreviousCompanyPreferences,
                     new Lazy<IIntCompanyPreferences>(() =>
                     {
                         var companyPreferencesQueryRepository = new CompanyPreferencesEntityQueryRepository();

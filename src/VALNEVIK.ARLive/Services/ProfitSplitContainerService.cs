@@ -52,7 +52,7 @@ namespace VALNEVIK.ARLive.Services
 
             if (!container.ProfitSplit.IsNew)
             {
-                businessOperationTree.SetScopedValue(ScopedValues.DatabaseAggregateRoot, new Lazy<IProfitSplit>(() =>
+                businessOperationTree.SetScopedValue(ScopedValues.PreviousProfitSplit, new Lazy<IProfitSplit>(() =>
                 {
                     var profitSplitQueryRepository = new ProfitSplitQueryRepository();
                     return profitSplitQueryRepository.GetById(executionContext, container.ProfitSplit.Id);

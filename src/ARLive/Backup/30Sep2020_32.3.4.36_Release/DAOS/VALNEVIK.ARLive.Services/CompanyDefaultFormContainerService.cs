@@ -37,7 +37,7 @@ namespace VALNEVIK.ARLive.Services
                                                  new Lazy<IDictionary<Int32, ICompanyDefaultFormProjection>>(() =>
                                                      new CompanyDefaultFormQueryRepository().GetAll(executionContext)));
 
-            businessOperationTree.SetScopedValue(ScopedValues.DatabaseAggregateRoot, new Lazy<ICompanyDefaultForm>(() =>
+            businessOperationTree.SetScopedValue(ScopedValues.InitialCompanyDefaultForm, new Lazy<ICompanyDefaultForm>(() =>
                                                                                                                         new CompanyDefaultFormQueryRepository().GetByFormType(executionContext,
                                                                                                                                                                               container.CompanyDefaultForm.FormType)));
             return businessOperationTree;
