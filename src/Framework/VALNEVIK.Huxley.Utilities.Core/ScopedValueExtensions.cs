@@ -11,17 +11,6 @@ namespace VALNEVIK.Huxley.Utilities.Core
             return scope.GetScopedValue(key, false, defaultValue);
         }
 
-        /// <summary>Gets a value; when no scope holds the key, the constructor's value, if it is given, is stored and returned.</summary>
-        public static TValue GetScopedValue<TKey, TValue>(this IScopedDictionary scope, TKey key, bool throwIfMissing, TValue defaultValue, Func<TValue> constructor)
-        {
-            if (constructor != null && !scope.IsDefined(key))
-            {
-                scope.SetScopedValue(key, constructor());
-            }
-
-            return scope.GetScopedValue(key, throwIfMissing, defaultValue);
-        }
-
         public static void SetScopedValue<TKey, TValue>(this IScopedDictionary scope, TKey key, Lazy<TValue> value)
         {
             scope.SetScopedValue<TKey, Lazy<TValue>>(key, value);
