@@ -56,9 +56,7 @@ namespace VALNEVIK.ARLive.Services.Tests
         {
             var sale = new SaleEvent { IsNew = true, CardId = 1, DateOccurred = new DateTime(2026, 12, 1), Memo = comment };
             sale.Lines.Add(new InvoiceLine { AccountId = 11, Amount = 100m, IsCredit = true });
-            var container = ARLiveDynamicType<ISaleEventContainer>.NewInstance();
-            container.SaleEvent = sale;
-            new SaleEventContainerService().ProcessContainer(container, context, false);
+            new SaleEventContainerService().ProcessContainer(SalesAndPurchasesTests.SaleContainer(sale), context, false);
         }
 
         private static string OnlineInvoiceLink(ExecutionContext context, int saleId)

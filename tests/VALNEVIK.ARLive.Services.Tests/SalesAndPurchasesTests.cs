@@ -31,7 +31,7 @@ namespace VALNEVIK.ARLive.Services.Tests
             return sale;
         }
 
-        private static ISaleEventContainer SaleContainer(ISaleEvent sale, bool template = false)
+        internal static ISaleEventContainer SaleContainer(ISaleEvent sale, bool template = false)
         {
             var container = ARLiveDynamicType<ISaleEventContainer>.NewInstance();
             container.SaleEvent = sale;
