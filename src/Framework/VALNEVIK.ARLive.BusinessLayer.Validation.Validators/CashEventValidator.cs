@@ -11,6 +11,7 @@ using VALNEVIK.Huxley.API.Entities;
 using VALNEVIK.Huxley.API.Projections;
 using VALNEVIK.Huxley.BusinessLayer.Entities;
 using VALNEVIK.Huxley.Utilities.API;
+using VALNEVIK.Huxley.Utilities.Core;
 
 namespace VALNEVIK.ARLive.BusinessLayer.Validation.Validators
 {
@@ -57,7 +58,7 @@ namespace VALNEVIK.ARLive.BusinessLayer.Validation.Validators
 
             if (!aggregate.IsNew)
             {
-                var executionContext = context.GetScopedValue<ScopedValues, IExecutionContext>(ScopedValues.ExecutionContext);
+                var executionContext = context.GetExecutionContext();
                 var saved = new BusinessEventQueryRepository().GetBusinessEventByEventIds(executionContext, new[] { aggregate.Id }).Values
                     .Where(e => e.Type == new TEvent().Type)
                     .Select(e => BusinessEventMapper.Map<TEvent>(e, line => new BusinessEventLine()))

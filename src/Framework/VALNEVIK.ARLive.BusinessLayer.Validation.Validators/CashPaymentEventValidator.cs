@@ -1,13 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
-using VALNEVIK.ARLive.API;
 using VALNEVIK.ARLive.QueryRepository.Repositories;
-using VALNEVIK.ARLive.QueryRepository.Utilities;
 using VALNEVIK.Huxley.API.Core.Validation;
 using VALNEVIK.Huxley.API.Enums;
 using VALNEVIK.Huxley.BusinessLayer.Entities;
 using VALNEVIK.Huxley.Services.API.Events;
 using VALNEVIK.Huxley.Utilities.API;
+using VALNEVIK.Huxley.Utilities.Core;
 
 namespace VALNEVIK.ARLive.BusinessLayer.Validation.Validators
 {
@@ -20,7 +19,7 @@ namespace VALNEVIK.ARLive.BusinessLayer.Validation.Validators
         public override IEnumerable<IValidationResult> ValidateAggregate(IScopedDictionary context, ISAPICashPaymentEvent aggregate)
         {
             var results = base.ValidateAggregate(context, aggregate).ToList();
-            var executionContext = context.GetScopedValue<ScopedValues, IExecutionContext>(ScopedValues.ExecutionContext);
+            var executionContext = context.GetExecutionContext();
             var amount = aggregate.Lines.Sum(l => l.Amount);
             var saved = new BusinessEventQueryRepository()
                 .GetBusinessEventsByTypeAndDate(executionContext, (byte)BusinessEventType.CashPayment, aggregate.DateOccurred);

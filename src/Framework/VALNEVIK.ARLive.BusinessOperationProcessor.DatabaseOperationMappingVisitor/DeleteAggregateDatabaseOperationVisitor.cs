@@ -1,7 +1,5 @@
 using System.Linq;
-using VALNEVIK.ARLive.API;
 using VALNEVIK.ARLive.DatabaseOperations.LLBLGen;
-using VALNEVIK.ARLive.QueryRepository.Utilities;
 using VALNEVIK.Huxley.API.Operations;
 using VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses;
 using VALNEVIK.Huxley.Utilities.Core;
@@ -18,7 +16,7 @@ namespace VALNEVIK.ARLive.BusinessOperationProcessor.DatabaseOperationMappingVis
                 return;
             }
 
-            var executionContext = node.GetScopedValue<ScopedValues, IExecutionContext>(ScopedValues.ExecutionContext);
+            var executionContext = node.GetExecutionContext();
             foreach (var line in executionContext.Connection.Table<BusinessEventLineEntity>().Where(l => l.BusinessEventId == delete.Entity.RecordId))
             {
                 node.AddChild(new DeleteEntityOperation<BusinessEventLineEntity>(line));

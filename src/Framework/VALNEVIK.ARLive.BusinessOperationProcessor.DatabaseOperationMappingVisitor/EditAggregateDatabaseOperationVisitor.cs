@@ -1,7 +1,5 @@
 using System.Linq;
-using VALNEVIK.ARLive.API;
 using VALNEVIK.ARLive.DatabaseOperations.LLBLGen;
-using VALNEVIK.ARLive.QueryRepository.Utilities;
 using VALNEVIK.Huxley.API.Operations;
 using VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses;
 using VALNEVIK.Huxley.Utilities.Core;
@@ -19,7 +17,7 @@ namespace VALNEVIK.ARLive.BusinessOperationProcessor.DatabaseOperationMappingVis
             }
 
             var keptLineIds = node.Children.Select(c => c.Item).OfType<SaveEntityOperation<BusinessEventLineEntity>>().Select(l => l.Entity.RecordId).ToList();
-            var executionContext = node.GetScopedValue<ScopedValues, IExecutionContext>(ScopedValues.ExecutionContext);
+            var executionContext = node.GetExecutionContext();
             foreach (var line in executionContext.Connection.Table<BusinessEventLineEntity>()
                 .Where(l => l.BusinessEventId == save.Entity.RecordId && !keptLineIds.Contains(l.RecordId)))
             {

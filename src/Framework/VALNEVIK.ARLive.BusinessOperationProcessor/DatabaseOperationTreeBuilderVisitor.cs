@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SD.LLBLGen.Pro.ORMSupportClasses;
-using VALNEVIK.ARLive.API;
 using VALNEVIK.ARLive.BusinessOperations.Operations;
 using VALNEVIK.ARLive.DatabaseOperations.LLBLGen;
-using VALNEVIK.ARLive.QueryRepository.Utilities;
 using VALNEVIK.Huxley.API.Operations;
 using VALNEVIK.Huxley.BusinessLayer.Entities;
 using VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses;
@@ -33,7 +31,7 @@ namespace VALNEVIK.ARLive.BusinessOperationProcessor
 
             if (node.Item is IMapsToDatabaseOperations named)
             {
-                return named.MapToDatabaseOperations(node.GetScopedValue<ScopedValues, IExecutionContext>(ScopedValues.ExecutionContext))
+                return named.MapToDatabaseOperations(node.GetExecutionContext())
                     .Select(o => new Tree<IDatabaseCommandOperation>(o)).ToList();
             }
 
@@ -107,7 +105,7 @@ namespace VALNEVIK.ARLive.BusinessOperationProcessor
         /// <summary>Saves the supplier's card with the business number that the operation gives.</summary>
         private static Tree<IDatabaseCommandOperation> MapSupplierAbnUpdate(Tree<IBusinessOperation> node, BusinessOperations.SupplierAbnUpdateBusinessOperation update)
         {
-            var card = node.GetScopedValue<QueryRepository.Utilities.ScopedValues, API.IExecutionContext>(QueryRepository.Utilities.ScopedValues.ExecutionContext)
+            var card = node.GetExecutionContext()
                 .Connection.Table<CardEntity>().Single(c => c.RecordId == update.CardId);
             card.Abn = update.Abn ?? card.Abn;
             card.NzBusinessNumber = update.NzBusinessNumber ?? card.NzBusinessNumber;

@@ -1,7 +1,5 @@
 using System.Linq;
-using VALNEVIK.ARLive.API;
 using VALNEVIK.ARLive.DatabaseOperations.LLBLGen;
-using VALNEVIK.ARLive.QueryRepository.Utilities;
 using VALNEVIK.Huxley.API.Operations;
 using VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses;
 using VALNEVIK.Huxley.Utilities.Core;
@@ -18,7 +16,7 @@ namespace VALNEVIK.ARLive.DatabaseOperationProcessor.LLBLGen
                 return;
             }
 
-            var executionContext = node.GetScopedValue<ScopedValues, IExecutionContext>(ScopedValues.ExecutionContext);
+            var executionContext = node.GetExecutionContext();
             foreach (var sequence in executionContext.Connection.Table<IdentifierSequenceEntity>().Where(s => s.AccountId == delete.Entity.RecordId))
             {
                 node.AddChild(new DeleteEntityOperation<IdentifierSequenceEntity>(sequence));
