@@ -84,6 +84,20 @@ namespace VALNEVIK.ARLive.Services.Tests
             Assert.Equal(2, NextNumber(context, 7));
         }
 
+        [Fact]
+        public void SaleEvent_ProcessContainer_SkipsNumbersThatSavedSalesHave()
+        {
+            var context = RecordJournalTests.NewContext();
+            var typed = NewSale(1m);
+            typed.Description = "00000002";
+            new SaleEventContainerService().ProcessContainer(SaleContainer(typed), context, false);
+
+            var first = new SaleEventContainerService().ProcessContainer(SaleContainer(NewSale(1m)), context, false);
+            var second = new SaleEventContainerService().ProcessContainer(SaleContainer(NewSale(1m)), context, false);
+
+            Assert.Equal(("00000001", "00000003", 4), (first.SavedEventId, second.SavedEventId, NextNumber(context, 7)));
+        }
+
         [Theory]
         [InlineData(ComplianceRegion.Australia, "53 004 085 616", null)]
         [InlineData(ComplianceRegion.NewZealand, null, "9429041234567")]

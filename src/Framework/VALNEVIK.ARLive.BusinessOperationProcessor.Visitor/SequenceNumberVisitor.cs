@@ -46,8 +46,15 @@ namespace VALNEVIK.ARLive.BusinessOperationProcessor.Visitor
                 return;
             }
 
-            businessEvent.Description = sequence.Prefix + sequence.NextNumber.ToString().PadLeft(8 - sequence.Prefix.Length, '0');
-            sequence.NextNumber++;
+            var allocated = new[] { ScopedValues.AllocatedSequenceNumbers, ScopedValues.AppliedSequenceNumbers }
+                .Select(key => node.GetScopedValue<ScopedValues, IEventSequenceNumberAllocationProjection>(key, false))
+                .FirstOrDefault(a => a != null)?.AllocatedNumbers ?? new List<string>();
+            do
+            {
+                businessEvent.Description = sequence.Prefix + sequence.NextNumber.ToString().PadLeft(8 - sequence.Prefix.Length, '0');
+                sequence.NextNumber++;
+            }
+            while (allocated.Contains(businessEvent.Description));
             if (this.advanced.Add(sequence))
             {
                 node.Root.AddChild(new UpdateBusinessOperation<ISequenceNumberProjection>(sequence, sequence));
