@@ -9,20 +9,31 @@ namespace VALNEVIK.CloudServices.Stubs
 {
     public class MerchantHandler : IServiceHandler
     {
-        private readonly ConcurrentDictionary<string, bool> merchants = new ConcurrentDictionary<string, bool>();
+        private readonly ConcurrentDictionary<string, object> merchants = new ConcurrentDictionary<string, object>();
 
         public string PathPrefix
         {
             get { return "/merchant/"; }
         }
 
-        public void RegisterMerchant(string merchantId)
+        public void RegisterMerchant(string merchantId, string status, string registrationStatus, bool oipMerchantDefault,
+            bool oipBpayMerchantDefault, string surchargeDefault, string t2pApplicationStatus)
         {
-            this.merchants[merchantId] = true;
+            this.merchants[merchantId] = new
+            {
+                Id = merchantId,
+                Status = status,
+                OnlinePaymentsRegistrationStatus = registrationStatus,
+                OipMerchantDefault = oipMerchantDefault,
+                OipBpayMerchantDefault = oipBpayMerchantDefault,
+                SurchargeDefault = surchargeDefault,
+                T2pApplicationStatus = t2pApplicationStatus,
+                IsSuccess = true
+            };
         }
 
         /// <summary>
-        /// GET /merchant/onlinepaymentsettings?merchantId=…: the registered merchant's settings, or null.
+        /// GET /merchant/onlinepaymentsettings?merchantId=…: the settings registered for the merchant, or null.
         /// GET /merchant/invoicecontrols?cloudDataFileGuid=…&amp;isNewToPayment=…&amp;isNewToInvoice=…: the file's invoice controls.
         /// </summary>
         public (int StatusCode, string Body) Handle(string method, string path, IDictionary<string, string> query, string body)
@@ -30,17 +41,7 @@ namespace VALNEVIK.CloudServices.Stubs
             if (path.EndsWith("/onlinepaymentsettings"))
             {
                 query.TryGetValue("merchantId", out var merchantId);
-                return (200, merchantId == null || !this.merchants.ContainsKey(merchantId) ? "null" : JsonSerializer.Serialize(new
-                {
-                    Id = merchantId,
-                    Status = "ACTIVE",
-                    OnlinePaymentsRegistrationStatus = "Approved",
-                    OipMerchantDefault = true,
-                    OipBpayMerchantDefault = true,
-                    SurchargeDefault = "NotStarted",
-                    T2pApplicationStatus = "NotRequested",
-                    IsSuccess = true
-                }));
+                return (200, merchantId != null && this.merchants.TryGetValue(merchantId, out var settings) ? JsonSerializer.Serialize(settings) : "null");
             }
 
             if (path.EndsWith("/invoicecontrols"))

@@ -119,13 +119,14 @@ namespace VALNEVIK.ARLive.Services.Tests
         [Fact]
         public void MerchantConfig_GivesTheOnlinePaymentSettingsTheMerchantServiceHoldsForTheSerialNumber()
         {
-            this.services.Merchant.RegisterMerchant(SerialNumber);
+            this.services.Merchant.RegisterMerchant("699999999999", "ACTIVE", "Approved", true, true, "NotStarted", "NotRequested");
+            this.services.Merchant.RegisterMerchant(SerialNumber, "PENDING", "NotStarted", false, true, "NotStarted", "NotRequested");
 
             var result = MerchantConfig(NewContext(), MerchantConfigForService.OnlinePaymentSettings);
 
             Assert.True(result.IsSuccess);
-            Assert.Equal(OnlinePaymentsRegistrationStatus.Approved, result.OnlinePaymentsRegistrationStatus);
-            Assert.True(result.OipBpayMerchantDefault);
+            Assert.Equal((SerialNumber, "PENDING", OnlinePaymentsRegistrationStatus.NotStarted, false, true),
+                (result.Id, result.Status, result.OnlinePaymentsRegistrationStatus, result.OipMerchantDefault, result.OipBpayMerchantDefault));
         }
 
         // The sample file has no form payment settings.
@@ -158,7 +159,7 @@ namespace VALNEVIK.ARLive.Services.Tests
         {
             if (registered)
             {
-                this.services.Merchant.RegisterMerchant(SerialNumber);
+                this.services.Merchant.RegisterMerchant(SerialNumber, "ACTIVE", "Approved", true, true, "NotStarted", "NotRequested");
             }
 
             var result = MerchantConfig(NewContext(region), serviceName);
