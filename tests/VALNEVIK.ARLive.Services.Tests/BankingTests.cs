@@ -32,7 +32,7 @@ namespace VALNEVIK.ARLive.Services.Tests
             return container;
         }
 
-        private static ISpendMoneyContainer SpendMoney()
+        internal static ISpendMoneyContainer SpendMoney()
         {
             var payment = new CashPaymentEvent { IsNew = true, DateOccurred = new DateTime(2026, 12, 3), CardId = 4, AccountId = ChequeAccount };
             payment.Lines.Add(new BusinessEventLine { AccountId = Rent, Amount = 500m });

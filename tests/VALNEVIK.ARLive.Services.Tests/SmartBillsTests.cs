@@ -13,6 +13,8 @@ using VALNEVIK.Huxley.API;
 using VALNEVIK.Huxley.API.ApplicationServices.Container;
 using VALNEVIK.Huxley.API.Core.Validation;
 using VALNEVIK.Huxley.API.Enums;
+using VALNEVIK.Huxley.ApplicationServices.Container.API;
+using VALNEVIK.Huxley.BusinessLayer.Entities;
 using VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses;
 using VALNEVIK.Huxley.Domain.LLBLGen.Types;
 using VALNEVIK.Trinity.SDK.Contracts;
@@ -254,6 +256,22 @@ namespace VALNEVIK.ARLive.Services.Tests
             Assert.Equal(expected.Select(n => n == "CP000001" ? 10m : 30m), payments.Select(p => p.Amount));
             var purchase = new PurchaseQueryService().GetPurchaseEvents(context, ARLiveDynamicType<IGetPurchaseEventsFilter>.NewInstance()).Single();
             Assert.Equal(("PB000001", 20m), (purchase.Description, purchase.Amount));
+        }
+
+        [Fact]
+        public void PaymentAndPurchaseEvents_TotalTheLinesOfAPaymentAndABillSavedThroughTheirContainerServices()
+        {
+            var context = NewContext();
+            var payment = BankingTests.SpendMoney();
+            ((CashPaymentEvent)payment.CashPaymentEvent).Lines.Add(new BusinessEventLine { AccountId = 15, Amount = 34.70m });
+            new SpendMoneyContainerService().ProcessContainer(payment, context, false);
+            var bill = ARLiveDynamicType<IPurchaseBillContainer>.NewInstance();
+            bill.PurchaseEvent = new PurchaseEvent { IsNew = true, CardId = 3, DateOccurred = new DateTime(2026, 12, 3) };
+            ((PurchaseEvent)bill.PurchaseEvent).Lines.Add(new InvoiceLine { AccountId = 15, Amount = 575.50m });
+            new PurchaseBillContainerService().ProcessContainer(bill, context, false);
+
+            Assert.Equal(534.70m, new PaymentQueryService().GetPaymentEvents(context, null).Single().Amount);
+            Assert.Equal(575.50m, new PurchaseQueryService().GetPurchaseEvents(context, null).Single().Amount);
         }
     }
 }

@@ -22,10 +22,11 @@ namespace VALNEVIK.ARLive.QueryRepository.Repositories
                 .OrderBy(e => e.DateOccurred)
                 .ToList();
             var ids = events.Select(e => e.RecordId).ToList();
+            // The larger side: the lines alone when the bank or creditor side is the event's own account, else that side's line.
             var totals = executionContext.Connection.Table<BusinessEventLineEntity>()
-                .Where(l => l.IsCredit && ids.Contains(l.BusinessEventId))
+                .Where(l => ids.Contains(l.BusinessEventId))
                 .GroupBy(l => l.BusinessEventId)
-                .ToDictionary(g => g.Key, g => g.Sum(l => l.Amount));
+                .ToDictionary(g => g.Key, g => Math.Max(g.Where(l => l.IsCredit).Sum(l => l.Amount), g.Where(l => !l.IsCredit).Sum(l => l.Amount)));
 
             return events.Select(e =>
             {
