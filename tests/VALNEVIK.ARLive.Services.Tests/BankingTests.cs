@@ -22,7 +22,7 @@ namespace VALNEVIK.ARLive.Services.Tests
         private const int Sales = 11;
         private const int Rent = 13;
 
-        private static IReceiveMoneyContainer ReceiveMoney(int? cardId = 1, int? accountId = ChequeAccount, int paymentMethodId = 1)
+        internal static IReceiveMoneyContainer ReceiveMoney(int? cardId = 1, int? accountId = ChequeAccount, int paymentMethodId = 1)
         {
             var receipt = new CashReceiptEvent { IsNew = true, DateOccurred = new DateTime(2026, 12, 1), CardId = cardId, AccountId = accountId };
             receipt.PaymentBankingDetails = new PaymentBankingDetails { PaymentMethodId = paymentMethodId };

@@ -87,6 +87,18 @@ namespace VALNEVIK.ARLive.Services.Tests
         }
 
         [Fact]
+        public void AccountDelete_RefusesTheHeaderOverABankAccountThatMoneyWasReceivedInto()
+        {
+            var context = RecordJournalTests.NewContext();
+            new ReceiveMoneyContainerService().ProcessContainer(BankingTests.ReceiveMoney(), context, false);
+
+            var results = new AccountDeleteContainerService().Delete(context, 1, false);
+
+            Assert.Equal(ValidationCodes.HeaderAccountHasRegisterValues, Assert.Single(results).Code);
+            Assert.Contains(context.Connection.Table<AccountEntity>(), a => a.RecordId == 1);
+        }
+
+        [Fact]
         public void CategoryDetail_SavesNewAndEditedCategoriesAndRefusesADuplicateName()
         {
             var context = RecordJournalTests.NewContext();
