@@ -22,7 +22,7 @@ namespace VALNEVIK.ARLive.Services.Tests
         private const int Sales = 11;
         private const int Rent = 13;
 
-        private static IReceiveMoneyContainer ReceiveMoney(int? cardId = 1, int? accountId = ChequeAccount, int paymentMethodId = 1)
+        internal static IReceiveMoneyContainer ReceiveMoney(int? cardId = 1, int? accountId = ChequeAccount, int paymentMethodId = 1)
         {
             var receipt = new CashReceiptEvent { IsNew = true, DateOccurred = new DateTime(2026, 12, 1), CardId = cardId, AccountId = accountId };
             receipt.PaymentBankingDetails = new PaymentBankingDetails { PaymentMethodId = paymentMethodId };
@@ -32,7 +32,7 @@ namespace VALNEVIK.ARLive.Services.Tests
             return container;
         }
 
-        private static ISpendMoneyContainer SpendMoney()
+        internal static ISpendMoneyContainer SpendMoney()
         {
             var payment = new CashPaymentEvent { IsNew = true, DateOccurred = new DateTime(2026, 12, 3), CardId = 4, AccountId = ChequeAccount };
             payment.Lines.Add(new BusinessEventLine { AccountId = Rent, Amount = 500m });
