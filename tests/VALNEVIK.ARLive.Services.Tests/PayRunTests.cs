@@ -128,6 +128,25 @@ namespace VALNEVIK.ARLive.Services.Tests
         }
 
         [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void StartPayRun_SecondPayRunOfTheNextPayrollYearDoesNotMigrateAgain(bool enhancedCalculate)
+        {
+            var context = RecordJournalTests.NewContext();
+            context.Connection.Table<PayrollCategoryEntity>().Single(c => c.RecordId == 4).CalculationBasis = 10m;
+            Func<DateTime, IStartPayRunContainerResult> start = date => enhancedCalculate
+                ? new EnhancedPayrunCalculateContainerService().ProcessContainer(StartContainer(date, PayFrequency.Weekly, Tom), context, false)
+                : new StartPayRunContainerService().ProcessContainer(StartContainer(date, PayFrequency.Weekly), context, false);
+            Assert.True(start(new DateTime(2027, 8, 6)).MigratingSuperannuationGuaranteeInPayrun);
+            context.Connection.Table<PayrollCategoryEntity>().Single(c => c.RecordId == 4).CalculationBasis = 10m;
+
+            var second = start(new DateTime(2027, 8, 13));
+
+            Assert.False(second.MigratingSuperannuationGuaranteeInPayrun);
+            Assert.Equal(10m, second.ReferenceDataContainer.PayrollCategories[4].CalculationBasis);
+        }
+
+        [Theory]
         [InlineData(PayFrequency.Monthly, null)]
         [InlineData(PayFrequency.Weekly, 99)]
         public void StartPayRun_ReportsAPayRunWithNoEmployees(PayFrequency payFrequency, int? employeeId)

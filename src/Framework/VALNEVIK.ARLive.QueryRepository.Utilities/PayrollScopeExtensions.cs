@@ -81,10 +81,11 @@ namespace VALNEVIK.ARLive.QueryRepository.Utilities
             return Get<bool>(scope, ScopedValues.IsSuperContributionsCapEnabled);
         }
 
-        /// <summary>Whether the 2022 superannuation guarantee migration has been done.</summary>
+        /// <summary>Whether the 2022 superannuation guarantee migration has been done: by the value in scope, else by the company file's MigratingSuperannuationGuarantee2022 property.</summary>
         public static bool GetIsMigratingSuperGuarantee2022(this IScopedDictionary scope)
         {
-            return Get<bool>(scope, ScopedValues.IsMigratingSuperGuarantee2022, ScopedValues.MigratingSuperannuationGuarantee2022);
+            return Get<bool?>(scope, ScopedValues.IsMigratingSuperGuarantee2022, ScopedValues.MigratingSuperannuationGuarantee2022)
+                ?? IsCompanyPropertyTrue(scope, KnownCompanyProperty.MigratingSuperannuationGuarantee2022);
         }
 
         public static IPayRun GetPayRun(this IScopedDictionary scope)
@@ -121,8 +122,13 @@ namespace VALNEVIK.ARLive.QueryRepository.Utilities
                 return status == StpPhaseStatus.Phase2;
             }
 
+            return IsCompanyPropertyTrue(scope, KnownCompanyProperty.StpPhase2Parameters);
+        }
+
+        private static bool IsCompanyPropertyTrue(IScopedDictionary scope, KnownCompanyProperty property)
+        {
             var executionContext = Huxley.Utilities.Core.ExecutionContextExtensions.GetExecutionContext(scope);
-            var name = Huxley.API.Extensions.EnumExtensions.GetEnumDescription(KnownCompanyProperty.StpPhase2Parameters);
+            var name = Huxley.API.Extensions.EnumExtensions.GetEnumDescription(property);
             return new Repositories.CompanyPropertyQueryRepository().GetCompanyPropertyByName(executionContext, name).Values.Any(p => p.Value == bool.TrueString);
         }
 
