@@ -104,7 +104,7 @@ namespace VALNEVIK.CloudServices.Stubs
                 businessErrors.Add(Error("AbnInvalid", "The ABN is not valid", "Abn"));
             }
 
-            if (string.IsNullOrEmpty((string)employer?["ContactName"]) || string.IsNullOrEmpty((string)employer["ContactPhone"] ?? (string)employer["ContactEmail"]))
+            if (string.IsNullOrEmpty((string)employer?["ContactName"]) || string.IsNullOrEmpty((string)employer["ContactPhone"]) && string.IsNullOrEmpty((string)employer["ContactEmail"]))
             {
                 businessErrors.Add(Error("ContactDetailsMissing", "A contact name and a phone number or e-mail address are needed", "Contact"));
             }

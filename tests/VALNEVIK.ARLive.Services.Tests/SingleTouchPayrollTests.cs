@@ -46,11 +46,11 @@ namespace VALNEVIK.ARLive.Services.Tests
         }
 
         // The weekly pay run of 4 December 2026, calculated: Jane 1,250.00 salary, Tom 38 hours.
-        private static IExecutePayRunContainer PayRun(ExecutionContext context)
+        private static IExecutePayRunContainer PayRun(ExecutionContext context, int day = 4)
         {
             var start = ARLiveDynamicType<IStartPayRunContainer>.NewInstance();
             start.PayRunParameters = ARLiveDynamicType<IPayRunParameters>.NewInstance();
-            start.PayRunParameters.PaymentDate = new DateTime(2026, 12, 4);
+            start.PayRunParameters.PaymentDate = new DateTime(2026, 12, day);
             start.PayRunParameters.PayFrequency = PayFrequency.Weekly;
             start.PayRunParameters.Filter = ARLiveDynamicType<IPayRunFilter>.NewInstance();
             start.PayRunParameters.Filter.MultipleEmployees = true;
@@ -69,9 +69,9 @@ namespace VALNEVIK.ARLive.Services.Tests
             return container;
         }
 
-        private static Guid RecordPayRun(ExecutionContext context)
+        private static Guid RecordPayRun(ExecutionContext context, int day = 4)
         {
-            var payRun = PayRun(context);
+            var payRun = PayRun(context, day);
             Assert.Empty(new ExecutePayRunContainerService().ProcessContainer(payRun, context, false).ValidationResults);
             return payRun.PayrunId;
         }
@@ -187,6 +187,21 @@ namespace VALNEVIK.ARLive.Services.Tests
 
             Assert.Equal(2, this.services.Stp.PayEvent(context.Licence.DataFileGuid.Value, payrunId)["Payees"].AsArray().Count);
             Assert.All(context.Connection.Table<EmployeePayEventEntity>(), e => Assert.NotNull(e.ProcessDate));
+        }
+
+        [Fact]
+        public void SingleTouchPayroll_UploadsEachPayRunWithTheYearToDateAmountsAsAtItsDate()
+        {
+            var context = this.NewContext();
+            var first = RecordPayRun(context, 18);
+            RecordPayRun(context, 25);
+            var container = ARLiveDynamicType<ISingleTouchPayrollContainer>.NewInstance();
+            container.AuthToken = Declarer;
+
+            new SingleTouchPayrollContainerService().ProcessContainer(container, context, false);
+
+            var payees = this.services.Stp.PayEvent(context.Licence.DataFileGuid.Value, first)["Payees"].AsArray();
+            Assert.Equal(1250m, (decimal)payees.Single(p => (int)p["EmployeeId"] == Jane)["YearToDate"]["1"]);
         }
 
         [Fact]

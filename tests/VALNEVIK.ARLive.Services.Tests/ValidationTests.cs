@@ -1,10 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using VALNEVIK.ARLive.API.Container.Services;
 using VALNEVIK.ARLive.Dynamic;
+using VALNEVIK.ARLive.QueryRepository.Repositories;
 using VALNEVIK.Huxley.API;
 using VALNEVIK.Huxley.API.DTO;
+using VALNEVIK.Huxley.API.Entities;
 using VALNEVIK.Huxley.API.Entities.PayrollAU;
+using VALNEVIK.Huxley.API.Projections;
 using Xunit;
 
 namespace VALNEVIK.ARLive.Services.Tests
@@ -32,6 +36,27 @@ namespace VALNEVIK.ARLive.Services.Tests
             {
                 container.PropertyNames = new[] { propertyName };
             }
+
+            var result = new ValidationContainerService().ValidateContainer(container, context);
+
+            Assert.Equal(code, result.ValidationResults.Select(r => (ValidationCodes?)r.Code).SingleOrDefault());
+        }
+
+        [Theory]
+        [InlineData(2, null)]
+        [InlineData(1, ValidationCodes.CannotUseHeaderAccount)]
+        public void ValidateContainer_ChecksAPaySuperEventAgainstTheReferenceDataGiven(int accountId, ValidationCodes? code)
+        {
+            var context = RecordJournalTests.NewContext();
+            SuperannuationTests.RecordPays(context);
+            var container = ARLiveDynamicType<IValidationContainer>.NewInstance();
+            (container.Entity, container.ValidateAggregate) = (SuperannuationTests.PaySuper(context, null, 2026, accountId).PaySuperannuationEvent, true);
+            var referenceData = ARLiveDynamicType<IPaySuperValidationReferenceData>.NewInstance();
+            (referenceData.Accounts, referenceData.AccountingProperties) = (new AccountQueryRepository().GetAll(context), new AccountingPropertiesQueryRepository().GetFirstOrDefault(context));
+            (referenceData.Cards, referenceData.PaySuperSummaries) = (new CardQueryRepository().GetByCardType(context, CardType.Employee), new PaySuperSummaryQueryRepository().GetAll(context));
+            (referenceData.EmployeePayrollDetails, container.ReferenceData) = (new EmployeePayrollDetailQueryRepository().GetAll(context), referenceData);
+            (referenceData.PayrollCategories, referenceData.PaySuperEmployees) = (new Dictionary<int, IPayrollCategoryProjection>(), new Dictionary<int, IPaySuperEmployeeProjection>());
+            referenceData.SuperFunds = new Dictionary<int, Huxley.Services.API.PayrollAU.Entities.ISAPISuperannuationFund>();
 
             var result = new ValidationContainerService().ValidateContainer(container, context);
 

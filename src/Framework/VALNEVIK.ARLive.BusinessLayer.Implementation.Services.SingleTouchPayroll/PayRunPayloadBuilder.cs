@@ -28,7 +28,7 @@ namespace VALNEVIK.ARLive.BusinessLayer.Implementation.Services.SingleTouchPayro
 
         /// <summary>
         /// The payload of pay events of one pay run: the amounts of each pay (superannuation once, as its expense) and
-        /// the employee's registers of the pay's payroll year.
+        /// the employee's registers of the pay's payroll year up to the pay's date.
         /// </summary>
         public PayRunPayload BuildPayRunPayload(SendPayEventBusinessOperation operation, IList<IEmployeePayEvent> payEvents)
         {
@@ -48,7 +48,7 @@ namespace VALNEVIK.ARLive.BusinessLayer.Implementation.Services.SingleTouchPayro
                 }
 
                 foreach (var register in (operation.EmployeePayrollCategoryRegisters ?? new List<IEmployeePayrollCategoryRegistersProjection>())
-                    .Where(r => r.EmployeeId == payee.EmployeeId && r.PayrollYear == payOnDate.GetPayrollYear()))
+                    .Where(r => r.EmployeeId == payee.EmployeeId && r.PayrollYear == payOnDate.GetPayrollYear() && r.DateOccurred <= payOnDate))
                 {
                     Add(payee.YearToDate, register.PayrollCategoryId, register.Amount);
                 }

@@ -41,8 +41,11 @@ namespace VALNEVIK.ARLive.BusinessLayer.Validation.Core.Validators
                 return;
             }
 
-            var settings = context.GetScopedValue<ScopedValues, ICompanySettingsProjection>(ScopedValues.CompanySettingsProjection);
-            if (date < settings.GetStartOfFinancialYear(1) || date <= settings.LockPeriodDate)
+            // Reference data (ValidationContainerService) gives the accounting properties instead: no lock date.
+            var settings = context.GetScopedValue<ScopedValues, ICompanySettingsProjection>(ScopedValues.CompanySettingsProjection, false);
+            var firstOpenDay = settings?.GetStartOfFinancialYear(1)
+                ?? context.GetScopedValue<ScopedValues, IAccountingPropertiesProjection>(ScopedValues.AccountingProperties).StartOfFinancialYear.AddYears(-1);
+            if (date < firstOpenDay || date <= settings?.LockPeriodDate)
             {
                 results.Add(Result(ValidationCodes.DateInClosedFinancialYear, Severity.Error, aggregate, "DateOccurred"));
             }
@@ -50,7 +53,7 @@ namespace VALNEVIK.ARLive.BusinessLayer.Validation.Core.Validators
 
         protected static void ValidateAccount(List<IValidationResult> results, IScopedDictionary context, int accountId, object businessObject)
         {
-            var accounts = context.GetScopedValue<ScopedValues, IDictionary<int, IAccountProjection>>(ScopedValues.AccountProjection);
+            var accounts = Find<IDictionary<int, IAccountProjection>>(context, ScopedValues.AccountProjection, ScopedValues.Accounts);
             if (!accounts.TryGetValue(accountId, out var account))
             {
                 results.Add(Result(ValidationCodes.AccountNotFound, Severity.Error, businessObject, "AccountId"));
