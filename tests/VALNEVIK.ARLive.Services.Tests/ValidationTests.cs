@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using VALNEVIK.ARLive.API.Container.Services;
 using VALNEVIK.ARLive.Dynamic;
@@ -8,7 +7,6 @@ using VALNEVIK.Huxley.API;
 using VALNEVIK.Huxley.API.DTO;
 using VALNEVIK.Huxley.API.Entities;
 using VALNEVIK.Huxley.API.Entities.PayrollAU;
-using VALNEVIK.Huxley.API.Projections;
 using Xunit;
 
 namespace VALNEVIK.ARLive.Services.Tests
@@ -50,13 +48,15 @@ namespace VALNEVIK.ARLive.Services.Tests
             var context = RecordJournalTests.NewContext();
             SuperannuationTests.RecordPays(context);
             var container = ARLiveDynamicType<IValidationContainer>.NewInstance();
-            (container.Entity, container.ValidateAggregate) = (SuperannuationTests.PaySuper(context, null, 2026, accountId).PaySuperannuationEvent, true);
+            container.Entity = SuperannuationTests.PaySuper(context, null, 2026, accountId).PaySuperannuationEvent;
+            container.ValidateAggregate = true;
             var referenceData = ARLiveDynamicType<IPaySuperValidationReferenceData>.NewInstance();
-            (referenceData.Accounts, referenceData.AccountingProperties) = (new AccountQueryRepository().GetAll(context), new AccountingPropertiesQueryRepository().GetFirstOrDefault(context));
-            (referenceData.Cards, referenceData.PaySuperSummaries) = (new CardQueryRepository().GetByCardType(context, CardType.Employee), new PaySuperSummaryQueryRepository().GetAll(context));
-            (referenceData.EmployeePayrollDetails, container.ReferenceData) = (new EmployeePayrollDetailQueryRepository().GetAll(context), referenceData);
-            (referenceData.PayrollCategories, referenceData.PaySuperEmployees) = (new Dictionary<int, IPayrollCategoryProjection>(), new Dictionary<int, IPaySuperEmployeeProjection>());
-            referenceData.SuperFunds = new Dictionary<int, Huxley.Services.API.PayrollAU.Entities.ISAPISuperannuationFund>();
+            referenceData.Accounts = new AccountQueryRepository().GetAll(context);
+            referenceData.AccountingProperties = new AccountingPropertiesQueryRepository().GetFirstOrDefault(context);
+            referenceData.Cards = new CardQueryRepository().GetByCardType(context, CardType.Employee);
+            referenceData.PaySuperSummaries = new PaySuperSummaryQueryRepository().GetAll(context);
+            referenceData.EmployeePayrollDetails = new EmployeePayrollDetailQueryRepository().GetAll(context);
+            container.ReferenceData = referenceData;
 
             var result = new ValidationContainerService().ValidateContainer(container, context);
 
