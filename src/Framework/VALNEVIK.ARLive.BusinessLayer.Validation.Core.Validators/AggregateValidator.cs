@@ -29,7 +29,7 @@ namespace VALNEVIK.ARLive.BusinessLayer.Validation.Core.Validators
         /// <summary>The value stored under the first of the keys that the context holds (the container services store the same data under different keys); default when none.</summary>
         protected static TValue Find<TValue>(IScopedDictionary context, params ScopedValues[] keys)
         {
-            return keys.Select(key => context.GetScopedValue<ScopedValues, TValue>(key, false)).FirstOrDefault(value => value != null);
+            return context.GetFirstScopedValue<TValue>(keys);
         }
 
         /// <summary>A date is required and must fall in an open financial year, after the lock date.</summary>

@@ -38,17 +38,14 @@ namespace VALNEVIK.ARLive.BusinessOperationProcessor.Visitor
                 return;
             }
 
-            var sequences = this.Keys
-                .Select(key => node.GetScopedValue<ScopedValues, IDictionary<int, ISequenceNumberProjection>>(key, false))
-                .FirstOrDefault(s => s != null);
+            var sequences = node.GetFirstScopedValue<IDictionary<int, ISequenceNumberProjection>>(this.Keys);
             if (sequences == null || !sequences.TryGetValue(this.SequenceOf(businessEvent) ?? 0, out var sequence))
             {
                 return;
             }
 
-            var allocated = new[] { ScopedValues.AllocatedSequenceNumbers, ScopedValues.AppliedSequenceNumbers }
-                .Select(key => node.GetScopedValue<ScopedValues, IEventSequenceNumberAllocationProjection>(key, false))
-                .FirstOrDefault(a => a != null)?.AllocatedNumbers ?? new List<string>();
+            var allocated = node.GetFirstScopedValue<IEventSequenceNumberAllocationProjection>(ScopedValues.AllocatedSequenceNumbers,
+                ScopedValues.AppliedSequenceNumbers)?.AllocatedNumbers ?? new List<string>();
             do
             {
                 businessEvent.Description = sequence.Prefix + sequence.NextNumber.ToString().PadLeft(8 - sequence.Prefix.Length, '0');

@@ -20,9 +20,13 @@ namespace VALNEVIK.ARLive.QueryRepository.Utilities
         /// </summary>
         public static T GetDatabaseAggregateRoot<T>(this VALNEVIK.Huxley.Utilities.API.IScopedDictionary scope)
         {
-            return new[] { ScopedValues.DatabaseAggregateRoot, ScopedValues.InitialCompanyDefaultForm, ScopedValues.PreviousCompanyPreferences, ScopedValues.PreviousProfitSplit }
-                .Select(key => scope.GetScopedValue<ScopedValues, T>(key, false))
-                .FirstOrDefault(value => value != null);
+            return scope.GetFirstScopedValue<T>(ScopedValues.DatabaseAggregateRoot, ScopedValues.InitialCompanyDefaultForm, ScopedValues.PreviousCompanyPreferences, ScopedValues.PreviousProfitSplit);
+        }
+
+        /// <summary>The value stored under the first of the keys that the scope holds (services store the same data under different keys); default when none.</summary>
+        public static T GetFirstScopedValue<T>(this VALNEVIK.Huxley.Utilities.API.IScopedDictionary scope, params ScopedValues[] keys)
+        {
+            return keys.Select(key => scope.GetScopedValue<ScopedValues, T>(key, false)).FirstOrDefault(value => value != null);
         }
 
         /// <summary>The compliance region of the company file.</summary>
