@@ -110,38 +110,25 @@ namespace VALNEVIK.ARLive.Services.Tests
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
-        public void StartPayRun_InTheNextPayrollYearMigratesTheSuperannuationGuaranteeRate(bool enhancedCalculate)
-        {
-            var context = RecordJournalTests.NewContext();
-            context.Connection.Table<PayrollCategoryEntity>().Single(c => c.RecordId == 4).CalculationBasis = 10m;
-            var container = StartContainer(new DateTime(2027, 7, 9), PayFrequency.Weekly, enhancedCalculate ? Tom : (int?)null);
-
-            var result = enhancedCalculate
-                ? new EnhancedPayrunCalculateContainerService().ProcessContainer(container, context, false)
-                : new StartPayRunContainerService().ProcessContainer(container, context, false);
-
-            Assert.True(result.MigratingSuperannuationGuaranteeInPayrun);
-            Assert.Equal(enhancedCalculate ? new[] { 2 } : new[] { 1, 2 }, result.ReferenceDataContainer.EmployeePayrollDetails.Keys);
-            Assert.Equal(10.5m, result.ReferenceDataContainer.PayrollCategories[4].CalculationBasis);
-            Assert.Equal(new DateTime(2027, 7, 3), result.PayRun.PayPeriodStart);
-            Assert.Equal("True", context.Connection.Table<CompanyPropertyEntity>().Single(p => p.Name == "MigratingSuperannuationGuarantee2022").Value);
-        }
-
-        [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void StartPayRun_SecondPayRunOfTheNextPayrollYearDoesNotMigrateAgain(bool enhancedCalculate)
+        public void StartPayRun_InTheNextPayrollYearMigratesTheSuperannuationGuaranteeRateOnce(bool enhancedCalculate)
         {
             var context = RecordJournalTests.NewContext();
             context.Connection.Table<PayrollCategoryEntity>().Single(c => c.RecordId == 4).CalculationBasis = 10m;
             Func<DateTime, IStartPayRunContainerResult> start = date => enhancedCalculate
                 ? new EnhancedPayrunCalculateContainerService().ProcessContainer(StartContainer(date, PayFrequency.Weekly, Tom), context, false)
                 : new StartPayRunContainerService().ProcessContainer(StartContainer(date, PayFrequency.Weekly), context, false);
-            Assert.True(start(new DateTime(2027, 8, 6)).MigratingSuperannuationGuaranteeInPayrun);
+
+            var result = start(new DateTime(2027, 7, 9));
+
+            Assert.True(result.MigratingSuperannuationGuaranteeInPayrun);
+            Assert.Equal(enhancedCalculate ? new[] { 2 } : new[] { 1, 2 }, result.ReferenceDataContainer.EmployeePayrollDetails.Keys);
+            Assert.Equal(10.5m, result.ReferenceDataContainer.PayrollCategories[4].CalculationBasis);
+            Assert.Equal(new DateTime(2027, 7, 3), result.PayRun.PayPeriodStart);
+            Assert.Equal("True", context.Connection.Table<CompanyPropertyEntity>().Single(p => p.Name == "MigratingSuperannuationGuarantee2022").Value);
+
+            // The next week's pay run does not migrate again: a rate set back in between stays.
             context.Connection.Table<PayrollCategoryEntity>().Single(c => c.RecordId == 4).CalculationBasis = 10m;
-
-            var second = start(new DateTime(2027, 8, 13));
-
+            var second = start(new DateTime(2027, 7, 16));
             Assert.False(second.MigratingSuperannuationGuaranteeInPayrun);
             Assert.Equal(10m, second.ReferenceDataContainer.PayrollCategories[4].CalculationBasis);
         }
