@@ -90,13 +90,16 @@ namespace VALNEVIK.ARLive.Services.Tests
             container.PayrunId = Guid.NewGuid();
             container.IsStpRegistered = true;
             container.MultipleEmployees = true;
+            var cheque = BankingTests.SpendMoney();
+            cheque.CashPaymentEvent.Description = "CHQ00001"; // a hand-written cheque from the paying account, its number typed
+            new SpendMoneyContainerService().ProcessContainer(cheque, context, false);
             var result = new ExecutePayRunContainerService().ProcessContainer(container, context, false);
 
             Assert.Empty(result.ValidationResults);
             Assert.Equal(new[] { (PaymentMethodEmployee.Cheque, 1, 1013m), (PaymentMethodEmployee.Electronic, 1, 1016m) },
                 result.PayRunSummary.OrderBy(s => s.PaymentMethod).Select(s => (s.PaymentMethod, s.TotalCount, s.TotalAmount)));
-            var pays = context.Connection.Table<BusinessEventEntity>().ToList();
-            Assert.Equal(new[] { "CHQ00001", "CHQ00002" }, pays.Select(p => p.Description));
+            var pays = context.Connection.Table<BusinessEventEntity>().Skip(1).ToList();
+            Assert.Equal(new[] { "CHQ00002", "CHQ00003" }, pays.Select(p => p.Description));
             var janesJournal = context.Connection.Table<BusinessEventLineEntity>().Where(l => l.BusinessEventId == pays[0].RecordId)
                 .Select(l => (l.AccountId, l.Amount, l.IsCredit));
             Assert.Equal(new[] { (14, 1250m, false), (19, 150m, false), (17, 150m, true), (16, 224m, true), (18, 10m, true), (2, 1016m, true) },

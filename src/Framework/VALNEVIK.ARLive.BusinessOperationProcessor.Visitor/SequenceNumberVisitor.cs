@@ -44,8 +44,7 @@ namespace VALNEVIK.ARLive.BusinessOperationProcessor.Visitor
                 return;
             }
 
-            var allocated = node.GetFirstScopedValue<IEventSequenceNumberAllocationProjection>(ScopedValues.AllocatedSequenceNumbers,
-                ScopedValues.AppliedSequenceNumbers)?.AllocatedNumbers ?? new List<string>();
+            var allocated = this.AllocatedNumbers(node, businessEvent) ?? new List<string>();
             do
             {
                 businessEvent.Description = sequence.Prefix + sequence.NextNumber.ToString().PadLeft(8 - sequence.Prefix.Length, '0');
@@ -61,6 +60,13 @@ namespace VALNEVIK.ARLive.BusinessOperationProcessor.Visitor
         protected virtual ScopedValues[] Keys
         {
             get { return SequenceKeys; }
+        }
+
+        /// <summary>The ID numbers that saved events already have, which the sequence skips.</summary>
+        protected virtual IList<string> AllocatedNumbers(Tree<IBusinessOperation> node, BusinessEvent businessEvent)
+        {
+            return node.GetFirstScopedValue<IEventSequenceNumberAllocationProjection>(ScopedValues.AllocatedSequenceNumbers,
+                ScopedValues.AppliedSequenceNumbers)?.AllocatedNumbers;
         }
 
         /// <summary>The key of the event's sequence in the stored sequences: its type.</summary>
