@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using VALNEVIK.ARLive.BusinessOperations.Operations;
 using VALNEVIK.ARLive.QueryRepository.Utilities;
 using VALNEVIK.Huxley.API.Operations;
