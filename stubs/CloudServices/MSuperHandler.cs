@@ -18,7 +18,7 @@ namespace VALNEVIK.CloudServices.Stubs
         }
 
         /// <summary>
-        /// Under /msuper/datafiles/{dataFile}/, with the user's token in the query (all but the status need it):
+        /// Under /msuper/datafiles/{dataFile}/, with the user's token as the Authorization header's bearer token (all but the status need it):
         /// GET services/{name}/status: Registered once the file has employees or batches here; only "Super" is Available.
         /// POST employees [{CardId, Name, DateOfBirth}]: registers those with a name and a date of birth.
         /// POST batches {DateOccurred, Lines: [{CardId, Amount}]}; GET batches/{id} and batches/{id}/errors (lines of
@@ -37,7 +37,8 @@ namespace VALNEVIK.CloudServices.Stubs
                 });
             }
 
-            if (!query.TryGetValue("token", out var token) || string.IsNullOrEmpty(token))
+            var token = query["Authorization"]?.Substring("Bearer ".Length);
+            if (string.IsNullOrEmpty(token))
             {
                 return (401, "{\"error\":\"sign in to the super portal\"}");
             }

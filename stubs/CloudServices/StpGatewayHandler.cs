@@ -37,7 +37,7 @@ namespace VALNEVIK.CloudServices.Stubs
         /// <summary>
         /// POST readinesscheck, datavalidation, payevents, uploader/payevents (a payload);
         /// GET businesses/{id}, businesses/{id}/users, businesses/{id}/payruns/{payrunId};
-        /// POST businesses/{id}/payruns/{payrunId}/declaration. The caller's token is the authToken parameter.
+        /// POST businesses/{id}/payruns/{payrunId}/declaration. The caller's token is the Authorization header's bearer token.
         /// </summary>
         public (int StatusCode, string Body) Handle(string method, string path, IDictionary<string, string> query, string body)
         {
@@ -60,7 +60,7 @@ namespace VALNEVIK.CloudServices.Stubs
                 return (404, "{\"error\":\"no such business\"}");
             }
 
-            query.TryGetValue("authToken", out var token);
+            var token = query["Authorization"]?.Substring("Bearer ".Length);
             switch (segments.Length)
             {
                 case 2:

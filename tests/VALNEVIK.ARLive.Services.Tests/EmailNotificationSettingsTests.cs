@@ -126,6 +126,10 @@ namespace VALNEVIK.ARLive.Services.Tests
             Assert.Equal(new[] { 12, 13 }, queued.Select(m => m.GetProperty("SaleEventId").GetInt32()));
             Assert.Equal(context.Licence.DataFileGuid, queued[0].GetProperty("DataFileGuid").GetGuid());
             Assert.Equal("Invoice 13", queued[1].GetProperty("EmailMessage").GetProperty("Subject").GetString());
+
+            context.IsCloudCompanyFile = false;
+            var refused = Assert.Throws<HuxleyServiceException>(() => new EmailInvoiceContainerService().ProcessContainer(container, context, false));
+            Assert.Equal(("InvalidCompanyForCloudContainer", true), (refused.Message, refused.Code != ExceptionCodes.None));
         }
 
         private static INotificationContainer Notifications(params (EmailResourceType Type, IEmailMessage Email, string PhoneNumber)[] notifications)

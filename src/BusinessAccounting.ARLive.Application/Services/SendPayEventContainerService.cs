@@ -101,7 +101,7 @@ namespace VALNEVIK.ARLive.Services
             operationTree.SetScopedValue(
                 ScopedValues.EmployeePayrollDetailCollectionFactory,
                 new Lazy<IDictionary<int, IEmployeePayrollDetailProjection>>(
-                    () => new EmployeePayrollDetailQueryRepository().GetAll(executionContext, container.PaymentDate)));
+                    () => this.EmployeePayrollDetailQueryRepositoryFactory().GetAll(executionContext, container.PaymentDate)));
             operationTree.SetScopedValue(
                 ScopedValues.EmployeePayrollDetails,
                 new Lazy<IDictionary<int, IEmployeePayrollDetailProjection>>(

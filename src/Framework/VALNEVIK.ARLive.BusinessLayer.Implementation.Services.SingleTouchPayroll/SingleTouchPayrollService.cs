@@ -34,20 +34,20 @@ namespace VALNEVIK.ARLive.BusinessLayer.Implementation.Services.SingleTouchPayro
 
         public StpPayrunDataValidationResponse ExecuteDataValidation(HttpRequestSetting httpRequestSetting, PayRunPayload payload, string authToken, Guid companyFileId)
         {
-            return new Huxley.Utilities.RestClient.RestClient(httpRequestSetting.Url, httpRequestSetting.TimeoutSeconds)
-                .Post<StpPayrunDataValidationResponse>(Query(authToken) + "&businessId=" + companyFileId, payload);
+            return Client(httpRequestSetting.Url, authToken, httpRequestSetting.TimeoutSeconds)
+                .Post<StpPayrunDataValidationResponse>("?businessId=" + companyFileId, payload);
         }
 
         /// <summary>Sends the pay event of a pay run; the gateway keeps it until the pay run is declared.</summary>
         public StpPayRunStatus SendPayEvent(string url, string authToken, int timeoutSeconds, PayRunPayload payload)
         {
-            return Status(new Huxley.Utilities.RestClient.RestClient(url, timeoutSeconds).Post<StpPayRunStatusResponse>(Query(authToken), payload));
+            return Status(Client(url, authToken, timeoutSeconds).Post<StpPayRunStatusResponse>(string.Empty, payload));
         }
 
         public StpPayRunStatus DeclarePayRun(string url, string authToken, int timeoutSeconds, string declarerName, string userRole)
         {
-            return Status(new Huxley.Utilities.RestClient.RestClient(url, timeoutSeconds)
-                .Post<StpPayRunStatusResponse>(Query(authToken), new { DeclarerName = declarerName, UserRole = userRole }));
+            return Status(Client(url, authToken, timeoutSeconds)
+                .Post<StpPayRunStatusResponse>(string.Empty, new { DeclarerName = declarerName, UserRole = userRole }));
         }
 
         private static string BusinessUrl(string url, Guid? businessId)
@@ -57,12 +57,12 @@ namespace VALNEVIK.ARLive.BusinessLayer.Implementation.Services.SingleTouchPayro
 
         private static T Get<T>(string url, string authToken, int timeoutSeconds)
         {
-            return new Huxley.Utilities.RestClient.RestClient(url, timeoutSeconds).Get<T>(Query(authToken));
+            return Client(url, authToken, timeoutSeconds).Get<T>(string.Empty);
         }
 
-        private static string Query(string authToken)
+        private static Huxley.Utilities.RestClient.RestClient Client(string url, string authToken, int timeoutSeconds)
         {
-            return "?authToken=" + Uri.EscapeDataString(authToken ?? string.Empty);
+            return new Huxley.Utilities.RestClient.RestClient(url, timeoutSeconds) { AuthenticationToken = authToken };
         }
 
         private static StpPayRunStatus Status(StpPayRunStatusResponse response)

@@ -6,7 +6,7 @@ using System.Reflection;
 namespace VALNEVIK.ARLive.Dynamic
 {
     /// <summary>
-    /// Creates instances of interfaces at run time: a property bag in which collection properties start as empty lists
+    /// Creates instances of interfaces at run time: a property bag in which collection properties start as empty collections
     /// and value-object properties start as new instances. For a class, its parameterless constructor is called.
     /// </summary>
     public static class ARLiveDynamicType<T>
@@ -87,14 +87,16 @@ namespace VALNEVIK.ARLive.Dynamic
                 return null;
             }
 
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(IDictionary<,>))
+            if (type.IsGenericType && (type.GetGenericTypeDefinition() == typeof(IDictionary<,>) || type.GetGenericTypeDefinition() == typeof(IReadOnlyDictionary<,>)))
             {
                 return Activator.CreateInstance(typeof(Dictionary<,>).MakeGenericType(type.GetGenericArguments()));
             }
 
             if (type.IsGenericType && type.GetInterfaces().Concat(new[] { type }).Any(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IEnumerable<>)))
             {
-                return Activator.CreateInstance(typeof(List<>).MakeGenericType(type.GetGenericArguments()[0]));
+                // A concrete collection class starts as itself, a set as a HashSet, any other collection as a List.
+                var isSet = type.GetGenericTypeDefinition() == typeof(ISet<>) || type.GetGenericTypeDefinition() == typeof(IReadOnlySet<>);
+                return Activator.CreateInstance(type.IsInterface ? (isSet ? typeof(HashSet<>) : typeof(List<>)).MakeGenericType(type.GetGenericArguments()[0]) : type);
             }
 
             // Value objects (classes with a parameterless constructor) start as new instances; references to other

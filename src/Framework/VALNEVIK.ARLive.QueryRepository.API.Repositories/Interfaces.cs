@@ -36,6 +36,8 @@ namespace VALNEVIK.ARLive.QueryRepository.API.Repositories
 
         IDictionary<int, IEmployeePayrollDetailProjection> GetAll(IExecutionContext executionContext, int payrollYear);
 
+        IDictionary<int, IEmployeePayrollDetailProjection> GetAll(IExecutionContext executionContext, DateTime date);
+
         IDictionary<int, IEmployeePayrollDetailProjection> GetByEmployeeIds(IExecutionContext executionContext, IEnumerable<int> employeeIds);
 
         IDictionary<int, IEmployeePayrollDetailProjection> GetByEmployeeIds(IExecutionContext executionContext, IEnumerable<int?> employeeIds);

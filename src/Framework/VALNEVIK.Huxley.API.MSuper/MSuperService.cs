@@ -18,7 +18,11 @@ namespace VALNEVIK.Huxley.API.MSuper
             this.version = version;
         }
 
-        public string AuthenticationToken { get; set; }
+        public string AuthenticationToken
+        {
+            get { return this.client.AuthenticationToken; }
+            set { this.client.AuthenticationToken = value; }
+        }
 
         public Guid? CdfId { get; set; }
 
@@ -60,8 +64,7 @@ namespace VALNEVIK.Huxley.API.MSuper
 
         private string Path(string resource)
         {
-            return "/msuper/datafiles/" + this.CdfId + "/" + resource + "?version=" + Uri.EscapeDataString(this.version ?? string.Empty)
-                + "&token=" + Uri.EscapeDataString(this.AuthenticationToken ?? string.Empty);
+            return "/msuper/datafiles/" + this.CdfId + "/" + resource + "?version=" + Uri.EscapeDataString(this.version ?? string.Empty);
         }
     }
 }

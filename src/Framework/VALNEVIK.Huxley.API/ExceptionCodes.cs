@@ -2,8 +2,8 @@ namespace VALNEVIK.Huxley.API
 {
     public enum ExceptionCodes
     {
-        InvalidCompanyForCloudContainer,
         None = 0,
+        InvalidCompanyForCloudContainer,
         InvalidContext,
         EmailRequiresCloudCompany,
         ApiServiceUnAuthorisedForDataFile,

@@ -20,8 +20,8 @@ namespace VALNEVIK.Huxley.BusinessLayer.Framework.Utilities
         {
             if (!this.completed)
             {
-                this.completed = true;
                 this.connection.Commit();
+                this.completed = true;
             }
         }
 

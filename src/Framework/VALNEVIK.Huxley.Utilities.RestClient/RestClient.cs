@@ -18,6 +18,9 @@ namespace VALNEVIK.Huxley.Utilities.RestClient
             this.timeout = TimeSpan.FromSeconds(timeoutSeconds);
         }
 
+        /// <summary>The signed-in user's token, sent as the bearer token of the Authorization header when set.</summary>
+        public string AuthenticationToken { get; set; }
+
         public T Get<T>(string path)
         {
             return this.Send<T>(new HttpRequestMessage(HttpMethod.Get, this.baseUrl + path));
@@ -33,6 +36,11 @@ namespace VALNEVIK.Huxley.Utilities.RestClient
 
         private T Send<T>(HttpRequestMessage request)
         {
+            if (!string.IsNullOrEmpty(this.AuthenticationToken))
+            {
+                request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", this.AuthenticationToken);
+            }
+
             try
             {
                 using (var cancellation = new System.Threading.CancellationTokenSource(this.timeout))

@@ -53,7 +53,7 @@ namespace VALNEVIK.ARLive.Services
             wrappingTree.SetScopedValue(ScopedValues.JobByIds, new Lazy<IDictionary<int, JobProjection>>(() => new JobQueryRepository().GetAllJobs(executionContext)));
             wrappingTree.SetScopedValue(ScopedValues.SequenceNumberDictionary, new Lazy<IDictionary<int, ISequenceNumberProjection>>(() => new SequenceNumberQueryRepository().GetIdentifierSequenceNumbers(executionContext)));
             var minDateBusinessEventDate = container.GeneralAccountingEventList.Select(a => a.DateOccurred).ToList().Min();
-            var firstLoadedMinDate = container.GeneralAccountingEventList.Cast<BusinessEvent>().Select(a => a.FirstLoadedDateOccurred).ToList().Min();
+            var firstLoadedMinDate = container.GeneralAccountingEventList.Cast<BusinessEvent>().Select(a => a.FirstLoadedDateOccurred).Where(d => d != DateTime.MinValue).DefaultIfEmpty().Min();
             minDateBusinessEventDate = (firstLoadedMinDate != DateTime.MinValue && firstLoadedMinDate.CompareTo(minDateBusinessEventDate) < 0)
                 ? firstLoadedMinDate
                 : minDateBusinessEventDate;

@@ -41,7 +41,7 @@ namespace VALNEVIK.ARLive.Services
             var invoiceCommentDetails = new SaleQueryRepository().GetInvoiceCommentDetails(executionContext, invoiceRecordIds);
             businessOperationTree.SetScopedValue(ScopedValues.PaymentValidationRequestService_InvoiceStandardCommentDetails, invoiceCommentDetails);
             
-            var customFormIds = container.Resources.Where(r => r.ResourceType == PaymentResourceType.CustomForm && !string.IsNullOrEmpty(r.Content))
+            var customFormIds = container.Resources.Where(r => r != null && r.ResourceType == PaymentResourceType.CustomForm && !string.IsNullOrEmpty(r.Content))
                     .Select(r => r.Content)
                     .Distinct()
                     .ToList();
