@@ -16,7 +16,7 @@ namespace VALNEVIK.CloudServices.Stubs
         /// <summary>The path prefix the handler answers, e.g. "/features/".</summary>
         string PathPrefix { get; }
 
-        /// <summary>Answers a request with a status code and a JSON body; the query holds the Authorization header too, under its name.</summary>
+        /// <summary>Answers a request with a status code and a JSON body; the query holds the Authorization header's bearer token too, as "BearerToken".</summary>
         (int StatusCode, string Body) Handle(string method, string path, IDictionary<string, string> query, string body);
     }
 
@@ -93,7 +93,7 @@ namespace VALNEVIK.CloudServices.Stubs
             var request = context.Request;
             var path = request.Url.AbsolutePath;
             var query = request.QueryString.AllKeys.Where(k => k != null).ToDictionary(k => k, k => request.QueryString[k]);
-            query["Authorization"] = request.Headers["Authorization"];
+            query["BearerToken"] = request.Headers["Authorization"]?.Substring("Bearer ".Length);
             string body;
             using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
             {

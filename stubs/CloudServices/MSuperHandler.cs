@@ -37,7 +37,7 @@ namespace VALNEVIK.CloudServices.Stubs
                 });
             }
 
-            var token = query["Authorization"]?.Substring("Bearer ".Length);
+            var token = query["BearerToken"];
             if (string.IsNullOrEmpty(token))
             {
                 return (401, "{\"error\":\"sign in to the super portal\"}");

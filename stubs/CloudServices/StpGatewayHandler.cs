@@ -60,7 +60,7 @@ namespace VALNEVIK.CloudServices.Stubs
                 return (404, "{\"error\":\"no such business\"}");
             }
 
-            var token = query["Authorization"]?.Substring("Bearer ".Length);
+            var token = query["BearerToken"];
             switch (segments.Length)
             {
                 case 2:
