@@ -154,14 +154,14 @@ namespace VALNEVIK.ARLive.Services.ContainerServices.SmartBills
             return Commit(context, uow);
         }
 
-        private bool Commit(IExecutionContext context, IUnitOfWorkCore job)
+        private bool Commit(IExecutionContext context, IUnitOfWorkCore unitOfWork)
         {
             try{
                 using (var scope = new ConnectionScope(context.Connection))
                 {
                     using (var adapter = new HuxleyAdapter(scope.DbConnection))
                     {
-                        adapter.Commit(job);
+                        adapter.Commit(unitOfWork);
                     }
                 }
                 return true;
