@@ -94,28 +94,28 @@ namespace VALNEVIK.ARLive.Services.ContainerServices.SmartBills
 
             document.DocumentId = metadataResponse.Id;
 
-            InTrayData service = metadataResponse.InTrayData;
+            InTrayData inTrayData = metadataResponse.InTrayData;
 
-            if (service != null) //requirement: display the document even if data is null
+            if (inTrayData != null) //requirement: display the document even if data is null
             {
                 IInTrayDocumentData data = ARLiveDynamicType<IInTrayDocumentData>.NewInstance();
 
-                data.Abn = service.Abn;
-                data.GstAmount = service.GstAmount;
-                data.InvoiceAmount = service.InvoiceAmount;
-                data.InvoiceDate = service.InvoiceDate;
-                data.InvoiceDueDate = service.InvoiceDueDate;
-                data.InvoiceNumber = service.InvoiceNumber;
-                data.TotalExcludingGst = service.TotalExcludingGst;
-                data.SupplierBusinessNumber = service.SupplierBusinessNumber;
-                data.PaymentUrl = service.PaymentUrl;
-                data.Comment = service.Comment;
-                data.BillNumber = service.BillNumber;
-                data.DateIssued = service.DateIssued;
-                data.TotalAmount = service.TotalAmount;
-                data.TaxAmount = service.TaxAmount;
-                data.TotalAmountExcludingTax = service.TotalAmountExcludingTax;
-                data.IsTaxInclusive = service.IsTaxInclusive;
+                data.Abn = inTrayData.Abn;
+                data.GstAmount = inTrayData.GstAmount;
+                data.InvoiceAmount = inTrayData.InvoiceAmount;
+                data.InvoiceDate = inTrayData.InvoiceDate;
+                data.InvoiceDueDate = inTrayData.InvoiceDueDate;
+                data.InvoiceNumber = inTrayData.InvoiceNumber;
+                data.TotalExcludingGst = inTrayData.TotalExcludingGst;
+                data.SupplierBusinessNumber = inTrayData.SupplierBusinessNumber;
+                data.PaymentUrl = inTrayData.PaymentUrl;
+                data.Comment = inTrayData.Comment;
+                data.BillNumber = inTrayData.BillNumber;
+                data.DateIssued = inTrayData.DateIssued;
+                data.TotalAmount = inTrayData.TotalAmount;
+                data.TaxAmount = inTrayData.TaxAmount;
+                data.TotalAmountExcludingTax = inTrayData.TotalAmountExcludingTax;
+                data.IsTaxInclusive = inTrayData.IsTaxInclusive;
                 data.IsFromAPI = metadataResponse.Channel == "public_api";
                 data.LineItems = new List<IInTrayDocumentLineItem>();
 
