@@ -21,7 +21,7 @@ namespace VALNEVIK.ARLive.Services
     public class EmailInvoiceContainerService :
             ContainerService<IEmailInvoiceContainer, IEmailInvoiceContainerResult>, IEmailInvoiceContainerService
     {
-        private IEmailInvoiceService _emailInvoicecSvc;
+        private IEmailInvoiceService _emailInvoiceService;
 
         protected override Tree<IBusinessOperation> InitializeNewBusinessOperationTree(
             API.IExecutionContext executionContext, IEmailInvoiceContainer container)
@@ -30,8 +30,8 @@ namespace VALNEVIK.ARLive.Services
 
             var configurationSettings = executionContext.Configuration;
 
-            _emailInvoicecSvc = new EmailInvoiceService(configurationSettings.OnlineEmailQueueName,
-                                                        configurationSettings.OnlineEmailQueueCredentails);
+            _emailInvoiceService = new EmailInvoiceService(configurationSettings.OnlineEmailQueueName,
+                                                           configurationSettings.OnlineEmailQueueCredentails);
             return base.InitializeNewBusinessOperationTree(executionContext, container);
         }
 
@@ -87,10 +87,10 @@ namespace VALNEVIK.ARLive.Services
         {
             var emailMessageValidators = new EmailMessageValidator();
             var validatorResults = new List<IValidationResult>();
-            foreach (IEmailDetails emailService in container.EmailInvoiceDetails)
+            foreach (IEmailDetails emailDetails in container.EmailInvoiceDetails)
             {
                 validatorResults.AddRange(emailMessageValidators.ValidateAggregate(context,
-                                                                                   emailService.EmailMessage));
+                                                                                   emailDetails.EmailMessage));
             }
 
             return new EmailInvoiceContainerResult(validatorResults);
@@ -106,7 +106,7 @@ namespace VALNEVIK.ARLive.Services
         public override IList<System.Func<IVisitor<IBusinessOperation>>> BusinessOperationTreeVisitors()
         {
             var visitors = base.BusinessOperationTreeVisitors();
-            visitors.Add(() => new EmailInvoiceRequestOperationVisitor(_emailInvoicecSvc));
+            visitors.Add(() => new EmailInvoiceRequestOperationVisitor(_emailInvoiceService));
 
             return visitors;
         }
