@@ -18,7 +18,7 @@ namespace VALNEVIK.ARLive.Services
         public CompanySendEmailProfileContainerResult(IEnumerable<IValidationResult> validationResults)
         {
             this.ValidationResults = validationResults
-                .Where(x => x.Code != 0).ToList();
+                .Where(x => x.Code != Huxley.API.ValidationCodes.None).ToList();
         }
 
         public IEnumerable<IValidationResult> ValidationResults { get; set; }

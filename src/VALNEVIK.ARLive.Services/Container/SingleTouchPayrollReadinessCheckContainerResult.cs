@@ -28,7 +28,7 @@ namespace VALNEVIK.ARLive.Services.Container
         /// <param name="validationResults">IEnumerable&lt;IValidationResult&gt;</param>
         public SingleTouchPayrollReadinessCheckContainerResult(IEnumerable<IValidationResult> validationResults)
         {
-            this.ValidationResults = validationResults.Where(x => x.Code != 0).ToList();
+            this.ValidationResults = validationResults.Where(x => x.Code != Huxley.API.ValidationCodes.None).ToList();
         }
         
         /// <summary>
