@@ -106,7 +106,7 @@ namespace VALNEVIK.ARLive.Services
             };
 
             PrepareAccounts(container, executionContext, accountIds);
-            return ((IContainerResult)ProcessContainer(container, executionContext, ignoreWarning)).ValidationResults;
+            return ProcessContainer(container, executionContext, ignoreWarning).ValidationResults;
         }
         #endregion - Delete Core
 
