@@ -53,9 +53,7 @@ namespace VALNEVIK.ARLive.Services
             var emailMessageValidators = new EmailMessageValidator();
 
             var validatorResults = emailMessageValidators.ValidateAggregate(context, container.EmailMessage);
-            var result = new EmailContainerResult(validatorResults);
-
-            return result;
+            return new EmailContainerResult(validatorResults);
         }
 
         protected override IEmailContainerResult MapBusinessEntityToResult(IEmailContainer container,

@@ -24,8 +24,7 @@ namespace VALNEVIK.ARLive.Services.ContainerServices.SmartBills
             var trinityConfiguration = new TrinityConfiguration(apiKey, apiUrl, maxAttempts, delayMs, executionContext.Configuration.TrinityConfigurationSettings.RequestTimeout ?? TimeSpan.FromSeconds(120));
             ITrinityApiClient client = _createTrinityClientFunc(trinityConfiguration, executionContext.Licence.DataFileGuid.Value);
 
-            var response = client.GetUniqueEmail();
-            return response;
+            return client.GetUniqueEmail();
         }
 
         public string RegenerateUniqueEmail(IExecutionContext executionContext)
@@ -37,8 +36,7 @@ namespace VALNEVIK.ARLive.Services.ContainerServices.SmartBills
             var trinityConfiguration = new TrinityConfiguration(apiKey, apiUrl, maxAttempts, delayMs);
             ITrinityApiClient client = _createTrinityClientFunc(trinityConfiguration, executionContext.Licence.DataFileGuid.Value);
 
-            var response = client.RegenerateUniqueEmail();
-            return response;
+            return client.RegenerateUniqueEmail();
         }
     }
 }
