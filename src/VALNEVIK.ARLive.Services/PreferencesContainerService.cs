@@ -38,8 +38,7 @@ namespace VALNEVIK.ARLive.Services
                     new Lazy<IIntCompanyPreferences>(() =>
                     {
                         var companyPreferencesQueryRepository = new CompanyPreferencesEntityQueryRepository();
-                        var previousCompanyPreferences = companyPreferencesQueryRepository.GetAllCompanyPreferences(executionContext);
-                        return previousCompanyPreferences;
+                        return companyPreferencesQueryRepository.GetAllCompanyPreferences(executionContext);
                     }));
             }
 
@@ -48,16 +47,16 @@ namespace VALNEVIK.ARLive.Services
 
         protected override Tree<IBusinessOperation> BuildBusinessOperationTree(Tree<IBusinessOperation> businessOperationTree, IPreferencesContainer container)
         {
-            var preferenceservice = new PreferencesService();
+            var preferencesService = new PreferencesService();
             if (container.CompanyPreferences.IsNew)
             {
-                preferenceservice.InsertItem(businessOperationTree, container.CompanyPreferences);
+                preferencesService.InsertItem(businessOperationTree, container.CompanyPreferences);
             }
             else
             {
                 var updatedCompanyPreferences = container.CompanyPreferences;
-                var previousCopmanyPreferences = businessOperationTree.GetDatabaseAggregateRoot<IIntCompanyPreferences>();
-                preferenceservice.UpdateItem(businessOperationTree, updatedCompanyPreferences, previousCopmanyPreferences);
+                var previousCompanyPreferences = businessOperationTree.GetDatabaseAggregateRoot<IIntCompanyPreferences>();
+                preferencesService.UpdateItem(businessOperationTree, updatedCompanyPreferences, previousCompanyPreferences);
             }
 
             return businessOperationTree;
