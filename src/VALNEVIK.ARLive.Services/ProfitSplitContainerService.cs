@@ -79,15 +79,15 @@ namespace VALNEVIK.ARLive.Services
         {
             if (container.ProfitSplit.IsNew)
             {
-                var fakeProfitSplitService = new ProfitSplitService();
-                fakeProfitSplitService.InsertItem(businessOperationTree, container.ProfitSplit);
+                var service = new ProfitSplitService();
+                service.InsertItem(businessOperationTree, container.ProfitSplit);
                 return businessOperationTree;
             }
 
             IProfitSplit updatedProfitSplit = container.ProfitSplit;
-            IProfitSplit previousProfitSplits = businessOperationTree.GetDatabaseAggregateRoot<IProfitSplit>();
+            IProfitSplit previousProfitSplit = businessOperationTree.GetDatabaseAggregateRoot<IProfitSplit>();
             var profitSplitService = new ProfitSplitService();
-            profitSplitService.UpdateItem(businessOperationTree, updatedProfitSplit, previousProfitSplits);
+            profitSplitService.UpdateItem(businessOperationTree, updatedProfitSplit, previousProfitSplit);
 
             return businessOperationTree;
         }
