@@ -136,13 +136,13 @@ namespace VALNEVIK.ARLive.Services
         {
             var entityName = new BusinessEventEntityFactory().ForEntityName;
 
-            var result = scopedDictionary.GetBusinessEntities<Huxley.Domain.LLBLGen.EntityClasses.BusinessEventEntity>(entityName).Single(x => x.Type == (int)BusinessEventType.PurchaseBill && !x.IsSystem);
+            var purchaseBillEvent = scopedDictionary.GetBusinessEntities<Huxley.Domain.LLBLGen.EntityClasses.BusinessEventEntity>(entityName).Single(x => x.Type == (int)BusinessEventType.PurchaseBill && !x.IsSystem);
             var containerResult = ARLiveDynamicType<IPurchaseBillEventContainerResult>.NewInstance();
-            containerResult.SavedPurchaseId = result.RecordId;
-            containerResult.SavedCardId = result.CardId;
-            containerResult.SavedEventId = result.Description;
-            containerResult.SavedLifecycleUid = result.LifecycleUid.GetValueOrDefault();
-            containerResult.SavedUid = result.Uid.GetValueOrDefault();
+            containerResult.SavedPurchaseId = purchaseBillEvent.RecordId;
+            containerResult.SavedCardId = purchaseBillEvent.CardId;
+            containerResult.SavedEventId = purchaseBillEvent.Description;
+            containerResult.SavedLifecycleUid = purchaseBillEvent.LifecycleUid.GetValueOrDefault();
+            containerResult.SavedUid = purchaseBillEvent.Uid.GetValueOrDefault();
             return containerResult;
         }
     }
