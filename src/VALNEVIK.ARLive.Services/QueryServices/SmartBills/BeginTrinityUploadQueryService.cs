@@ -23,7 +23,7 @@ namespace VALNEVIK.ARLive.Services.QueryServices.SmartBills
                 throw new HuxleyApplicationException(ExceptionCodes.InvalidDataFileGuid);
             }
 
-            var _trinityConfiguration = new TrinityConfiguration(
+            var trinityConfiguration = new TrinityConfiguration(
                 executionContext.Configuration.TrinityConfigurationSettings.TrinityApiDeveloperKey,
                 executionContext.Configuration.TrinityConfigurationSettings.TrinityApiUrl,
                 retryCount: 3,
@@ -31,7 +31,7 @@ namespace VALNEVIK.ARLive.Services.QueryServices.SmartBills
                 requestTimeout: executionContext.Configuration.TrinityConfigurationSettings.RequestTimeout ?? TimeSpan.FromSeconds(120)); // Default 120s
 
 
-            var trinityClient = _createTrinityClientFunc(_trinityConfiguration, executionContext.Licence.DataFileGuid.Value);
+            var trinityClient = _createTrinityClientFunc(trinityConfiguration, executionContext.Licence.DataFileGuid.Value);
 
             var createS3UrlResponse = trinityClient.BeginUploadToS3();
             return ContractsToEntitiesMapper.MapToS3UploadInfo(createS3UrlResponse);
