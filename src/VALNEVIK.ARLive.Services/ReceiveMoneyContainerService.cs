@@ -198,7 +198,7 @@ namespace VALNEVIK.ARLive.Services
         {
             var businessEventEntityName = new BusinessEventEntityFactory().ForEntityName;
             var cashReceiptEntity = scopedDictionary.GetBusinessEntities<BusinessEventEntity>(businessEventEntityName)
-                .Single(x => x.Type == 5 && !x.IsSystem);
+                .Single(x => x.Type == (byte)Huxley.Domain.LLBLGen.Types.BusinessEventAction.CashReceipt && !x.IsSystem);
 
             return new ReceiveMoneyContainerResult
             {
