@@ -43,7 +43,7 @@ namespace VALNEVIK.ARLive.Services
         ContainerService<IRecordJournalContainer, IRecordJournalContainerResult>,
         IRecordJournalContainerService
     {
-        private static readonly ILogger Logger = LogManager.GetCurrentClassLogger(null);
+        private static readonly ILogger Logger = LogManager.GetCurrentClassLogger();
 
         protected override Tree<IBusinessOperation> InitializeNewBusinessOperationTree(IExecutionContext executionContext, IRecordJournalContainer container)
         {
@@ -67,14 +67,14 @@ namespace VALNEVIK.ARLive.Services
             ScheduleType[] scheduleTypes = new ScheduleType[] { ScheduleType.HuxleyAdjustment, ScheduleType.HuxleyMonthEnd };
 
             wrappingTree.SetScopedValue(ScopedValues.BusinessEventScheduleByEventTemplateIds, new Lazy<IDictionary<int, IEnumerable<APIType.IScheduleProjection>>>(() => new ScheduleQueryRepository().GetScheduleDictionary(executionContext, businessEventSourceTemplateIds, actionTypes, scheduleTypes)));
-            IEnumerable<int> GeneralJournalBusinessEventIds = container.GeneralAccountingEventList.Select(a => a.Id).ToList() // BusinessEvents
+            IEnumerable<int> generalJournalBusinessEventIds = container.GeneralAccountingEventList.Select(a => a.Id).ToList() // BusinessEvents
                                    .Concat(container.GeneralAccountingEventList.Where(a => a.ReversalBusinessEventId.HasValue).Select(a => a.ReversalBusinessEventId.Value)); // Reversed BusinessEvents
-            wrappingTree.SetScopedValue(ScopedValues.GeneralJournalBusinessEventIds, GeneralJournalBusinessEventIds.ToList());
+            wrappingTree.SetScopedValue(ScopedValues.GeneralJournalBusinessEventIds, generalJournalBusinessEventIds.ToList());
             wrappingTree.SetScopedValue(ScopedValues.BusinessEventByIdsForValidation, new Lazy<IDictionary<int, GeneralAccountingEvent>>(() => new GeneralAccountingEventQueryRepository().GetGeneralAccountingEventByEventIds(executionContext, container.GeneralAccountingEventList.Select(a => a.Id).ToArray())));
             wrappingTree.SetScopedValue(ScopedValues.BusinessEventPropertiesByIds, new Lazy<IDictionary<int, int>>(() => new BusinessEventQueryRepository().GetBusinessEventPropertyByEventIds(executionContext, container.GeneralAccountingEventList.Select(a => a.Id).ToArray())));
-            wrappingTree.SetScopedValue(ScopedValues.BankFeedJournalLinesByIds, new Lazy<IEnumerable<BankFeedJournalLine>>(() => new BankFeedJournalLineQueryRepository().GetBankFeedJournalLinesByBusinessEventIds(executionContext, GeneralJournalBusinessEventIds.ToArray())));
-            wrappingTree.SetScopedValue(ScopedValues.BankFeedTransactionsByIds, new Lazy<IEnumerable<IBankFeedTransactionProjection>>(() => new BankFeedTransactionQueryRepository().GetBankFeedTransactionsOnlyWithDateByBusinessEventIds(executionContext, GeneralJournalBusinessEventIds.ToArray())));
-            wrappingTree.SetScopedValue(ScopedValues.BFCreationRuleProjectionList, new Lazy<IList<BFCreationRuleProjection>>(() => new BusinessEventQueryRepository().GetEventBFCreationRuleByIds(executionContext, GeneralJournalBusinessEventIds.ToArray())));
+            wrappingTree.SetScopedValue(ScopedValues.BankFeedJournalLinesByIds, new Lazy<IEnumerable<BankFeedJournalLine>>(() => new BankFeedJournalLineQueryRepository().GetBankFeedJournalLinesByBusinessEventIds(executionContext, generalJournalBusinessEventIds.ToArray())));
+            wrappingTree.SetScopedValue(ScopedValues.BankFeedTransactionsByIds, new Lazy<IEnumerable<IBankFeedTransactionProjection>>(() => new BankFeedTransactionQueryRepository().GetBankFeedTransactionsOnlyWithDateByBusinessEventIds(executionContext, generalJournalBusinessEventIds.ToArray())));
+            wrappingTree.SetScopedValue(ScopedValues.BFCreationRuleProjectionList, new Lazy<IList<BFCreationRuleProjection>>(() => new BusinessEventQueryRepository().GetEventBFCreationRuleByIds(executionContext, generalJournalBusinessEventIds.ToArray())));
 
             return wrappingTree;
         }
@@ -179,13 +179,11 @@ namespace VALNEVIK.ARLive.Services
         {
             string businessEventEntityName = new BusinessEventEntityFactory().ForEntityName;
             var modifiedBusinessEvents = scopedDictionary.GetBusinessEntities<BusinessEventEntity>(businessEventEntityName);
-            var result = new RecordJournalContainerResult {
+            return new RecordJournalContainerResult {
                 RecordJournalIds = modifiedBusinessEvents
                         .Where(a => a.Type == (int)BusinessEventType.General && !a.IsSystem)
                         .Select(p => p.RecordId)
-            };            
-
-            return result;
+            };
         }
     }
 }
