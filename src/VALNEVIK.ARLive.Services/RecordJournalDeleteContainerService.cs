@@ -27,13 +27,13 @@ namespace VALNEVIK.ARLive.Services
         protected override Tree<IBusinessOperation> InitializeNewBusinessOperationTree(IExecutionContext executionContext,
             IRecordJournalContainer container)
         {
-            var result = base.InitializeNewBusinessOperationTree(executionContext, container);
+            var businessOperationTree = base.InitializeNewBusinessOperationTree(executionContext, container);
 
-            result.SetScopedValue(ScopedValues.BusinessEventLines, new Lazy<IDictionary<int, IBusinessEventLineProjection>>(() =>
+            businessOperationTree.SetScopedValue(ScopedValues.BusinessEventLines, new Lazy<IDictionary<int, IBusinessEventLineProjection>>(() =>
                 new BusinessEventLineQueryRepository().GetBusinessEventLineByOriginalEventIds(executionContext,
                     container.GeneralAccountingEventList.Select(x => x.Id).ToArray())));
 
-            return result;
+            return businessOperationTree;
         }
 
         protected override Tree<IBusinessOperation> BuildBusinessOperationTree(Tree<IBusinessOperation> businessOperationTree, IRecordJournalContainer container)
