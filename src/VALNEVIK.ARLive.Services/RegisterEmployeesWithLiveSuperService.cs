@@ -54,13 +54,11 @@ namespace VALNEVIK.ARLive.Services
                                 employeeRegistrationQueryRepository.GetEmployeeDetailsForPaySuper(
                                     executionContext, employeePaymentLineIds);
 
-                            var employees = payrollEmployees.Values
+                            return payrollEmployees.Values
                                 .GroupBy(e => e.CardId)
                                 .Select(a => a.First())
                                 .Cast<IPaySuperEmployeeRegistrationProjection>()
                                 .ToList();
-
-                            return employees;
                         }
                         ));
 
@@ -69,10 +67,10 @@ namespace VALNEVIK.ARLive.Services
                     (
                         () =>
                         {
-                            var employeePayrollDetailsForPaySuperLiabilitiesService =
+                            var employeeRegistrationQueryRepository =
                                 new PaySuperEmployeeRegistrationQueryRepository();
 
-                            return employeePayrollDetailsForPaySuperLiabilitiesService.GetEmployeeDetailsForPaySuper(
+                            return employeeRegistrationQueryRepository.GetEmployeeDetailsForPaySuper(
                                 executionContext, employeePaymentLineIds);
                         }
                         ));
@@ -141,10 +139,8 @@ namespace VALNEVIK.ARLive.Services
 
             var service = new RegisterEmployeesWithSuperService();
 
-            var result = service.GetRegisterEmployeeBusinessOperation(businessOperationTree, employees,
+            return service.GetRegisterEmployeeBusinessOperation(businessOperationTree, employees,
                 liveSuperApiUrl, productVersion, fileGuid, container.AuthenticationToken);
-
-            return result;
         }
 
         public override IList<Func<IVisitor<IBusinessOperation>>> BusinessOperationTreeVisitors()
@@ -172,15 +168,14 @@ namespace VALNEVIK.ARLive.Services
             var validationResults = validator.ValidateAggregate(context, container.PaySuperannuationEvent);
 
             dynamic result = ARLiveDynamicType<IRegisterEmployeesWithLiveSuperContainerResult>.NewInstance();
-            result.ValidationResults.AddRange(validationResults.Where(c => c.Code != 0));
+            result.ValidationResults.AddRange(validationResults.Where(c => c.Code != ValidationCode.Valid));
 
             return result;
         }
 
         protected override IRegisterEmployeesWithLiveSuperContainerResult MapBusinessEntityToResult(IRegisterEmployeesWithLiveSuperContainer container, IScopedDictionary entity, IExecutionContext executionContext)
         {
-            var result = ARLiveDynamicType<IRegisterEmployeesWithLiveSuperContainerResult>.NewInstance();
-            return result;
+            return ARLiveDynamicType<IRegisterEmployeesWithLiveSuperContainerResult>.NewInstance();
         }
     }
 }
