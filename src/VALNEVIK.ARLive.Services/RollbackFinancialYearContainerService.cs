@@ -92,10 +92,9 @@ namespace VALNEVIK.ARLive.Services
             businessOperationTree.SetScopedValue(ScopedValues.ExistingAccountRegisters, new Lazy<IDictionary<int, IAccountRegisterSummaryProjection>>(() =>
             {
                 var queryRepository = new AccountRegisterQueryRepository();
-                var accountRegisterSummaryProjections = queryRepository.GetPnLSummaryByDateRange(executionContext
+                return queryRepository.GetPnLSummaryByDateRange(executionContext
                     , previousFinancialYearStartDate
                     , previousFinancialYearEndDate);
-                return accountRegisterSummaryProjections;
             }));
 
             businessOperationTree.SetScopedValue(ScopedValues.IdentifierSequenceNumbers,
@@ -125,19 +124,19 @@ namespace VALNEVIK.ARLive.Services
                                                                                             IRollbackFinancialYearContainer container)
         {
             var validationResults = new RollbackFinancialYearValidator().Validate(context, container);
-            IRollbackFinancialYearContainerResult startOfFinancialYearContainerResult =
+            IRollbackFinancialYearContainerResult rollbackFinancialYearContainerResult =
                 ARLiveDynamicType<IRollbackFinancialYearContainerResult>.NewInstance();
-            startOfFinancialYearContainerResult.ValidationResults = validationResults.Where(a => a.Code != ValidationResultCode.Success);
-            return startOfFinancialYearContainerResult;
+            rollbackFinancialYearContainerResult.ValidationResults = validationResults.Where(a => a.Code != ValidationResultCode.Success);
+            return rollbackFinancialYearContainerResult;
         }
 
         protected override IRollbackFinancialYearContainerResult MapBusinessEntityToResult(IRollbackFinancialYearContainer container, IScopedDictionary entity, IExecutionContext executionContext)
         {
-            IRollbackFinancialYearContainerResult startOfFinancialYearContainerResult =
+            IRollbackFinancialYearContainerResult rollbackFinancialYearContainerResult =
                 ARLiveDynamicType<IRollbackFinancialYearContainerResult>.NewInstance();
-            startOfFinancialYearContainerResult.ValidationResults = Enumerable.Empty<IValidationResult>();
+            rollbackFinancialYearContainerResult.ValidationResults = Enumerable.Empty<IValidationResult>();
 
-            return startOfFinancialYearContainerResult;
+            return rollbackFinancialYearContainerResult;
         }
         #endregion
 
@@ -147,21 +146,21 @@ namespace VALNEVIK.ARLive.Services
             Tree<IBusinessOperation> businessOperationTree = this.InitializeNewBusinessOperationTree(executionContext, container);
 
             IAccountingPropertiesProjection accountingProperties = new AccountingPropertiesQueryRepository().GetFirstOrDefault(executionContext);
-            var previousFinancialYearEndDate = accountingProperties.StartOfFinancialYear.AddMonths(12).AddDays(-1);
+            var currentFinancialYearEndDate = accountingProperties.StartOfFinancialYear.AddMonths(12).AddDays(-1);
             var previousFinancialYearStartDate = RollbackFinancialYearService.GetFirstDayOfPreviousFinancialYear(businessOperationTree, accountingProperties);
-            var previousFinancialYearStartYearEndDate = previousFinancialYearStartDate.AddMonths(12).AddDays(-1);
+            var previousFinancialYearEndDate = previousFinancialYearStartDate.AddMonths(12).AddDays(-1);
             IRollbackFinancialYearContainerResult result = ARLiveDynamicType<IRollbackFinancialYearContainerResult>.NewInstance();
 
             result.CurrentYear = new FinancialYearInfo
                                      {
                                          Start = accountingProperties.StartOfFinancialYear,
-                                         End = previousFinancialYearEndDate
+                                         End = currentFinancialYearEndDate
                                      };
 
             result.PreviousYear = new FinancialYearInfo
                                      {
                                          Start = previousFinancialYearStartDate,
-                                         End = previousFinancialYearStartYearEndDate
+                                         End = previousFinancialYearEndDate
                                      };
 
             return result;
