@@ -110,9 +110,9 @@ namespace VALNEVIK.ARLive.Services
             , Tree<IBusinessOperation> businessOperationTree)
         {
             businessOperationTree = this.ApplyBusinessOperationVisitors(businessOperationTree);
-            var findAccountingReportVisitor = new FindBusinessOperationVisitor<GetEmailLogViaPopeyeBusinessOperation, GetEmailLogViaPopeyeBusinessOperation>(a => a);
-            businessOperationTree.Apply(findAccountingReportVisitor);
-            GetEmailLogViaPopeyeBusinessOperation businessOperation = findAccountingReportVisitor.Results.SingleOrDefault();
+            var findEmailLogVisitor = new FindBusinessOperationVisitor<GetEmailLogViaPopeyeBusinessOperation, GetEmailLogViaPopeyeBusinessOperation>(a => a);
+            businessOperationTree.Apply(findEmailLogVisitor);
+            GetEmailLogViaPopeyeBusinessOperation businessOperation = findEmailLogVisitor.Results.SingleOrDefault();
             if (businessOperation != null)
             {
                 return businessOperation.ContainerResult;
