@@ -86,13 +86,13 @@ namespace VALNEVIK.ARLive.Services
 
             foreach (var employeePayEvent in payEvents)
             {
-                var result = CloneFactory.Copy<IEmployeePayEvent, IEmployeePayEvent, IEmployeePayEvent>(employeePayEvent);
+                var clonedPayEvent = CloneFactory.Copy<IEmployeePayEvent, IEmployeePayEvent, IEmployeePayEvent>(employeePayEvent);
 
-                result.ProcessDate = DateUtility.NowForServices();
-                result.ProcessUser = container.UserId.ToString();
-                result.IsAdjustment = employeePayEvent.IsAdjustment;
+                clonedPayEvent.ProcessDate = DateUtility.NowForServices();
+                clonedPayEvent.ProcessUser = container.UserId.ToString();
+                clonedPayEvent.IsAdjustment = employeePayEvent.IsAdjustment;
 
-                businessOperationTree.AddChild(new EmployeePayEventBusinessOperation(result));
+                businessOperationTree.AddChild(new EmployeePayEventBusinessOperation(clonedPayEvent));
             }
 
             businessOperationTree.AddChild(new SendPayEventBusinessOperation(
