@@ -191,8 +191,8 @@ namespace VALNEVIK.ARLive.Services
 
         protected override ISpendMoneyContainerResult MapBusinessEntityToResult(ISpendMoneyContainer container, IScopedDictionary scopedDictionary, IExecutionContext executionContext)
         {
-            var businessEventLLBLType = new BusinessEventEntityFactory().ForEntityName;
-            var cashPaymentBusinessEvent = scopedDictionary.GetBusinessEntities<BusinessEventEntity>(businessEventLLBLType).Single(x => x.Type == (byte)Huxley.Domain.LLBLGen.Types.BusinessEventAction.CashPayment && !x.IsSystem);
+            var businessEventEntityName = new BusinessEventEntityFactory().ForEntityName;
+            var cashPaymentBusinessEvent = scopedDictionary.GetBusinessEntities<BusinessEventEntity>(businessEventEntityName).Single(x => x.Type == (byte)Huxley.Domain.LLBLGen.Types.BusinessEventAction.CashPayment && !x.IsSystem);
 
             return new SpendMoneyContainerResult
             {
