@@ -80,7 +80,7 @@ namespace VALNEVIK.ARLive.Services
             var validator = new StartNewFinancialYearValidator();
             var results = validator.Validate(context, container);
             var result = ARLiveDynamicType<IStartNewFinancialYearContainerResult>.NewInstance();
-            result.ValidationResults = results.Where(a => a.Code != (int)ExceptionCodes.None);
+            result.ValidationResults = results.Where(a => a.Code != ValidationCodes.Valid);
             return result;
         }
 

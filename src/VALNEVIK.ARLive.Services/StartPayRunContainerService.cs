@@ -55,7 +55,7 @@ namespace VALNEVIK.ARLive.Services
 
             public StartPayRunContainerResult(IEnumerable<IValidationResult> validationResults)
             {
-                ValidationResults = validationResults.Where(x => x.Code != 0).ToList();
+                ValidationResults = validationResults.Where(x => x.Code != ValidationCodes.Valid).ToList();
             }
 
             public IEnumerable<IValidationResult> ValidationResults { get; set; }
@@ -207,7 +207,7 @@ namespace VALNEVIK.ARLive.Services
 
             referenceDataContainer.IsSuperContributionsCapEnabled = businessOperationTree.GetIsSuperContributionsCapEnabled();
 
-            var result = new StartPayRunContainerResult(validationResults)
+            return new StartPayRunContainerResult(validationResults)
                              {
                                  HasActivePayRun = false,
                                  PayRun = payRun,
@@ -215,7 +215,6 @@ namespace VALNEVIK.ARLive.Services
                                  ReferenceDataContainer = referenceDataContainer, 
                                  MigratingSuperannuationGuaranteeInPayrun = false
                              };
-            return result;
         }
 
         public override IStartPayRunContainerResult ProcessBusinessOperationTree(IStartPayRunContainer container, IExecutionContext executionContext, Tree<IBusinessOperation> businessOperationTree)

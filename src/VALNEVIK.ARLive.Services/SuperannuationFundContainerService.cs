@@ -31,7 +31,7 @@ namespace VALNEVIK.ARLive.Services
         private readonly Func<IAuditHistoryNotifier, int, SendAuditNotificationsVisitor> _sendAuditNotificationsVisitorFactory;
 
         public SuperannuationFundContainerService()
-        : this((ahn, id) => new SendAuditNotificationsVisitor(ahn, id))
+        : this((notifier, recordId) => new SendAuditNotificationsVisitor(notifier, recordId))
         {
         }
 
@@ -174,7 +174,7 @@ namespace VALNEVIK.ARLive.Services
 
             public SuperannuationFundContainerResult(IEnumerable<Huxley.API.Core.Validation.IValidationResult> validationResults)
             {
-                ValidationResults = validationResults.Where(x => x.Code != (int)ExceptionCodes.None).ToList();
+                ValidationResults = validationResults.Where(x => x.Code != ValidationCodes.Valid).ToList();
             }
 
             #region ISuperannuationFundContainerResult Members
