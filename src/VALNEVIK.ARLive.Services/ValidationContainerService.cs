@@ -39,7 +39,7 @@ namespace VALNEVIK.ARLive.Services
             var referenceData = container.ReferenceData;
             if (referenceData != null && referenceData is IPaySuperValidationReferenceData)
             {
-                return SetScopedValue(executionContext, referenceData as IPaySuperValidationReferenceData);
+                return InitializeBusinessOperationTreeFromReferenceData(executionContext, referenceData as IPaySuperValidationReferenceData);
             }
             var businessOperationTree = base.InitializeNewBusinessOperationTree(executionContext, container);
 
@@ -88,7 +88,7 @@ namespace VALNEVIK.ARLive.Services
             return businessOperationTree;
         }
 
-        private Tree<IBusinessOperation> SetScopedValue(IExecutionContext executionContext,
+        private Tree<IBusinessOperation> InitializeBusinessOperationTreeFromReferenceData(IExecutionContext executionContext,
             IPaySuperValidationReferenceData referenceData)
         {
             var businessOperationTree = new Tree<IBusinessOperation>(new RootBusinessOperation());
