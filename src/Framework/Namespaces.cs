@@ -1,4 +1,4 @@
-// Namespaces that first-commit files import and in which no type they use lives.
+// Namespaces that the services under src/VALNEVIK.ARLive.Services/ import and in which no type they use lives.
 namespace VALNEVIK.ARLive.API.ValueTypes { }
 namespace VALNEVIK.ARLive.Dynamic.Schemas { }
 namespace VALNEVIK.ARLive.PayrollEngine { }
