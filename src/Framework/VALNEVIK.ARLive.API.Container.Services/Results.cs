@@ -8,7 +8,6 @@ using VALNEVIK.Huxley.API.Projections;
 using VALNEVIK.Huxley.API.DTO;
 using VALNEVIK.Huxley.API.Entities.PayrollAU;
 using VALNEVIK.Huxley.API.Enums;
-using VALNEVIK.Huxley.API.Projections;
 
 namespace VALNEVIK.ARLive.API.Container.Services
 {
