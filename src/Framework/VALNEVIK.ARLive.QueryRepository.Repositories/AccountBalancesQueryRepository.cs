@@ -15,13 +15,13 @@ namespace VALNEVIK.ARLive.QueryRepository.Repositories
             var banks = executionContext.Connection.Table<BusinessEventEntity>()
                 .Where(e => e.AccountId.HasValue && (e.Type == (byte)BusinessEventAction.CashReceipt || e.Type == (byte)BusinessEventAction.CashPayment))
                 .ToDictionary(e => e.RecordId, e => e.AccountId.Value);
-            var lines = executionContext.Connection.Table<BusinessEventLineEntity>()
+            var balances = executionContext.Connection.Table<BusinessEventLineEntity>()
                 .SelectMany(l => banks.TryGetValue(l.BusinessEventId, out var bank) ? new[] { l, new BusinessEventLineEntity { AccountId = bank, Amount = l.Amount, IsCredit = !l.IsCredit } } : new[] { l })
                 .GroupBy(l => l.AccountId)
                 .ToDictionary(g => g.Key, g => g.Sum(l => l.IsCredit ? -l.Amount : l.Amount));
             return executionContext.Connection.Table<AccountEntity>().ToDictionary(
                 a => a.RecordId,
-                a => (IAccountBalanceProjection)new AccountBalance { AccountId = a.RecordId, Balance = lines.TryGetValue(a.RecordId, out var balance) ? balance : 0m });
+                a => (IAccountBalanceProjection)new AccountBalance { AccountId = a.RecordId, Balance = balances.TryGetValue(a.RecordId, out var balance) ? balance : 0m });
         }
 
         private class AccountBalance : IAccountBalanceProjection
