@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Generic;
 using VALNEVIK.Huxley.API.Entities;
 using VALNEVIK.Huxley.API.Enums;
 
@@ -338,7 +337,7 @@ namespace VALNEVIK.Huxley.API.Projections
 
     public interface IEventSequenceNumberAllocationProjection
     {
-        System.Collections.Generic.IList<string> AllocatedNumbers { get; set; }
+        IList<string> AllocatedNumbers { get; set; }
     }
 
     public interface IFormPaymentSettingsProjection
@@ -396,7 +395,7 @@ namespace VALNEVIK.Huxley.API.Projections
     {
         int Id { get; }
 
-        VALNEVIK.Huxley.API.Enums.CompanyDefaultFormType FormType { get; }
+        CompanyDefaultFormType FormType { get; }
 
         string FormName { get; }
     }
