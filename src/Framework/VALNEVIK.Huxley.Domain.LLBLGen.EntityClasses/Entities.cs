@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Generic;
 using SD.LLBLGen.Pro.ORMSupportClasses;
 using VALNEVIK.Huxley.API.ARLive.Projections;
 using VALNEVIK.Huxley.API.Entities;
@@ -483,7 +482,6 @@ namespace VALNEVIK.Huxley.Domain.LLBLGen.EntityClasses
         public DateTime DateOccurred { get; set; }
     }
 
-    /// <summary>A sale (invoice).</summary>
     /// <summary>The payment methods that the company's forms offer; no row until the set-up is first opened.</summary>
     public class FormPaymentSettingsEntity : EntityBase2, IFormPaymentSettingsProjection
     {
