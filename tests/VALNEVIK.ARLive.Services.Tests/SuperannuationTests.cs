@@ -132,11 +132,11 @@ namespace VALNEVIK.ARLive.Services.Tests
         [InlineData(999, 2026, 2, ValidationCodes.PaySuperLiabilityNotFound)]
         [InlineData(0, 2026, 1, ValidationCodes.CannotUseHeaderAccount)]
         [InlineData(0, 2024, 2, ValidationCodes.DateInClosedFinancialYear)]
-        public void PaySuper_IsRefusedForALiabilityNotDueAHeaderAccountOrClosedYear(int lineId, int year, int accountId, ValidationCodes code)
+        public void PaySuper_IsRefusedForALiabilityNotDueAHeaderAccountOrClosedYear(int lineOffset, int year, int accountId, ValidationCodes code)
         {
             var context = this.NewContext();
             var container = PaySuper(context, null, year, accountId);
-            container.PaySuperannuationEvent.Lines[0].EmployeePaymentEventLineId += lineId;
+            container.PaySuperannuationEvent.Lines[0].EmployeePaymentEventLineId += lineOffset;
 
             var result = new PaySuperannuationContainerService().ProcessContainer(container, context, false);
 
