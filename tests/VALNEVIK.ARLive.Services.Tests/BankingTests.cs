@@ -55,7 +55,7 @@ namespace VALNEVIK.ARLive.Services.Tests
             Assert.Single(((RecordingEventEmitter)context.EventEmitter).Events);
 
             var edit = ReceiveMoney();
-            var receipt = (CashReceiptEvent)edit.CashReceiptEvent;
+            var receipt = edit.CashReceiptEvent;
             (receipt.Id, receipt.IsNew, receipt.Description) = (saved.RecordId, false, saved.Description);
             receipt.Lines[0].Amount = 220m;
             var edited = new ReceiveMoneyContainerService().ProcessContainer(edit, context, false);
@@ -116,7 +116,7 @@ namespace VALNEVIK.ARLive.Services.Tests
             var ids = new RecordJournalContainerService().ProcessContainer(new RecordJournalContainer
             {
                 GeneralAccountingEventList = Enumerable.Range(1, 3)
-                    .Select(day => (IGeneralAccountingEvent)RecordJournalTests.Journal(new DateTime(2026, 12, day), (Rent, 5m, false), (ChequeAccount, 5m, true)))
+                    .Select(day => RecordJournalTests.Journal(new DateTime(2026, 12, day), (Rent, 5m, false), (ChequeAccount, 5m, true)))
                     .ToList()
             }, context, false).RecordJournalIds.ToArray();
 

@@ -263,11 +263,11 @@ namespace VALNEVIK.ARLive.Services.Tests
         {
             var context = NewContext();
             var payment = BankingTests.SpendMoney();
-            ((CashPaymentEvent)payment.CashPaymentEvent).Lines.Add(new BusinessEventLine { AccountId = 15, Amount = 34.70m });
+            payment.CashPaymentEvent.Lines.Add(new BusinessEventLine { AccountId = 15, Amount = 34.70m });
             new SpendMoneyContainerService().ProcessContainer(payment, context, false);
             var bill = ARLiveDynamicType<IPurchaseBillContainer>.NewInstance();
             bill.PurchaseEvent = new PurchaseEvent { IsNew = true, CardId = 3, DateOccurred = new DateTime(2026, 12, 3) };
-            ((PurchaseEvent)bill.PurchaseEvent).Lines.Add(new InvoiceLine { AccountId = 15, Amount = 575.50m });
+            bill.PurchaseEvent.Lines.Add(new InvoiceLine { AccountId = 15, Amount = 575.50m });
             new PurchaseBillContainerService().ProcessContainer(bill, context, false);
 
             Assert.Equal(534.70m, new PaymentQueryService().GetPaymentEvents(context, null).Single().Amount);
