@@ -127,24 +127,24 @@ namespace VALNEVIK.ARLive.Services
 
             var newEmployeePayrollDetails = businessOperationTree.Apply(new FindBusinessOperationVisitor<EmployeePayrollDetailOperation, IEmployeePayrollDetailProjection>(a => a.Instance), v => v.Results);
 
-            var container2 = ARLiveDynamicType<IPayRunReferenceDataContainer>.NewInstance();
+            var referenceDataContainer = ARLiveDynamicType<IPayRunReferenceDataContainer>.NewInstance();
 
-            container2.PayrollSettings = businessOperationTree.GetPayrollSettings();
-            container2.EmployeePayrollDetails = newEmployeePayrollDetails.ToDictionary(a => a.Id, a => a);
-            container2.TaxTables = businessOperationTree.GetTaxTables();
-            container2.PayrollCategories = businessOperationTree.GetPayrollCategories();
-            container2.EmployeePayrollCategoryRegisters = businessOperationTree.GetEmployeePayrollCategoryRegisters();
-            container2.UserPreferences = businessOperationTree.GetCurrentUserPreferences();
-            container2.EmployeePayrollDetailsEntitlementAccrual = businessOperationTree.GetEmployeePayrollDetailsEntitlementAccrual();
-            container2.LinkedPayrollCategoryMap = businessOperationTree.GetLinkedIPayrollCategoryMap();
-            container2.IsSuperContributionsCapEnabled = businessOperationTree.GetIsSuperContributionsCapEnabled();
+            referenceDataContainer.PayrollSettings = businessOperationTree.GetPayrollSettings();
+            referenceDataContainer.EmployeePayrollDetails = newEmployeePayrollDetails.ToDictionary(a => a.Id, a => a);
+            referenceDataContainer.TaxTables = businessOperationTree.GetTaxTables();
+            referenceDataContainer.PayrollCategories = businessOperationTree.GetPayrollCategories();
+            referenceDataContainer.EmployeePayrollCategoryRegisters = businessOperationTree.GetEmployeePayrollCategoryRegisters();
+            referenceDataContainer.UserPreferences = businessOperationTree.GetCurrentUserPreferences();
+            referenceDataContainer.EmployeePayrollDetailsEntitlementAccrual = businessOperationTree.GetEmployeePayrollDetailsEntitlementAccrual();
+            referenceDataContainer.LinkedPayrollCategoryMap = businessOperationTree.GetLinkedIPayrollCategoryMap();
+            referenceDataContainer.IsSuperContributionsCapEnabled = businessOperationTree.GetIsSuperContributionsCapEnabled();
 
             return new StartPayRunContainerService.StartPayRunContainerResult(validationResults)
             {
                 HasActivePayRun = false,
                 PayRun = newPayRun,
                 PayRunParameters = newPayRunParameters,
-                ReferenceDataContainer = container2,
+                ReferenceDataContainer = referenceDataContainer,
                 MigratingSuperannuationGuaranteeInPayrun = false
             };
         }
