@@ -17,7 +17,7 @@ namespace VALNEVIK.ARLive.Services
             ValidationResults = Enumerable.Empty<IValidationResult>();
         }
 
-        public ExecutePayRunContainerResult(IEnumerable<IValidationResult> results) => ValidationResults = results.Where(x => x.Code != 0).ToList();
+        public ExecutePayRunContainerResult(IEnumerable<IValidationResult> results) => ValidationResults = results.Where(x => x.Code != ValidationResultCode.NoValidationError).ToList();
 
         public IEnumerable<IPayRunSummaryProjection> PayRunSummary { get; set; }
 

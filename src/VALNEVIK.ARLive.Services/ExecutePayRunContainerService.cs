@@ -236,7 +236,7 @@ namespace VALNEVIK.ARLive.Services
                     validationResults.AddRange(employeePaymentTemplateValidator.ValidateAggregate(context,
                         employeePaymentTemplate)));
 
-            if (validationResults.Any(a => a.Severity == Severity.Error && a.Code != 0))
+            if (validationResults.Any(a => a.Severity == Severity.Error && a.Code != ValidationResultCode.NoValidationError))
             {
                 return new ExecutePayRunContainerResult(validationResults);
             }

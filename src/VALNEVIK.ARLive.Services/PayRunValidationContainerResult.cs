@@ -11,10 +11,10 @@ namespace VALNEVIK.ARLive.Services
         public PayRunValidationContainerResult() => ValidationResults = Enumerable.Empty<IValidationResult>();
 
         public PayRunValidationContainerResult(IEnumerable<IValidationResult> validationResults)
-            => ValidationResults = validationResults.Where(x => x.Code != 0).ToList();
+            => ValidationResults = validationResults.Where(x => x.Code != ValidationResultCode.NoValidationError).ToList();
 
         public void AddValidationResult(IEnumerable<IValidationResult> validationResults) =>
-            ValidationResults = ValidationResults.Union(validationResults.Where(x => x.Code != 0)).ToList();
+            ValidationResults = ValidationResults.Union(validationResults.Where(x => x.Code != ValidationResultCode.NoValidationError)).ToList();
 
         public IEnumerable<IValidationResult> ValidationResults { get; set; }
     }
