@@ -83,11 +83,11 @@ namespace VALNEVIK.ARLive.Services
         {
             businessOperationTree = ApplyBusinessOperationVisitors(businessOperationTree);
 
-            var findFeatureB = new FindBusinessOperationVisitor<GetFeatureSettingsViaFeatureToggleServiceBusinessOperation, GetFeatureSettingsViaFeatureToggleServiceBusinessOperation>(a => a);
+            var findFeatureSettingsOperation = new FindBusinessOperationVisitor<GetFeatureSettingsViaFeatureToggleServiceBusinessOperation, GetFeatureSettingsViaFeatureToggleServiceBusinessOperation>(a => a);
 
-            businessOperationTree.Apply(findFeatureB);
+            businessOperationTree.Apply(findFeatureSettingsOperation);
 
-            var feature = findFeatureB.Results.SingleOrDefault();
+            var feature = findFeatureSettingsOperation.Results.SingleOrDefault();
 
             return feature?.ContainerResult;
         }

@@ -62,11 +62,11 @@ namespace VALNEVIK.ARLive.Services
         {
             businessOperationTree = ApplyBusinessOperationVisitors(businessOperationTree);
 
-            var findOnlineInvoiceB = new FindBusinessOperationVisitor<GetOnlineInvoiceViaPopeyeResultBusinessOperation, GetOnlineInvoiceViaPopeyeResultBusinessOperation>(a => a);
+            var findOnlineInvoiceOperation = new FindBusinessOperationVisitor<GetOnlineInvoiceViaPopeyeResultBusinessOperation, GetOnlineInvoiceViaPopeyeResultBusinessOperation>(a => a);
 
-            businessOperationTree.Apply(findOnlineInvoiceB);
+            businessOperationTree.Apply(findOnlineInvoiceOperation);
 
-            var invoice = findOnlineInvoiceB.Results.SingleOrDefault();
+            var invoice = findOnlineInvoiceOperation.Results.SingleOrDefault();
             return invoice?.ContainerResult;
         }
         #endregion
