@@ -182,12 +182,12 @@ namespace VALNEVIK.ARLive.Services
         public IList<IPayrollTimesheetSummaryProjection> LoadTimesheets(
             IStartPayRunContainer container, IExecutionContext executionContext, bool ignoreWarnings)
         {
-            HuxleyTransactionScope hts = null;
+            HuxleyTransactionScope transactionScope = null;
             try
             {
                 if (executionContext.Connection != null)
                 {
-                    hts = new HuxleyTransactionScope(executionContext.Connection);
+                    transactionScope = new HuxleyTransactionScope(executionContext.Connection);
                 }
 
                 var businessOperationTree = InitializeNewBusinessOperationTree(executionContext, container);
@@ -198,7 +198,7 @@ namespace VALNEVIK.ARLive.Services
             }
             finally
             {
-                hts?.Dispose();
+                transactionScope?.Dispose();
             }
         }
     }
