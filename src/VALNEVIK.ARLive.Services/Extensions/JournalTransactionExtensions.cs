@@ -14,16 +14,16 @@ namespace VALNEVIK.ARLive.Services.Extensions
             // Replace child collection: build legacy lines via typed dynamic interface and copy value types explicitly
             foreach (var line in source.JournalLines)
             {
-                var jl = ARLiveDynamicType<IJournalLine>.NewInstance();
-                jl.AccountId = line.AccountId;
-                jl.Description = line.Description;
-                jl.JobId = line.JobId;
-                jl.Amount.Value = line.Amount.Value;
-                jl.IsCredit = line.IsCredit;
-                jl.Cleared = line.Cleared;
-                jl.ReconciledDate = line.ReconciledDate;
-                jl.JournalParent = result;
-                result.JournalLines.Add(jl);
+                var legacyLine = ARLiveDynamicType<IJournalLine>.NewInstance();
+                legacyLine.AccountId = line.AccountId;
+                legacyLine.Description = line.Description;
+                legacyLine.JobId = line.JobId;
+                legacyLine.Amount.Value = line.Amount.Value;
+                legacyLine.IsCredit = line.IsCredit;
+                legacyLine.Cleared = line.Cleared;
+                legacyLine.ReconciledDate = line.ReconciledDate;
+                legacyLine.JournalParent = result;
+                result.JournalLines.Add(legacyLine);
             }
 
             return result;
