@@ -46,13 +46,13 @@ namespace VALNEVIK.ARLive.Services
             var context = businessOperationTree.GetExecutionContext();
             var superApiUrl = context.Configuration.LiveSuperApiUrl;
             var applicationVersion = context.ApplicationVersion;
-            var clouddatafileId = context.Licence.DataFileGuid;
+            var cloudDataFileId = context.Licence.DataFileGuid;
 
             //Raise our BO's
-            foreach (var batchPaymentItem in container.BatchPaymentIdsToRefresh)
+            foreach (var batchPaymentId in container.BatchPaymentIdsToRefresh)
             {
                 businessOperationTree.AddChild(new SuperBatchPaymentStatusRefreshBusinessOperation(superApiUrl,
-                    applicationVersion, container.AuthenticationToken, clouddatafileId, batchPaymentItem));
+                    applicationVersion, container.AuthenticationToken, cloudDataFileId, batchPaymentId));
             }
 
             return businessOperationTree;
