@@ -79,16 +79,16 @@ namespace VALNEVIK.ARLive.Services
 
             operationTree.SetScopedValue(ScopedValues.PreSavedOrsaVerificationDataScopedValue, new Lazy<IEnumerable<IJournalTransaction>>(() =>
             {
-                var businessEventIds = operationTree.GetScopedValue<ScopedValues, IEnumerable<ISAPIGeneralAccountingEvent>>(ScopedValues.SalesJournalsScopedValue)
+                var salesEventIds = operationTree.GetScopedValue<ScopedValues, IEnumerable<ISAPIGeneralAccountingEvent>>(ScopedValues.SalesJournalsScopedValue)
                     .Select(a => a.Id);
                 var purchasesEventIds = operationTree.GetScopedValue<ScopedValues, IEnumerable<ISAPIGeneralAccountingEvent>>(ScopedValues.PurchasesJournalsScopedValue)
                     .Select(a => a.Id);
                 var batchIds = operationTree.GetScopedValue<ScopedValues, List<int>>(ScopedValues.BatchIdsScopedValue, false);
                 var spendMoneyAdjustmentIds = operationTree.GetScopedValue<ScopedValues, List<int>>(ScopedValues.SpendMoneyAdjustmentIdsScopedValue, false);
                 var ids = new List<int>();
-                if (businessEventIds != null && businessEventIds.Any())
+                if (salesEventIds != null && salesEventIds.Any())
                 {
-                    ids.AddRange(businessEventIds);
+                    ids.AddRange(salesEventIds);
                 }
 
                 if (purchasesEventIds != null && purchasesEventIds.Any())
@@ -169,9 +169,9 @@ namespace VALNEVIK.ARLive.Services
 
         public static bool GetIsSuperContributionsCapEnabled(this IExecutionContext executionContext)
         {
-            var dataFileGuidForGenericLaunchModel = executionContext.Licence?.DataFileGuid.ToString() ?? Guid.Empty.ToString();
+            var featureFlagIdentifier = executionContext.Licence?.DataFileGuid.ToString() ?? Guid.Empty.ToString();
 
-            var toggleAttributes = FeatureFlagClientFactory.Instance.Create(dataFileGuidForGenericLaunchModel, executionContext.IsCloudCompanyFile).GetFeature("arl-payroll-super-contributions-cap");
+            var toggleAttributes = FeatureFlagClientFactory.Instance.Create(featureFlagIdentifier, executionContext.IsCloudCompanyFile).GetFeature("arl-payroll-super-contributions-cap");
 
             if (toggleAttributes == null || !toggleAttributes.TryGetValue("IsEnabled", out var enabledAttribute))
             {
