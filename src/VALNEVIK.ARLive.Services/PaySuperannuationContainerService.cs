@@ -185,7 +185,7 @@ namespace VALNEVIK.ARLive.Services
             //Only get status for non-reversal event:
             if (!newSuperEvent.ReversalBusinessEventId.HasValue)
             {
-                var databaseCommandTree = (Tree<IDatabaseCommandOperation>)(object)context;
+                var databaseCommandTree = (Tree<IDatabaseCommandOperation>)context;
                 var infoEntity = databaseCommandTree
                     .Apply(new FindDatabaseOperationVisitor<SaveEntityOperation<SuperPortalEventInfoEntity>,SuperPortalEventInfoEntity>(a => a.Entity),
                         visitor => visitor.Results.Single());
