@@ -128,26 +128,22 @@ namespace VALNEVIK.ARLive.Services
                 return new int[0];
             }
 
-            var jobIds = employeePaymentTemplateArray
+            return employeePaymentTemplateArray
                 .SelectMany(employeePaymentTemplate => employeePaymentTemplate.Lines.OfType<IEmployeePaymentTemplateFinancialLine>(),
                     (employeePaymentTemplate, line) => new { employeePaymentTemplate, line })
                 .SelectMany(a => a.line.JobAllocationList, (a, job) => job.JobId)
                 .ToArray();
-
-            return jobIds;
         }
 
         private static int[] GetAccountIds(IScopedDictionary context)
         {
-            var accountIds =
+            return
                 LoadEmployeePaymentEvents(context)
                     .Select(employeePaymentEvent => new {employeePaymentEvent, accountId = employeePaymentEvent.AccountId})
                     .Where(a => a.accountId.HasValue)
                     .Select(a => a.accountId.Value)
                     .Distinct()
                     .ToArray();
-
-            return accountIds;
         }
 
         private static IEnumerable<ISAPIEmployeePaymentEvent> LoadEmployeePaymentEvents(IScopedDictionary context)
@@ -275,9 +271,7 @@ namespace VALNEVIK.ARLive.Services
                     .ToList();
 
 
-            var result = new ExecutePayRunContainerResult {PayRunSummary = summary};
-
-            return result;
+            return new ExecutePayRunContainerResult {PayRunSummary = summary};
         }
 
         public IJournalTransaction PreviewJournals(IPayEmployeeTemplateContainer container,

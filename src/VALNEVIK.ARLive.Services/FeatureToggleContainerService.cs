@@ -69,9 +69,7 @@ namespace VALNEVIK.ARLive.Services
 
         protected override IFeatureToggleContainerResult ValidateBusinessOperations(IScopedDictionary context, IFeatureToggleContainer container)
         {
-            var result = ARLiveDynamicType<IFeatureToggleContainerResult>.NewInstance();
-
-            return result;
+            return ARLiveDynamicType<IFeatureToggleContainerResult>.NewInstance();
         }
 
         protected override IFeatureToggleContainerResult MapBusinessEntityToResult(IFeatureToggleContainer container, IScopedDictionary entity, IExecutionContext executionContext)

@@ -35,8 +35,7 @@ namespace VALNEVIK.ARLive.Services
 
         protected override Tree<IBusinessOperation> BuildBusinessOperationTree(Tree<IBusinessOperation> businessOperationTree, ILiveServicesRegistrationContainer container)
         {
-            var businessOperation = new LiveServicesRegistrationService().GetSuperServiceStatusBusinessOperation(businessOperationTree, container.ServiceName);
-            return businessOperation;
+            return new LiveServicesRegistrationService().GetSuperServiceStatusBusinessOperation(businessOperationTree, container.ServiceName);
         }
 
         protected override bool ValidateContainer(ILiveServicesRegistrationContainer container)
@@ -46,9 +45,7 @@ namespace VALNEVIK.ARLive.Services
 
         protected override ILiveServicesRegistrationContainerResult ValidateBusinessOperations(IScopedDictionary context, ILiveServicesRegistrationContainer container)
         {
-            var result = ARLiveDynamicType<ILiveServicesRegistrationContainerResult>.NewInstance();
-
-            return result;
+            return ARLiveDynamicType<ILiveServicesRegistrationContainerResult>.NewInstance();
         }
 
         protected override ILiveServicesRegistrationContainerResult MapBusinessEntityToResult(

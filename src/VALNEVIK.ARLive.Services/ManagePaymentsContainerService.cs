@@ -29,8 +29,7 @@ namespace VALNEVIK.ARLive.Services
             var businessOperationTree = InitializeNewBusinessOperationTree(executionContext, ARLiveDynamicType<IManagePaymentsContainer>.NewInstance());
             var batchPayments = businessOperationTree.GetScopedValue<ScopedValues, IDictionary<int, IBatchPaymentProjection>>(ScopedValues.BatchPayments, true, null);
 
-            var containerResult = new ManagePaymentsContainerResult { BatchPayments = batchPayments.Values.ToListWithCheck() };
-            return containerResult;
+            return new ManagePaymentsContainerResult { BatchPayments = batchPayments.Values.ToListWithCheck() };
         }
 
         protected override Tree<IBusinessOperation> InitializeNewBusinessOperationTree(IExecutionContext executionContext, IManagePaymentsContainer container)
@@ -74,9 +73,7 @@ namespace VALNEVIK.ARLive.Services
 
         protected override IManagePaymentsContainerResult ValidateBusinessOperations(IScopedDictionary context, IManagePaymentsContainer container)
         {
-            var result = ARLiveDynamicType<IManagePaymentsContainerResult>.NewInstance();
-
-            return result;
+            return ARLiveDynamicType<IManagePaymentsContainerResult>.NewInstance();
         }
 
         protected override IManagePaymentsContainerResult MapBusinessEntityToResult(
