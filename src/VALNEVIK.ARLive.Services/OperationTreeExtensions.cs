@@ -169,9 +169,9 @@ namespace VALNEVIK.ARLive.Services
 
         public static bool GetIsSuperContributionsCapEnabled(this IExecutionContext executionContext)
         {
-            var featureFlagIdentifier = executionContext.Licence?.DataFileGuid.ToString() ?? Guid.Empty.ToString();
+            var dataFileGuidForGenericLaunchModel = executionContext.Licence?.DataFileGuid.ToString() ?? Guid.Empty.ToString();
 
-            var toggleAttributes = FeatureFlagClientFactory.Instance.Create(featureFlagIdentifier, executionContext.IsCloudCompanyFile).GetFeature("arl-payroll-super-contributions-cap");
+            var toggleAttributes = FeatureFlagClientFactory.Instance.Create(dataFileGuidForGenericLaunchModel, executionContext.IsCloudCompanyFile).GetFeature("arl-payroll-super-contributions-cap");
 
             if (toggleAttributes == null || !toggleAttributes.TryGetValue("IsEnabled", out var enabledAttribute))
             {
