@@ -1,4 +1,4 @@
-// Stand-in for the API server that hosts this library: the execution context it hands to each job (connection, licence, configuration, emitter).
+// Stand-in for the API server that hosts this library: the execution context it hands to each service call (connection, licence, configuration, emitter).
 using System;
 using SD.LLBLGen.Pro.ORMSupportClasses;
 using VALNEVIK.Huxley.Utilities.EventEmitter;

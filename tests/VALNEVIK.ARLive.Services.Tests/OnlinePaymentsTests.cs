@@ -51,7 +51,7 @@ namespace VALNEVIK.ARLive.Services.Tests
             return context;
         }
 
-        // Sales 1 and 2, recorded through the Sale Event job; the comment is the sale's memo.
+        // Sales 1 and 2, recorded through SaleEventContainerService; the comment is the sale's memo.
         private static void RecordSale(ExecutionContext context, string comment)
         {
             var sale = new SaleEvent { IsNew = true, CardId = 1, DateOccurred = new DateTime(2026, 12, 1), Memo = comment };

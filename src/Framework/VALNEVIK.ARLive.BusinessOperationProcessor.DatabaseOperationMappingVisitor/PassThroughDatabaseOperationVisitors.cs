@@ -6,7 +6,7 @@ namespace VALNEVIK.ARLive.BusinessOperationProcessor.DatabaseOperationMappingVis
 {
     /// <summary>
     /// The database visitors whose kind of entity (registers, balances, caches, inventory, super portal information,
-    /// journal transactions, company properties) no job of this library writes: they leave the tree unchanged.
+    /// journal transactions, company properties) no service of this library writes: they leave the tree unchanged.
     /// </summary>
     public abstract class PassThroughDatabaseOperationVisitor : ApplyVisitor<IDatabaseCommandOperation>
     {
